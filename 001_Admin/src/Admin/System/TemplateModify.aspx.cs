@@ -1,0 +1,44 @@
+using System;
+using System.Data.SqlClient;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+namespace Lorvobex.Group
+{
+    public partial class admin_System_TemplateModify : System.Web.UI.Page
+    {  
+        protected void Page_Load(object sender, EventArgs e)
+        {
+		LorvobexSystem.security_ifrm();     
+		LorvobexVersion.Copyright();
+        if (!IsPostBack)
+        {
+			string tPath=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.ThemePath");
+			string FilePath="";
+			if (Request["tPath"]!=null)
+			{
+				FilePath=Request["tPath"].ToString();
+			}            
+			show_title.InnerHtml="模板编辑&nbsp;&nbsp;<a  href=\"javascript:igoto();\" onClick=\"javascript:iurl('TemplateShow.aspx?tPath="+tPath+"');\" >返回管理</a>";
+			show_Path.InnerHtml=FilePath;
+			TemplateContent.Text=LorvobexSystem.TemplateRead(FilePath);
+        }
+    }
+    protected void Button1_Click(object sender, EventArgs e)
+    {
+	string tPath=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.ThemePath");
+	string FilePath="";
+	if (Request["tPath"]!=null)
+	{
+		FilePath=Request["tPath"].ToString();
+	}    
+	string ContentText=TemplateContent.Text.ToString();    
+	LorvobexSystem.FileCreate(ContentText,FilePath);
+    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板编辑成功！\\n');window.location.href='TemplateShow.aspx?tPath="+tPath+"';</script>");		    
+    }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+namespace Lorvobex.Group.Install
+{
+    public partial class Install_step2 : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            checkID.InnerHtml = LorvobexInstall.SetupCheckStr();
+
+            if (LorvobexInstall.SetupCheck())
+            {
+                errID.Visible = false;
+            }
+        }
+    }
+}

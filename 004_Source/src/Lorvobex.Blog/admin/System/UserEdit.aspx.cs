@@ -1,0 +1,118 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+namespace Lorvobex.Blog
+{
+    public partial class admin_System_UserEdit : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            LorvobexSystem.security_ifrm();    //内框架风险检测
+            LorvobexVersion.Copyright();       //版权
+            if (!IsPostBack)
+            {
+                int UserID = LorvobexFunction.RequestIsNumber("UserID");
+                SqlDataReader Reader = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select * from [Lorvobex_Users] where [UserID]=" + UserID + "", null);
+                if (Reader.Read())
+                {
+                    UserType.SelectedValue = Reader["UserType"].ToString();
+                    UserName.Text = LorvobexFunction.OutputText(Reader["UserName"].ToString());
+                    NickName.Text = LorvobexFunction.OutputText(Reader["NickName"].ToString());
+                    OldUserFace.Text = Reader["UserFace"].ToString();
+                    UserSign.Text = LorvobexFunction.OutputText(Reader["UserSign"].ToString());
+                }
+                Reader.Close();
+                Reader.Dispose();
+            }
+        }
+
+        protected void Button1_Click(object sender, EventArgs e)
+        {
+            int Page = 1;
+            if (Request["Page"] != null)
+            {
+                Page = Convert.ToInt32(Request["Page"].ToString());
+            }
+            int UserID = LorvobexFunction.RequestIsNumber("UserID");
+            int UserType0 = Convert.ToInt32(UserType.SelectedValue.ToString());
+            string UserName0 = LorvobexFunction.InputText(UserName.Text.ToString());
+            string UserPass10 = UserPass1.Text.ToString();
+            string NickName0 = LorvobexFunction.InputText(NickName.Text.ToString());
+            string UserFace0 = "";
+            string OldUserFace0 = OldUserFace.Text.ToString();
+            string UserSign0 = LorvobexFunction.InputText(UserSign.Text.ToString());
+
+            if (FileUpload1.HasFile)
+            {
+                try
+                {
+                    //上传图片
+                    string filepath = "/upfile/user_face_original/" + LorvobexFunction.GetFileName(FileUpload1.FileName);
+                    LorvobexFunction.FolderCreat(filepath);
+                    FileUpload1.SaveAs(Server.MapPath(filepath));
+                    FileUpload1.Dispose();
+
+                    //生成缩略图
+                    UserFace0 = filepath.Replace("/user_face_original/", "/user_face/");
+                    LorvobexFunction.FolderCreat(UserFace0);
+                    LorvobexFunction.MakeThumbnail(filepath, UserFace0, 180, 180, "XT");
+
+                    //删除原图片和小图片
+                    LorvobexFunction.FileDelete(OldUserFace0);
+                    LorvobexFunction.FileDelete(OldUserFace0.Replace("/user_face/", "/user_face_original/"));
+                }
+                catch { }
+            }
+            else
+            {
+                UserFace0 = OldUserFace0;
+            }
+
+            SqlParameter[] nameParms = { new SqlParameter("@UserName", UserName0) };
+            SqlParameter[] nickParms = { new SqlParameter("@NickName", NickName0) };
+            if ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Users] where [UserID]<>" + UserID + " and [UserName]=@UserName", nameParms) > 0)
+            {
+                Label1.Text = "对不起，帐号/昵称重复！";
+            }
+            else if ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Users] where [UserID]<>" + UserID + " and [NickName]=@NickName", nickParms) > 0)
+            {
+                Label2.Text = "对不起，帐号/昵称重复！";
+            }
+            else
+            {
+                string str = "";
+                SqlParameter[] parms;
+                if (String.Compare(UserPass10, "") == 0)
+                {
+                    str = "update [Lorvobex_Users] set [UserType]=" + UserType0 + ",[UserName]=@UserName,[NickName]=@NickName,[UserFace]=@UserFace,[UserSign]=@UserSign  where [UserID]=" + UserID + "";
+                    parms = new SqlParameter[] {
+                        new SqlParameter("@UserName", UserName0),
+                        new SqlParameter("@NickName", NickName0),
+                        new SqlParameter("@UserFace", UserFace0),
+                        new SqlParameter("@UserSign", UserSign0)
+                    };
+                }
+                else
+                {
+                    str = "update [Lorvobex_Users] set [UserType]=" + UserType0 + ",[UserName]=@UserName,[NickName]=@NickName,[UserPass]=@UserPass,[UserFace]=@UserFace,[UserSign]=@UserSign  where [UserID]=" + UserID + "";
+                    parms = new SqlParameter[] {
+                        new SqlParameter("@UserName", UserName0),
+                        new SqlParameter("@NickName", NickName0),
+                        new SqlParameter("@UserPass", LorvobexFunction.MD5(UserPass10)),
+                        new SqlParameter("@UserFace", UserFace0),
+                        new SqlParameter("@UserSign", UserSign0)
+                    };
+                }
+                LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, str, parms);
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"用户添加\"操作成功！\\n');window.location.href='UserShow.aspx?page=" + Page + "';</script>");
+            }
+        }
+    }
+}

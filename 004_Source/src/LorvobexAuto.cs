@@ -1,0 +1,301 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace Lorvobex.Blog
+{
+    public class LorvobexAuto
+    {
+
+        //链接替换
+        public static string LinksReplace(string mContent)
+        {
+            try
+            {
+                //暂存已有的链接
+                int altp = 0;
+                List<string> ArrayImgALT = new List<string>();
+                string ImgALT = "<a.*?>.*?</a>";
+                MatchCollection mImgALT = Regex.Matches(mContent, ImgALT);
+                foreach (Match TemplateMatch in mImgALT)
+                {
+                    ArrayImgALT.Add(TemplateMatch.ToString());
+                    mContent = mContent.Replace(TemplateMatch.ToString(), "【♂" + altp.ToString() + "♀】");
+                    altp++;
+                }
+
+                //替换ALT属性
+                int imgalt = 0;
+                List<string> ArrayALT = new List<string>();
+                string mALT = "alt=\"(.*?)\"";
+                MatchCollection mALTs = Regex.Matches(mContent, mALT);
+                foreach (Match TemplateMatch in mALTs)
+                {
+                    ArrayALT.Add(TemplateMatch.ToString());
+                    mContent = mContent.Replace(TemplateMatch.ToString(), "【♂" + imgalt.ToString() + "♂】");
+                    imgalt++;
+                }
+
+                //替换Title属性
+                int imgtitle = 0;
+                List<string> ArrayTitle = new List<string>();
+                string mTitle = "title=\"(.*?)\"";
+                MatchCollection mTitles = Regex.Matches(mContent, mTitle);
+                foreach (Match TemplateMatch in mTitles)
+                {
+                    ArrayTitle.Add(TemplateMatch.ToString());
+                    mContent = mContent.Replace(TemplateMatch.ToString(), "【♀" + imgtitle.ToString() + "♀】");
+                    imgtitle++;
+                }
+
+
+                //找到要加的tags
+                string T01 = ExtLinks(mContent);
+                //对生成的tags进行排序
+                T01 = LinkSort(T01);
+                string[] TagsA = T01.Split(',');
+                foreach (string TagsT in TagsA)
+                {
+                    //判断在Tags表里有该Tags
+                    
+                    System.Data.SqlClient.SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, System.Data.CommandType.Text, "select * from [Lorvobex_Tags] where [TagName]=@TagName", new System.Data.SqlClient.SqlParameter("@TagName", TagsT));
+                    if (dr.Read())
+                    {
+                        //查找tags位置
+                        int TStrbl = mContent.IndexOf(TagsT);
+                        if (TStrbl > -1)
+                        {
+                            string mContentTemp = mContent.Remove(TStrbl, TagsT.Length);
+                            int TStr = TStrbl;
+                            mContent = mContentTemp.Insert(TStr, "<a href=\"" + LorvobexFunction.OutputText(dr["LinkUrl"].ToString()) + "\" target=\"_blank\" title=\"" + LorvobexFunction.OutputText(dr["Description"].ToString()) + "\">" + TagsT + "</a>");
+                        }
+                    }
+                    dr.Close();
+                    dr.Dispose();
+                }
+                //恢复Title属性
+                int tipalt = 0;
+                string imgTipALT = "【♀([\\d]+)♀】";
+                MatchCollection mImgTipALT = Regex.Matches(mContent, imgTipALT);
+                foreach (Match TemplateMatch in mImgTipALT)
+                {
+                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayTitle[tipalt].ToString());
+                    tipalt++;
+                }
+
+                //恢复ALT属性
+                int rALT = 0;
+                string imgRALT = "【♂([\\d]+)♂】";
+                MatchCollection mImgRALT = Regex.Matches(mContent, imgRALT);
+                foreach (Match TemplateMatch in mImgRALT)
+                {
+                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayALT[rALT].ToString());
+                    rALT++;
+                }
+
+                //恢复链接
+                int tipTitle = 0;
+                string imgALT = "【♂([\\d]+)♀】";
+                MatchCollection mImgALT1 = Regex.Matches(mContent, imgALT);
+                foreach (Match TemplateMatch in mImgALT1)
+                {
+                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayImgALT[tipTitle].ToString());
+                    tipTitle++;
+                }
+
+
+                return mContent;
+            }
+            catch
+            {
+                return mContent;
+            }
+        }
+
+        //链接--取出最多Num个关键词
+        public static string ExtLinks(string mStr)
+        {
+            string strTagsT = "";
+            try
+            {
+                //取出几个tags
+
+                int Num = 5;
+                int[] KeyCount = { 5, 4, 3, 2, 1, 0 };
+                string mTags = HtmlRead("/xml/ext_links.config").Trim();
+                if (mTags.Length > 1)
+                {
+                    string[] alltags = mTags.Split('|');
+                    int kkk = 0;
+                    foreach (int i in KeyCount)
+                    {
+                        foreach (string sp in alltags)
+                        {
+                            //判断tags是否已取够,在字符串中出现次数大于1的取出最多对于Num个tags
+                            if (kkk >= Num)
+                            {
+                                break;
+                            }
+                            if (FindKeyNum(mStr, sp) > i)
+                            {
+                                //tags不重复
+                                if (strTagsT.IndexOf(sp) < 0)
+                                {
+                                    strTagsT = strTagsT + sp + ",";
+                                    kkk++;
+                                }
+                            }
+                        }
+                        if (kkk >= Num)
+                        {
+                            break;
+                        }
+                    }
+
+
+
+                    //去逗号
+                    if (strTagsT.Length > 1)
+                    {
+                        strTagsT = strTagsT.Substring(0, strTagsT.Length - 1);
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+                HttpContext.Current.Response.Write("T01.2" + ex.Message);
+                HttpContext.Current.Response.End();
+            }
+            return strTagsT;
+        }
+
+        //链接--对链接排序,使字符长的关键词在前
+        private static string LinkSort(string mTags)
+        {
+            string bts = "";
+            try
+            {
+                string[] allRelTags1 = mTags.Split(',');
+                Array.Sort(allRelTags1, delegate(string str1, string str2)
+                {
+                    return str2.Length - str1.Length;
+                });
+                foreach (string rtags in allRelTags1)
+                {
+                    if (bts.IndexOf(rtags) < 0)
+                    {
+                        bts = bts + rtags + ",";
+                    }
+                }
+                bts = bts.TrimEnd(',');
+            }
+            catch (Exception ex)
+            {
+                HttpContext.Current.Response.Write("关联关键词排序<br/>" + ex.Message);
+                HttpContext.Current.Response.End();
+            }
+            return bts;
+        }
+
+        //Tag--取出最多Num个关键词
+        public static string ExtTags(string mStr)
+        {
+            string strTagsT = "";
+            try
+            {
+                int Num = 5;
+                int[] KeyCount = { 5, 4, 3, 2, 1, 0 };
+                string mTags = HtmlRead("/xml/ext_tags.config").Trim();
+                if (mTags.Length > 1)
+                {
+                    string[] alltags = mTags.Split('|');
+                    int kkk = 0;
+                    foreach (int i in KeyCount)
+                    {
+                        foreach (string sp in alltags)
+                        {
+                            //判断tags是否已取够,在字符串中出现次数大于1的取出最多对于Num个tags
+                            if (kkk >= Num)
+                            {
+                                break;
+                            }
+                            if (FindKeyNum(mStr, sp) > i)
+                            {
+                                //tags不重复
+                                if (strTagsT.IndexOf(sp) < 0)
+                                {
+                                    strTagsT = strTagsT + sp + ",";
+                                    kkk++;
+                                }
+                            }
+                        }
+                        if (kkk >= Num)
+                        {
+                            break;
+                        }
+                    }
+
+
+
+                    //去逗号
+                    if (strTagsT.Length > 1)
+                    {
+                        strTagsT = strTagsT.Substring(0, strTagsT.Length - 1);
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+                HttpContext.Current.Response.Write("T01.2" + ex.Message);
+                HttpContext.Current.Response.End();
+            }
+            return strTagsT;
+        }
+
+        //读HTML
+        private static string HtmlRead(string HtmlPath)
+        {
+            string mStr = "模板不存在!";
+            try
+            {
+                if (String.Compare(HtmlPath, "") != 0)
+                {
+                    System.IO.StreamReader sr = null;
+                    sr = new System.IO.StreamReader(HttpContext.Current.Server.MapPath(HtmlPath), System.Text.Encoding.GetEncoding("utf-8"));
+                    mStr = sr.ReadToEnd();
+                    sr.Close();
+                }
+            }
+            catch
+            {
+            }
+            return mStr;
+        }
+        //查找关键词在一段文章中出现的次数
+        private static int FindKeyNum(string mStr, string mKey)
+        {
+            int bShow = 0;
+            try
+            {
+                string ReplaceStr = mStr;
+                ReplaceStr = ReplaceStr.Replace(mKey, "");
+                int OldStrLengdth = mStr.Length - ReplaceStr.Length;
+                if (OldStrLengdth > 0)
+                {
+                    bShow = OldStrLengdth / (mKey.Length);
+                }
+            }
+            catch (Exception ex)
+            {
+                HttpContext.Current.Response.Write("T02" + ex.Message);
+                HttpContext.Current.Response.End();
+            }
+            return bShow;
+        }
+
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Data.SqlClient;
+
+namespace Lorvobex.Blog
+{
+    public class tag : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            int iTagID = 0;
+            if (Request["tid"] != null)
+            {
+                iTagID = Convert.ToInt32(Request["tid"].ToString());
+            }
+            int iPage = 1;
+            if (Request["pn"] != null)
+            {
+                iPage = Convert.ToInt32(Request["pn"].ToString());
+            }
+            Response.Write(LorvobexHtml.Tag(iTagID, iPage));
+        }
+    }
+}

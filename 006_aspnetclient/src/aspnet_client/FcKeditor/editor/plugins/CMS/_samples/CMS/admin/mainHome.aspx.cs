@@ -1,0 +1,23 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+namespace Lorvobex.CMS
+{
+    public class admin_mainHome : System.Web.UI.Page
+    {
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            LorvobexSystem.security_ifrm();
+            Response.Write(LorvobexVersion.SysHome());
+        }
+
+        
+    }
+
+}
