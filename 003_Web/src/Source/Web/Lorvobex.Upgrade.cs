@@ -12,7 +12,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
  
-namespace Lorvobex.Upgrade
+namespace Lorvobex
 {
        #region Fanmv的内部AntoSQL-SqlHelper
        /// <summary>
@@ -231,6 +231,9 @@ namespace Lorvobex.Upgrade
  
        }
        #endregion
+}
+namespace Lorvobex.Upgrade
+{
  
        #region Fanmv升级函数库定义
        /// <summary>
@@ -257,9 +260,9 @@ namespace Lorvobex.Upgrade
                             foreach (FileInfo file in dir)
                             {
                                    // 找到第一个匹配的文件名
-                                   if (file.ToString().IndexOf(cPV.Replace(".", "")) == 0)  //注：第二个参数必须为0
+                                   if (file.Name.IndexOf(cPV.Replace(".", "")) == 0)  //注：第二个参数必须为0
                                    {
-                                          PackFile = "1|" + file.ToString();  //代表本地找到
+                                          PackFile = "1|" + file.Name;  //代表本地找到
                                    }
                             }
                      }

@@ -1,0 +1,91 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+
+namespace Lorvobex.Tests;
+
+/// <summary>
+/// A site started by start.sh in a temporary folder on free ports (SQL stand-in, Mono server, nginx),
+/// driven over HTTP as a browser: cookies kept, postbacks with the page's hidden fields.
+/// </summary>
+public class Site : IDisposable
+{
+    public static readonly string Root = FindRoot();
+    public readonly string Run = Directory.CreateTempSubdirectory("lorvobex").FullName;
+    public readonly int Port = FreePort(), SqlPort = FreePort();
+    public const string SqlUser = "sa", SqlPassword = "Lorvobex#2026";
+    public readonly string Name;
+    readonly HttpClient http;
+
+    public Site(string name)
+    {
+        Name = name;
+        Script("start");
+        http = NewClient();
+    }
+
+    public string Dir => Path.Combine(Run, Name);
+    public string Url(string path) => "http://127.0.0.1:" + Port + path;
+
+    public static HttpClient NewClient() =>
+        new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromMinutes(3) };
+
+    public async Task<string> Get(string path, HttpClient client = null)
+    {
+        var r = await (client ?? http).GetAsync(Url(path));
+        return await r.Content.ReadAsStringAsync();
+    }
+
+    /// <summary>Posts the form of the page at path (GET first for its hidden fields), as pressing the named button.</summary>
+    public async Task<string> Postback(string path, string button, Dictionary<string, string> fields, HttpClient client = null)
+    {
+        client ??= http;
+        var page = await Get(path, client);
+        var form = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+        foreach (var f in fields) form[f.Key] = f.Value;
+        form[button] = "x";
+        var r = await client.PostAsync(Url(path), new FormUrlEncodedContent(form));
+        return await r.Content.ReadAsStringAsync();
+    }
+
+    void Script(string arg)
+    {
+        var psi = new ProcessStartInfo("bash", $"\"{Root}/start.sh\" {arg}") { RedirectStandardOutput = true, RedirectStandardError = true };
+        psi.Environment["RUN_DIR"] = Run;
+        psi.Environment["SITES"] = Name;
+        psi.Environment[Name.ToUpperInvariant() + "_PORT"] = Port.ToString();
+        psi.Environment["SQL_PORT"] = SqlPort.ToString();
+        psi.Environment["NO_BUILD"] = "1";
+        using var p = Process.Start(psi);
+        var output = p.StandardOutput.ReadToEndAsync();
+        var error = p.StandardError.ReadToEnd();
+        p.WaitForExit();
+        if (p.ExitCode != 0) throw new Exception("start.sh " + arg + " failed: " + output.Result + error);
+    }
+
+    static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    static string FindRoot()
+    {
+        var d = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(d.FullName, "start.sh"))) d = d.Parent;
+        return d.FullName;
+    }
+
+    public virtual void Dispose()
+    {
+        http.Dispose();
+        Script("stop");
+        Directory.Delete(Run, true);
+    }
+}
