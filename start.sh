@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Starts the Lorvobex sites: the SQL Server stand-in, one Mono FastCGI server per site and nginx in front.
+# Starts the Lorvobex sites: the SQL Server stand-in (stubs/SqlServer, login sa / Lorvobex#2026),
+# one Mono FastCGI server per site and nginx in front.
 #   ./start.sh          build, then start (group on 8081)
 #   ./start.sh stop     stop everything this script started
 # Settings (environment): RUN_DIR (default ./run), SITES (default all), GROUP_PORT, SQL_PORT, NO_BUILD=1 (skip the build).
@@ -20,7 +21,13 @@ stop() {
 if [ "$1" = "stop" ]; then stop; exit 0; fi
 stop
 [ -n "$NO_BUILD" ] || dotnet build "$root/Lorvobex.slnx" -v q -nologo
-mkdir -p "$run/tmp"
+mkdir -p "$run/tmp" "$run/sqldata"
+
+sqlport=${SQL_PORT:-1433}
+nohup dotnet "$root/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" --data "$run/sqldata" --port "$sqlport" >"$run/sql.log" 2>&1 &
+echo $! >"$run/sql.pids"
+for i in $(seq 100); do grep -q listening "$run/sql.log" && break; sleep 0.2; done
+grep -q listening "$run/sql.log" || { cat "$run/sql.log"; exit 1; }
 
 servers=""
 for site in $sites; do
@@ -65,5 +72,6 @@ for site in $sites; do
     for i in $(seq 100); do [ -S "$run/$site.sock" ] && break; sleep 0.2; done
 done
 nginx -p "$run" -c "$run/nginx.conf"
+echo "SQL Server stand-in: 127.0.0.1,$sqlport (sa / Lorvobex#2026; data in $run/sqldata)"
 for site in $sites; do echo "$site: http://127.0.0.1:${ports[$site]}/"; done
 echo "stop with: $0 stop"

@@ -41,6 +41,14 @@ public class GroupInstallerTests : IClassFixture<FreshGroup>
     }
 
     [Fact]
+    public async Task Step3RefusesAWrongDatabasePassword()
+    {
+        var page = await site.InstallDatabase(Site.NewClient(), "wrong");
+        Assert.Contains("数据库连接失败", page);
+        Assert.Contains("<DbName></DbName>", File.ReadAllText(Path.Combine(site.Dir, "xml/dbconfig.config")));
+    }
+
+    [Fact]
     public async Task UpgradeRefusesAWrongPassword()
     {
         var page = await site.Postback("/Upgrade.aspx", "Button1", new() { ["upass"] = "wrong" });

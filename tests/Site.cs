@@ -51,6 +51,23 @@ public class Site : IDisposable
         return await r.Content.ReadAsStringAsync();
     }
 
+    /// <summary>Step 3 of an installer: the stand-in's address, login and a database named after the site.</summary>
+    public Task<string> InstallDatabase(HttpClient client, string password = SqlPassword) =>
+        Postback("/Install/step3.aspx", "Button1", new()
+        {
+            ["SqlName"] = Name, ["SqlUsername"] = SqlUser, ["SqlPassword"] = password, ["SqlIP"] = "127.0.0.1," + SqlPort
+        }, client);
+
+    /// <summary>Runs a query on the site's database file (the stand-in keeps one SQLite file per database).</summary>
+    public object Query(string sql)
+    {
+        using var db = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + Path.Combine(Run, "sqldata", Name + ".db"));
+        db.Open();
+        using var cmd = db.CreateCommand();
+        cmd.CommandText = sql;
+        return cmd.ExecuteScalar();
+    }
+
     void Script(string arg)
     {
         var psi = new ProcessStartInfo("bash", $"\"{Root}/start.sh\" {arg}") { RedirectStandardOutput = true, RedirectStandardError = true };

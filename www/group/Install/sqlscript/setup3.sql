@@ -1,0 +1,5 @@
+insert into [Lorvobex_Tags]([TagName],[TagCount],[IsElite],[Keywords],[Description]) values(N'社区',1,1,N'社区',N'社区');
+insert into [Lorvobex_Tags]([TagName],[TagCount],[IsElite],[Keywords],[Description]) values(N'测试',1,0,N'测试',N'测试');
+insert into [Lorvobex_Topics]([IsAudit],[GroupID],[UserID],[NickName],[Title],[Intro],[Content],[IsTop],[IsElite],[IsCover],[ViewCount],[PostCount],[PubIP],[PubTime],[UpdateTime],[Keywords],[Description],[CoverPath]) values(0,1,1,(select [NickName] from [Lorvobex_Users] where [UserID]=1),N'欢迎来到玩转点点通社区',N'这是安装时创建的第一个测试帖子。',N'<p>这是安装时创建的第一个测试帖子，可在后台修改或删除。</p>',1,1,0,0,1,'127.0.0.1',getdate(),getdate(),N'社区',N'欢迎来到玩转点点通社区','');
+insert into [Lorvobex_Topics]([IsAudit],[GroupID],[UserID],[NickName],[Title],[Intro],[Content],[IsTop],[IsElite],[IsCover],[ViewCount],[PostCount],[PubIP],[PubTime],[UpdateTime],[Keywords],[Description],[CoverPath]) values(0,1,1,(select [NickName] from [Lorvobex_Users] where [UserID]=1),N'小组使用说明',N'发帖、回帖和标签的使用说明。',N'<p>加入小组后即可发帖和回帖；帖子可以打上标签，方便查找。</p>',0,0,0,0,1,'127.0.0.1',getdate(),getdate(),N'测试',N'小组使用说明','');
+update [Lorvobex_Users] set [TopicCount]=2 where [UserID]=1;
