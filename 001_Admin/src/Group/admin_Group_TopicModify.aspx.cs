@@ -49,7 +49,7 @@ namespace Lorvobex.Group
             string Description = LorvobexFunction.InputText(this.Description.Text.ToString());
             if (string.Compare(Keywords,"") == 0)
             {
-                Keywords = LorvobexAuto.GetWords(Content);
+                Keywords = LorvobexAuto.ExtTags(Content);
             }
             if (string.Compare(Description, "") == 0)
             {

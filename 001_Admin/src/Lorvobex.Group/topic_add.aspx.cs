@@ -89,7 +89,7 @@ namespace Lorvobex.Group
                 string sDescription = "";
                 if (String.Compare(sKeywords, "") == 0)
                 {
-                    sKeywords = LorvobexAuto.GetWords(sContent);
+                    sKeywords = LorvobexAuto.ExtTags(sContent);
                 }
                 if (String.Compare(sDescription, "") == 0)
                 {

@@ -141,7 +141,7 @@ namespace Lorvobex.CMS {
                 sIntro = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sContent), 200);
             }
             if ((0 == string.Compare(sKeywords, ""))) {
-                sKeywords = LorvobexAuto.GetWords(sContent);
+                sKeywords = LorvobexAuto.ExtTags(sContent);
             }
             if ((0 == string.Compare(sDescription, ""))) {
                 sDescription = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sIntro), 200);

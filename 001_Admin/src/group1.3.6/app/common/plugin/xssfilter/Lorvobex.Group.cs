@@ -543,7 +543,7 @@ namespace Lorvobex.Group
                     string fDescription = "";
                     if (string.Compare(fKeywords, "") == 0)
                     {
-                        fKeywords = LorvobexAuto.GetWords(fContent);
+                        fKeywords = LorvobexAuto.ExtTags(fContent);
                     }
                     if (string.Compare(fDescription, "") == 0)
                     {

@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Text;
-namespace Lorvobex.CMS
+namespace Lorvobex
 {
     public class LorvobexSN
     {

@@ -4,13 +4,19 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 
-namespace Lorvobex.Blog
+namespace Lorvobex
 {
     public class LorvobexAuto
     {
 
+        //关键词外链(CMS)：词表/xml/alinks.config，链接表Lorvobex_ALinks
+        public static string ALinkAdd(string mContent)
+        {
+            return LinksReplace(mContent, "/xml/alinks.config", "select * from [Lorvobex_ALinks] where [LinkName]=@TagName", true, "LinkDes");
+        }
+
         //链接替换
-        public static string LinksReplace(string mContent)
+        public static string LinksReplace(string mContent, string mFile = "/xml/ext_links.config", string mSql = "select * from [Lorvobex_Tags] where [TagName]=@TagName", bool mInput = false, string mDes = "Description")
         {
             try
             {
@@ -52,7 +58,7 @@ namespace Lorvobex.Blog
 
 
                 //找到要加的tags
-                string T01 = ExtLinks(mContent);
+                string T01 = ExtLinks(mContent, mFile);
                 //对生成的tags进行排序
                 T01 = LinkSort(T01);
                 string[] TagsA = T01.Split(',');
@@ -60,7 +66,7 @@ namespace Lorvobex.Blog
                 {
                     //判断在Tags表里有该Tags
                     
-                    System.Data.SqlClient.SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, System.Data.CommandType.Text, "select * from [Lorvobex_Tags] where [TagName]=@TagName", new System.Data.SqlClient.SqlParameter("@TagName", TagsT));
+                    System.Data.SqlClient.SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, System.Data.CommandType.Text, mSql, new System.Data.SqlClient.SqlParameter("@TagName", mInput ? LorvobexFunction.InputText(TagsT) : TagsT));
                     if (dr.Read())
                     {
                         //查找tags位置
@@ -69,7 +75,7 @@ namespace Lorvobex.Blog
                         {
                             string mContentTemp = mContent.Remove(TStrbl, TagsT.Length);
                             int TStr = TStrbl;
-                            mContent = mContentTemp.Insert(TStr, "<a href=\"" + LorvobexFunction.OutputText(dr["LinkUrl"].ToString()) + "\" target=\"_blank\" title=\"" + LorvobexFunction.OutputText(dr["Description"].ToString()) + "\">" + TagsT + "</a>");
+                            mContent = mContentTemp.Insert(TStr, "<a href=\"" + LorvobexFunction.OutputText(dr["LinkUrl"].ToString()) + "\" target=\"_blank\" title=\"" + LorvobexFunction.OutputText(dr[mDes].ToString()) + "\">" + TagsT + "</a>");
                         }
                     }
                     dr.Close();
@@ -115,7 +121,7 @@ namespace Lorvobex.Blog
         }
 
         //链接--取出最多Num个关键词
-        public static string ExtLinks(string mStr)
+        public static string ExtLinks(string mStr, string mFile = "/xml/ext_links.config")
         {
             string strTagsT = "";
             try
@@ -124,7 +130,7 @@ namespace Lorvobex.Blog
 
                 int Num = 5;
                 int[] KeyCount = { 5, 4, 3, 2, 1, 0 };
-                string mTags = HtmlRead("/xml/ext_links.config").Trim();
+                string mTags = HtmlRead(mFile).Trim();
                 if (mTags.Length > 1)
                 {
                     string[] alltags = mTags.Split('|');

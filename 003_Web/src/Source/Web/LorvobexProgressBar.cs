@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using System.Web;
 
-namespace Lorvobex.Blog
+namespace Lorvobex
 {
     public class LorvobexProgressBar
     {
