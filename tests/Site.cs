@@ -13,7 +13,7 @@ public class Site : IDisposable
 {
     public static readonly string Root = FindRoot();
     public readonly string Run = Directory.CreateTempSubdirectory("lorvobex").FullName;
-    public readonly int Port = FreePort(), SqlPort = FreePort();
+    public readonly int Port = FreePort(), SqlPort = FreePort(), SmtpPort = FreePort();
     public const string SqlUser = "sa", SqlPassword = "Lorvobex#2026";
     public readonly string Name;
     readonly HttpClient http;
@@ -75,6 +75,7 @@ public class Site : IDisposable
         psi.Environment["SITES"] = Name;
         psi.Environment[Name.ToUpperInvariant() + "_PORT"] = Port.ToString();
         psi.Environment["SQL_PORT"] = SqlPort.ToString();
+        psi.Environment["SMTP_PORT"] = SmtpPort.ToString();
         psi.Environment["NO_BUILD"] = "1";
         using var p = Process.Start(psi);
         var output = p.StandardOutput.ReadToEndAsync();
