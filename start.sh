@@ -57,7 +57,7 @@ for site in $sites; do
     server {
         listen 127.0.0.1:${ports[$site]};
         root $run/$site;
-        location ~ /\$ { index Default.aspx index.aspx index.htm; }
+        location ~ /\$ { index Default.aspx index.aspx index.htm index.html; }
         location / {
             fastcgi_pass unix:$run/$site.sock;
             fastcgi_buffering off;

@@ -1,0 +1,1 @@
+insert into [Lorvobex_Categorys]([IsOnTop],[OrderID],[CategoryName],[CategoryDir],[CategoryIntro],[PostCount],[Keywords],[Description],[VisitUrl]) values(1,2,N'测试栏目','test',N'安装时创建的测试栏目，可在后台修改或删除。',0,N'测试栏目',N'博客的测试栏目','');

@@ -1,0 +1,6 @@
+insert into [Lorvobex_Tags]([SortID],[TagIcon],[TagName],[Keywords],[Description],[UseCount],[ViewCount],[LinkUrl],[IsElite]) values(0,'',N'博客',N'博客',N'博客',2,0,'',1);
+insert into [Lorvobex_Tags]([SortID],[TagIcon],[TagName],[Keywords],[Description],[UseCount],[ViewCount],[LinkUrl],[IsElite]) values(0,'',N'测试',N'测试',N'测试',1,0,'',0);
+insert into [Lorvobex_Posts]([IsAudit],[CategoryID],[UserID],[Title],[Intro],[Content],[IsComment],[IsTop],[IsElite],[ViewCount],[CommentCount],[Keywords],[Description],[AddIP],[AddTime],[UpdateTime],[IsPic],[PicPath],[VisitFile],[VisitUrl]) values(0,2,1,N'欢迎使用博客',N'这是安装时创建的第一篇测试文章。',N'<p>这是安装时创建的第一篇测试文章，可在后台修改或删除。</p>',1,1,1,0,0,'{1},{2}',N'欢迎使用博客','127.0.0.1',getdate(),getdate(),0,'','welcome','');
+insert into [Lorvobex_Posts]([IsAudit],[CategoryID],[UserID],[Title],[Intro],[Content],[IsComment],[IsTop],[IsElite],[ViewCount],[CommentCount],[Keywords],[Description],[AddIP],[AddTime],[UpdateTime],[IsPic],[PicPath],[VisitFile],[VisitUrl]) values(0,2,1,N'博客使用说明',N'写文章、分类、标签和评论的使用说明。',N'<p>在后台写文章时选择分类、填写标签；生成静态页面后读者即可浏览和评论。</p>',1,0,0,0,0,'{1}',N'博客使用说明','127.0.0.1',getdate(),getdate(),0,'','','');
+update [Lorvobex_Categorys] set [PostCount]=2 where [CategoryID]=2;
+update [Lorvobex_Users] set [PostCount]=2 where [UserID]=1;

@@ -1,0 +1,4 @@
+insert into [Lorvobex_Posts]([IsAudit],[CategoryID],[UserID],[Title],[Intro],[Content],[IsComment],[IsTop],[IsElite],[ViewCount],[CommentCount],[Keywords],[Description],[AddIP],[AddTime],[UpdateTime],[IsPic],[PicPath],[VisitFile],[VisitUrl]) values(0,0,1,N'关于',N'关于本博客。',N'<p>这是安装时创建的测试页面，可在后台的页面管理中修改。</p>',1,0,0,0,0,'',N'关于本博客','127.0.0.1',getdate(),getdate(),0,'','about','');
+insert into [Lorvobex_Comments]([IsAudit],[PostID],[Nickname],[Content],[ReplyContent],[ReplyTime],[IsElite],[PubIP],[PubTime]) values(0,1,N'访客',N'第一条测试评论。',N'谢谢留言！',getdate(),1,'127.0.0.1',getdate());
+insert into [Lorvobex_Comments]([IsAudit],[PostID],[Nickname],[Content],[ReplyContent],[ReplyTime],[IsElite],[PubIP],[PubTime]) values(0,1,N'读者',N'第二条测试评论。','','1900-1-1',0,'127.0.0.1',getdate());
+update [Lorvobex_Posts] set [CommentCount]=2 where [PostID]=1;
