@@ -9,7 +9,7 @@ namespace Lorvobex.CMS
         protected void Page_Load(object sender, EventArgs e)
         {
             if (Request.Cookies["tAdmin"] != null)
-                Response.Cookies["Admin"].Expires = DateTime.Now.AddDays(-88);
+                Response.Cookies["tAdmin"].Expires = DateTime.Now.AddDays(-88);
             if (Request.Cookies["SecurityID"] != null)
                 Response.Cookies["SecurityID"].Expires = DateTime.Now.AddDays(-88);
             Response.Redirect("Default.aspx");

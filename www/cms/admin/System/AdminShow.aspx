@@ -1,0 +1,16 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Lorvobex.CMS.admin_System_AdminShow" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+<meta http-equiv="Content-Type" content="text/html; charset=utf-8" />
+<title>管理员</title>
+<link href="../skin/ifrm.css" rel="stylesheet" type="text/css" />
+<script type="text/javascript" src="../skin/ifrm.js"></script>
+</head>
+<body>
+<form id="form1" runat="server">
+<div class="ptitle">管理员<a href="AdminAdd.aspx">添加管理员</a></div>
+<div id="show_content" runat="server"></div>
+</form>
+</body>
+</html>
