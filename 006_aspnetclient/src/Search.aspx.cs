@@ -356,7 +356,7 @@ namespace Lorvobex.CMS
             string adminPassword = LorvobexFunction.MD5(AdminPass1.Text.ToString());
             if (Request.Cookies["tAdmin"] != null)
             {
-                SqlDataReader sqlReader = LorvobexSqlHelper.ExecuteReader("SELECT * FROM [Lorvobex_Admin] WHERE [AdminName]='" + Request.Cookies["tAdmin"]["AdminName"].ToString().Replace("'", "''") + "'");
+                SqlDataReader sqlReader = LorvobexSqlHelper.ExecuteReader("SELECT * FROM [Lorvobex_Admin] WHERE [AdminName]='" + LorvobexFunction.InputText(Request.Cookies["tAdmin"]["AdminName"].ToString()).Replace("'", "''") + "'");
                 if (!sqlReader.Read())
                 {//安全验证
                     Label1.Text = "security error";
@@ -369,7 +369,7 @@ namespace Lorvobex.CMS
                     }
                     else
                     {
-                        LorvobexSqlHelper.ExecuteNonQuery("UPDATE [Lorvobex_Admin] set [AdminPass]='" + adminPassword + "' where [AdminName]='" + Request.Cookies["tAdmin"]["AdminName"].ToString().Replace("'", "''") + "'");
+                        LorvobexSqlHelper.ExecuteNonQuery("UPDATE [Lorvobex_Admin] set [AdminPass]='" + adminPassword + "' where [AdminName]='" + LorvobexFunction.InputText(Request.Cookies["tAdmin"]["AdminName"].ToString()).Replace("'", "''") + "'");
                         Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"修改密码\"操作成功！\\n');window.location.href='../mainHome.aspx';</script>");
                     }
                 }
