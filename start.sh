@@ -49,7 +49,7 @@ for site in $sites; do
             sed -i "s|<DbHostIP>.*</DbHostIP>|<DbHostIP>127.0.0.1,$sqlport</DbHostIP>|" "$run/cms/xml/dbconfig.config"
         fi
     fi
-    rm -rf "$run/$site/bin" && cp -r "$root/www/$site/bin" "$run/$site/bin"
+    mkdir -p "$run/$site/bin" && cp -r "$root/www/$site/bin/." "$run/$site/bin/"
     MONO_MANAGED_WATCHER=disabled nohup fastcgi-mono-server4 --applications=/:"$run/$site" \
         --socket=unix --filename="$run/$site.sock" >"$run/$site.log" 2>&1 &
     echo $! >"$run/$site.pids"

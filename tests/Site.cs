@@ -51,6 +51,23 @@ public class Site : IDisposable
         return await r.Content.ReadAsStringAsync();
     }
 
+    /// <summary>As Postback, sent as multipart/form-data with files (field → file name and bytes), as a FileUpload posts.</summary>
+    public async Task<string> Upload(string path, string button, Dictionary<string, string> fields, Dictionary<string, (string name, byte[] data)> files, HttpClient client = null)
+    {
+        client ??= http;
+        var page = await Get(path, client);
+        var form = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+        foreach (var f in fields) form[f.Key] = f.Value;
+        form[button] = "x";
+        var content = new MultipartFormDataContent();
+        foreach (var f in form) content.Add(new StringContent(f.Value), f.Key);
+        foreach (var f in files) content.Add(new ByteArrayContent(f.Value.data), f.Key, f.Value.name);
+        var r = await client.PostAsync(Url(path), content);
+        return await r.Content.ReadAsStringAsync();
+    }
+
     /// <summary>Step 3 of an installer: the stand-in's address, login and a database named after the site.</summary>
     public Task<string> InstallDatabase(HttpClient client, string password = SqlPassword) =>
         Postback("/Install/step3.aspx", "Button1", new()

@@ -34,7 +34,7 @@ namespace Lorvobex.Blog
                 SqlDataReader dr;
                 dr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text,
                      "select * from [Lorvobex_Users] where [UserName]=@UserName",
-                     new SqlParameter[] { new SqlParameter("@UserName", Request.Cookies["tUser"]["tUserName"].ToString()) });
+                     new SqlParameter[] { new SqlParameter("@UserName", LorvobexFunction.InputText(Request.Cookies["tUser"]["tUserName"].ToString())) });
                 if (dr.Read())
                 {
                     UserName.Text = LorvobexFunction.OutputText(dr["UserName"].ToString());
@@ -93,7 +93,7 @@ namespace Lorvobex.Blog
             }
 
             LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, updSql,
-                new SqlParameter[] { new SqlParameter("@UserName", Request.Cookies["tUser"]["tUserName"].ToString()) });
+                new SqlParameter[] { new SqlParameter("@UserName", LorvobexFunction.InputText(Request.Cookies["tUser"]["tUserName"].ToString())) });
             
             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"个人资料更新\"操作成功！\\n');window.location.href='../sysHome.aspx';</script>");
         }

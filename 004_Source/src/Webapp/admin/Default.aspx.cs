@@ -33,7 +33,7 @@ namespace Lorvobex.Blog
             string xUserName = UserName.Text.ToString();
             string xUserPass = LorvobexFunction.MD5(UserPass.Text.ToString());
             string ip = LorvobexFunction.GetClientIP();
-            int login = LorvobexSystem.LoginFailNum(xUserName);
+            int login = LorvobexSystem.LoginFailNum(LorvobexFunction.InputText(xUserName));
 
             if (LorvobexFunction.IsEmail(xUserName) == false)
             {

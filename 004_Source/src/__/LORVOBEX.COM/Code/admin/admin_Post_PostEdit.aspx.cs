@@ -107,7 +107,7 @@ namespace Lorvobex.Blog
             {
                 //开启轻松提取缩略图功能
                 if (LorvobexHtml.gExtPic == 1 &&
-                    (string.Compare(fPicPath, "") == 0 | fOldPicPath.LastIndexOf("extract_") > 0))
+                    (string.Compare(fOldPicPath, "") == 0 | fOldPicPath.LastIndexOf("extract_") > 0))
                 {
                     string fTPicPath = LorvobexFunction.ExtFPic(fContent);
                     if (string.Compare(fTPicPath, "") != 0)

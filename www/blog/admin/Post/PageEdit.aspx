@@ -1,0 +1,24 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Lorvobex.Blog.admin_Post_PageEdit" %>
+<!DOCTYPE html>
+<html>
+<head>
+<meta http-equiv="Content-Type" content="text/html; charset=utf-8" />
+<title>编辑页面</title>
+<link href="../skin/syscss.css" rel="stylesheet" type="text/css" />
+<script type="text/javascript" src="../skin/sysmain.js"></script>
+</head>
+<body>
+<form id="form1" runat="server">
+<table cellspacing="0" cellpadding="0" border="0" style="width:100%">
+  <tr><td colspan="2" class="stitle">编辑页面&nbsp;&nbsp;<a href="PageShow.aspx">返回管理</a></td></tr>
+  <tr><td class="srow" width="100">标题：</td><td class="srow"><asp:TextBox ID="Title" runat="server" Width="400"></asp:TextBox></td></tr>
+  <tr><td class="srow">别名：</td><td class="srow"><asp:TextBox ID="VisitFile" runat="server" Width="220"></asp:TextBox> <asp:Label ID="Label1" runat="server" CssClass="swa"></asp:Label> 文件名，用于页面链接</td></tr>
+  <tr><td class="srow">评论：</td><td class="srow"><asp:CheckBox ID="IsComment" runat="server" Checked="true" Text="允许评论" /></td></tr>
+  <tr><td class="srow">内容：</td><td class="srow"><asp:TextBox ID="Content" runat="server" TextMode="MultiLine" Rows="16" Width="600"></asp:TextBox></td></tr>
+  <tr><td class="srow">标签：</td><td class="srow"><asp:TextBox ID="Keywords" runat="server" Width="400"></asp:TextBox></td></tr>
+  <tr><td class="srow">描述：</td><td class="srow"><asp:TextBox ID="Description" runat="server" Width="600"></asp:TextBox></td></tr>
+  <tr><td class="nsrow"></td><td class="nsrow" style="height:40px"><asp:Button ID="Button1" runat="server" Text="保存" OnClick="Button1_Click" /></td></tr>
+</table>
+</form>
+</body>
+</html>
