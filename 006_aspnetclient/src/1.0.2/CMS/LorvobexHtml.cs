@@ -538,13 +538,13 @@ namespace Lorvobex.CMS
             string Result = "";
             try
             {
-                if (TagStr.LastIndexOf("template/") > -1 | TagStr.IndexOf("/") == 0 | TagStr.IndexOf("http://") == 0)
+                if (TagStr.LastIndexOf("Template/") > -1 | TagStr.IndexOf("/") == 0 | TagStr.IndexOf("http://") == 0)
                 {
                     Result = TagStr;
                 }
                 else
                 {
-                    Result = "/template/" + TagStr;
+                    Result = "/Template/" + TagStr;
                 }
             }
             catch (Exception ex)
@@ -589,13 +589,13 @@ namespace Lorvobex.CMS
             string Result = "";
             try
             {
-                if (TagStr.LastIndexOf("template/") > -1 | TagStr.IndexOf("/") == 0 | TagStr.IndexOf("http://") == 0)
+                if (TagStr.LastIndexOf("Template/") > -1 | TagStr.IndexOf("/") == 0 | TagStr.IndexOf("http://") == 0)
                 {
                     Result = TagStr;
                 }
                 else
                 {
-                    Result = "/template/" + TagStr;
+                    Result = "/Template/" + TagStr;
                 }
             }
             catch (Exception ex)
@@ -640,13 +640,13 @@ namespace Lorvobex.CMS
             string Result = "";
             try
             {
-                if (TagStr.LastIndexOf("template/") > -1 | TagStr.IndexOf("/") == 0 | TagStr.IndexOf("http://") == 0)
+                if (TagStr.LastIndexOf("Template/") > -1 | TagStr.IndexOf("/") == 0 | TagStr.IndexOf("http://") == 0)
                 {
                     Result = TagStr;
                 }
                 else
                 {
-                    Result = "/template/" + TagStr;
+                    Result = "/Template/" + TagStr;
                 }
             }
             catch (Exception ex)
@@ -1790,7 +1790,7 @@ namespace Lorvobex.CMS
 
                 string sqlKeys = SqlText(mKeys);
                 string strSql = "select top " + num + " * from [Lorvobex_Info] where (([IsAudit]=0 and [Title] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Intro] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Keywords] like '%" + sqlKeys + "%')) " + where +
-                                 " and ([InfoID] not in  (select TOP " + num * (currentPage - 1) + " [InfoID] from [Lorvobex_Info] where ([IsAudit]=0 and [Title] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Intro] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Keywords] like '%" + sqlKeys + "%') " + where + " order by " + order + "))  order by  " + order;
+                                 " and ([InfoID] not in  (select TOP " + num * (currentPage - 1) + " [InfoID] from [Lorvobex_Info] where (([IsAudit]=0 and [Title] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Intro] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Keywords] like '%" + sqlKeys + "%')) " + where + " order by " + order + "))  order by  " + order;
 
                 SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(strSql);
                 while (dr.Read())
@@ -1819,7 +1819,15 @@ namespace Lorvobex.CMS
                 mPara = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 11);
                 string[] mStr = mPara.Split(',');
                 int num = Convert.ToInt32(mStr[0].ToString());
-                PageCount = (SearchCountNum(mKeys) + num - 1) / num;
+                string where = "";
+                if (mStr.Length > 1)
+                {
+                    int xPic = LorvobexFunction.ExportNumber(mStr[1].ToString(), 0);
+                    if (xPic == 1) { where = where + " and [IsPic]=1 "; }
+                    if (xPic == 2) { where = where + " and [IsPic]=0 "; }
+                }
+                string sqlKeys = SqlText(mKeys);
+                PageCount = ((int)LorvobexSqlHelper.ExecuteScalar("SELECT count(*) FROM [Lorvobex_Info] where (([IsAudit]=0 and [Title] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Intro] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Keywords] like '%" + sqlKeys + "%')) " + where) + num - 1) / num;
             }
             catch
             {

@@ -15,7 +15,7 @@ namespace Lorvobex.CMS
         /// <summary>
         /// 系统内置目录
         /// </summary>
-        public static string Stemplate = "xml、common、bin、teditor、template、upfile、aspnet_client、cache";
+        public static string Stemplate = "xml、common、bin、teditor、Template、upfile、aspnet_client、cache";
         /// <summary>
         /// 构造函数
         /// </summary>
@@ -468,19 +468,19 @@ namespace Lorvobex.CMS
                     {
                         for (int j = 1; j < Convert.ToInt32(msqlRead["Depth"].ToString()); j++)
                         {
-                            IconStr += "<img src=\"../Skin/tree/line.gif\"  border=\"0\" align=\"absmiddle\" />";
+                            IconStr += "<img src=\"../skin/tree/line.gif\"  border=\"0\" align=\"absmiddle\" />";
                         }
-                        IconStr += "<img src=\"../Skin/tree/end.gif\"  border=\"0\" align=\"absmiddle\" />";
+                        IconStr += "<img src=\"../skin/tree/end.gif\"  border=\"0\" align=\"absmiddle\" />";
                     }
                     if ((int)LorvobexSqlHelper.ExecuteScalar("select count(*) From [Lorvobex_Column] where [ParentID]=" + Convert.ToInt32(msqlRead["ColumnID"].ToString())) > 0)
                     {
-                        IconStr += "<img src=\"../Skin/tree/more.gif\"  border=\"0\" />";
+                        IconStr += "<img src=\"../skin/tree/more.gif\"  border=\"0\" />";
                     }
                     else
                     {
-                        IconStr += "<img src=\"../Skin/tree/page.gif\"  border=\"0\"  />";
+                        IconStr += "<img src=\"../skin/tree/page.gif\"  border=\"0\"  />";
                     }
-                    rStr += "<td class=\"srow\" ><img src=\"../Skin/ColumnType" + msqlRead["ColumnType"].ToString() + ".gif\"  border=\"0\" align=\"absmiddle\" />" + IconStr + LorvobexFunction.OutputText(msqlRead["ColumnName"].ToString()) + "&nbsp;(" + msqlRead["ColumnID"].ToString() + ")</td>\n";
+                    rStr += "<td class=\"srow\" ><img src=\"../skin/ColumnType" + msqlRead["ColumnType"].ToString() + ".gif\"  border=\"0\" align=\"absmiddle\" />" + IconStr + LorvobexFunction.OutputText(msqlRead["ColumnName"].ToString()) + "&nbsp;(" + msqlRead["ColumnID"].ToString() + ")</td>\n";
                     rStr += "<td class=\"srow\" >";
                     rStr += "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?ColumnID=" + msqlRead["ColumnID"].ToString() + "&SortStatus=1');return false;\" >上移</a>";
                     rStr += "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?ColumnID=" + msqlRead["ColumnID"].ToString() + "&SortStatus=2');return false;\" >下移</a>";
