@@ -33,7 +33,7 @@ namespace Lorvobex.Group
             if (Request.Cookies["tUser"] != null)
             {
                 SqlParameter[] selectParms = new SqlParameter[] {
-                    new SqlParameter("@UserName", Request.Cookies["tUser"]["tUserName"].ToString())
+                    new SqlParameter("@UserName", LorvobexFunction.InputText(Request.Cookies["tUser"]["tUserName"].ToString()))
                 };
                 SqlDataReader rdr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT * FROM [Lorvobex_Users] WHERE [UserName]=@UserName", selectParms);
 
@@ -61,7 +61,7 @@ namespace Lorvobex.Group
 
                         SqlParameter[] updateParms = new SqlParameter[] {
                             new SqlParameter("@UserPass", MD5UserPass1),
-                            new SqlParameter("@UserName", Request.Cookies["tUser"]["tUserName"].ToString())
+                            new SqlParameter("@UserName", LorvobexFunction.InputText(Request.Cookies["tUser"]["tUserName"].ToString()))
                         };
                         LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, sql, updateParms);
 

@@ -1,0 +1,7 @@
+namespace Lorvobex.Group
+{
+    public partial class admin_key
+    {
+        protected global::System.Web.UI.WebControls.TextBox SN;
+    }
+}

@@ -1,0 +1,21 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Lorvobex.Group.admin_Group_TagModify" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server">
+<meta http-equiv="Content-Type" content="text/html; charset=utf-8" />
+<title>编辑标签</title>
+<link href="../skin/syscss.css" rel="stylesheet" type="text/css" />
+<script type="text/javascript" src="../skin/sysifrm.js"></script>
+</head>
+<body>
+<form id="form1" runat="server">
+<table width="100%" cellspacing="0" cellpadding="0">
+  <tr><td colspan="2" class="s_title" id="ftitle" runat="server">编辑标签</td></tr>
+  <tr><td class="s_row" width="120">标签名称：</td><td class="s_row"><asp:TextBox ID="TagName" runat="server" Columns="30"></asp:TextBox> <asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="TagName" ErrorMessage="请填写标签名称" Display="Dynamic"></asp:RequiredFieldValidator> <asp:Label ID="Label1" runat="server" ForeColor="Red"></asp:Label></td></tr>
+  <tr><td class="s_row">关键字：</td><td class="s_row"><asp:TextBox ID="Keywords" runat="server" Columns="50"></asp:TextBox></td></tr>
+  <tr><td class="s_row">描述：</td><td class="s_row"><asp:TextBox ID="Description" runat="server" Columns="50"></asp:TextBox></td></tr>
+  <tr><td class="s_row"></td><td class="s_row"><asp:Button ID="Button1" runat="server" Text="保存" OnClick="Button1_Click" /></td></tr>
+</table>
+</form>
+</body>
+</html>
