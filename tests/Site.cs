@@ -41,13 +41,7 @@ public class Site : IDisposable
     public async Task<string> Postback(string path, string button, Dictionary<string, string> fields, HttpClient client = null)
     {
         client ??= http;
-        var page = await Get(path, client);
-        var form = new Dictionary<string, string>();
-        foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
-            form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
-        foreach (var f in fields) form[f.Key] = f.Value;
-        form[button] = "x";
-        var r = await client.PostAsync(Url(path), new FormUrlEncodedContent(form));
+        var r = await client.PostAsync(Url(path), new FormUrlEncodedContent(await Form(path, button, fields, client)));
         return await r.Content.ReadAsStringAsync();
     }
 
@@ -55,17 +49,22 @@ public class Site : IDisposable
     public async Task<string> Upload(string path, string button, Dictionary<string, string> fields, Dictionary<string, (string name, byte[] data)> files, HttpClient client = null)
     {
         client ??= http;
+        var content = new MultipartFormDataContent();
+        foreach (var f in await Form(path, button, fields, client)) content.Add(new StringContent(f.Value), f.Key);
+        foreach (var f in files) content.Add(new ByteArrayContent(f.Value.data), f.Key, f.Value.name);
+        var r = await client.PostAsync(Url(path), content);
+        return await r.Content.ReadAsStringAsync();
+    }
+
+    async Task<Dictionary<string, string>> Form(string path, string button, Dictionary<string, string> fields, HttpClient client)
+    {
         var page = await Get(path, client);
         var form = new Dictionary<string, string>();
         foreach (Match m in Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
             form[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
         foreach (var f in fields) form[f.Key] = f.Value;
         form[button] = "x";
-        var content = new MultipartFormDataContent();
-        foreach (var f in form) content.Add(new StringContent(f.Value), f.Key);
-        foreach (var f in files) content.Add(new ByteArrayContent(f.Value.data), f.Key, f.Value.name);
-        var r = await client.PostAsync(Url(path), content);
-        return await r.Content.ReadAsStringAsync();
+        return form;
     }
 
     /// <summary>Step 3 of an installer: the stand-in's address, login and a database named after the site.</summary>
