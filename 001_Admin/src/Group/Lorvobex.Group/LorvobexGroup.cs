@@ -12,12 +12,6 @@ namespace Lorvobex.Group
         public LorvobexGroup()
         { }
 
-        //伪静态后缀
-        private static string RwSuffix()
-        {
-            return LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.RwSuffix"));
-        }
-
         #region 小组管理
         /// <summary>
         /// 管理 - 小组管理列表
@@ -27,7 +21,7 @@ namespace Lorvobex.Group
             string Html = "";
             try
             {
-                string sfx = RwSuffix();
+                string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
                 int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Groups]", null) + sPageBar - 1) / sPageBar);
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Groups] WHERE [GroupID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [GroupID] FROM [Lorvobex_Groups] ORDER BY [GroupID] DESC) ORDER BY  [GroupID] DESC";
@@ -103,7 +97,7 @@ namespace Lorvobex.Group
             string Html = "";
             try
             {
-                string sfx = RwSuffix();
+                string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
                 int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Topics]", null) + sPageBar - 1) / sPageBar);
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Topics] WHERE [TopicID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [TopicID] FROM [Lorvobex_Topics] ORDER BY [TopicID] DESC) ORDER BY  [TopicID] DESC";
@@ -200,7 +194,7 @@ namespace Lorvobex.Group
             string Html = "";
             try
             {
-                string sfx = RwSuffix();
+                string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
                 int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Posts]", null) + sPageBar - 1) / sPageBar);
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Posts] WHERE [PostID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [PostID] FROM [Lorvobex_Posts] ORDER BY [PostID] DESC) ORDER BY  [PostID] DESC";
@@ -387,7 +381,7 @@ namespace Lorvobex.Group
             string Html = "";
             try
             {
-                string sfx = RwSuffix();
+                string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
                 int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Users]", null) + sPageBar - 1) / sPageBar);
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Users] WHERE [UserID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [UserID] FROM [Lorvobex_Users] ORDER BY [UserID] DESC) ORDER BY  [UserID] DESC";
@@ -588,7 +582,7 @@ namespace Lorvobex.Group
             string Html = "";
             try
             {
-                string sfx = RwSuffix();
+                string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
                 int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Applys]", null) + sPageBar - 1) / sPageBar);
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Applys] WHERE [AppID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [AppID] FROM [Lorvobex_Applys] ORDER BY [AppID] DESC) ORDER BY  [AppID] DESC";
@@ -722,11 +716,11 @@ namespace Lorvobex.Group
                 string sMailUser = LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.ServerUserName"));
                 string sMailPass = LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.ServerPassword"));
                 string sSubject = "帐号激活";
-                string sLink = sSiteUrl + "/active." + RwSuffix() + "?id=" + sCode;
+                string sLink = sSiteUrl + "/active." + LorvobexHtml.gRwSuffix + "?id=" + sCode;
                 if (mSvcType == 1)
                 {
                     sSubject = "找回密码";
-                    sLink = sSiteUrl + "/setpass." + RwSuffix() + "?id=" + sCode;
+                    sLink = sSiteUrl + "/setpass." + LorvobexHtml.gRwSuffix + "?id=" + sCode;
                 }
                 string sBody = "<p>" + HttpUtility.HtmlEncode(sNickName) + "，您好：</p>";
                 sBody = sBody + "<p>请点击下面的链接" + sSubject + "：</p>";
