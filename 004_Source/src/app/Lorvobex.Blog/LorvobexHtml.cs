@@ -528,7 +528,8 @@ namespace Lorvobex.Blog
         /// <param name="TagStr">正则标签</param>
         /// <param name="mWhere">查询条件</param>
         /// <param name="currentPage">当前页码</param>
-        static string pageList(string TagStr, string mWhere, int currentPage)
+        /// <param name="parms">查询参数</param>
+        static string pageList(string TagStr, string mWhere, int currentPage, params SqlParameter[] parms)
         {
             string Result = "";
             try
@@ -538,7 +539,7 @@ namespace Lorvobex.Blog
                 string order = "[IsTop] DESC,[PostID] DESC";
                 string sql = "SELECT TOP " + num + " * FROM [Lorvobex_Posts] WHERE " + mWhere +
                     " and ([PostID] NOT IN (SELECT TOP " + num * (currentPage - 1) + " [PostID] FROM [Lorvobex_Posts] WHERE " + mWhere + " ORDER BY " + order + ")) ORDER BY " + order;
-                SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, sql, null);
+                SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, sql, parms);
                 while (dr.Read())
                 {
                     string str = CategoryE(mPara, Convert.ToInt32(dr["CategoryID"].ToString()));
@@ -827,6 +828,185 @@ namespace Lorvobex.Blog
             LorvobexProgressBar.setProgress("50", "正在创建作者列表");
             HtmlList(4, userID);
             LorvobexProgressBar.finishProgress(returnURL);
+        }
+
+        #endregion
+
+        #region 动态页面--
+
+        /// <summary>
+        /// 生成动态翻页函数
+        /// </summary>
+        /// <param name="mUrl">页面URL，如 search.aspx?wd=关键词&amp;</param>
+        /// <param name="PageCount">总页数</param>
+        /// <param name="CurrentPage">当前页码</param>
+        static string QueryPage(string mUrl, int PageCount, int CurrentPage)
+        {
+            string Result = "";
+            int I = Math.Max(1, CurrentPage - 5);           // 循环5页
+            int II = Math.Min(PageCount, I + 10);
+            if (CurrentPage > 1)
+            {
+                Result = Result + "<a href=\"" + mUrl + "pn=" + (CurrentPage - 1) + "\">上一页</a>";
+            }
+            else
+            {
+                Result = Result + "<font>上一页</font>";
+            }
+            for (int i = I; i < II + 1; i++)
+            {
+                if (i == CurrentPage)
+                {
+                    Result = Result + "<span>" + i + "</span>";
+                }
+                else
+                {
+                    Result = Result + "<a href=\"" + mUrl + "pn=" + i + "\">" + i + "</a>";
+                }
+            }
+            if (CurrentPage < PageCount)
+            {
+                Result = Result + "<a href=\"" + mUrl + "pn=" + (CurrentPage + 1) + "\">下一页</a>";
+            }
+            else
+            {
+                Result = Result + "<font>下一页</font>";
+            }
+            return Result;
+        }
+
+        /// <summary>
+        /// 处理动态列表页（搜索、标签）
+        /// </summary>
+        /// <param name="fileContent">模板内容</param>
+        /// <param name="mWhere">查询条件</param>
+        /// <param name="mUrl">翻页URL</param>
+        /// <param name="currentPage">当前页码</param>
+        /// <param name="parms">查询参数</param>
+        static string HtmlQuery(string fileContent, string mWhere, string mUrl, int currentPage, params SqlParameter[] parms)
+        {
+            MatchCollection mTags = Regex.Matches(fileContent, @"\{func:list\(.*?\{\/func:list\}");
+            if (mTags.Count > 0)
+            {
+                string pList = mTags[0].ToString();
+                int num = GetListNum(pList);
+                int PageCountP = Math.Max(1, ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where " + mWhere, parms) + num - 1) / num);
+                fileContent = fileContent.Replace(pList, pageList(pList, mWhere, currentPage, parms));       // 替换分页列表
+                fileContent = fileContent.Replace("{func:paging}", QueryPage(mUrl, PageCountP, currentPage));    // 替换翻页
+            }
+            fileContent = FuncE(fileContent, 0);                    // 处理循环函数
+            fileContent = SiteE(fileContent);                       // 替换系统标签
+            return fileContent;
+        }
+
+        /// <summary>
+        /// 站内搜索页
+        /// </summary>
+        /// <param name="key">搜索关键词（已InputText）</param>
+        /// <param name="page">当前页码</param>
+        public static string Search(string key, int page)
+        {
+            string Result = "";
+            try
+            {
+                string mWhere = "[IsAudit]=0 and [CategoryID]<>0 and ([Title] like @wd or [Intro] like @wd)";
+                SqlParameter[] parms = new SqlParameter[] { new SqlParameter("@wd", "%" + key + "%") };
+                Result = HtmlRead(gThemePath + "template/search.html");                        // 读取模板
+                Result = HtmlQuery(Result, mWhere, "search.aspx?wd=" + HttpContext.Current.Server.UrlPathEncode(LorvobexFunction.OutputText(key)) + "&", page, parms);
+                Result = Result.Replace("{search:wd}", HttpUtility.HtmlEncode(LorvobexFunction.OutputText(key)));
+                Result = Result.Replace("{search:rt}", LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where " + mWhere, parms).ToString());
+                Result = Result.Replace("【■▲■】", "\n");
+            }
+            catch (Exception ex)
+            {
+                HttpContext.Current.Response.Write("Htm_S01<br/>" + ex.Message);
+                HttpContext.Current.Response.End();
+            }
+            return Result;
+        }
+
+        /// <summary>
+        /// 标签文章页
+        /// </summary>
+        /// <param name="tagID">标签ID</param>
+        /// <param name="page">当前页码</param>
+        public static string Tag(int tagID, int page)
+        {
+            string Result = "";
+            try
+            {
+                LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Tags] set [ViewCount]=[ViewCount]+1 where [TagID]=" + tagID, null);    // 检索计数
+                Result = HtmlRead(gThemePath + "template/tag.html");                           // 读取模板
+                Result = HtmlQuery(Result, "[IsAudit]=0 and [Keywords] like '%{" + tagID + "}%'", "tag.aspx?tid=" + tagID + "&", page);
+                SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select * from [Lorvobex_Tags] where [TagID]=" + tagID, null);
+                if (dr.Read())
+                {
+                    Result = Result.Replace("{tag:id}", tagID.ToString());
+                    Result = Result.Replace("{tag:name}", LorvobexFunction.OutputText(dr["TagName"].ToString()));
+                    Result = Result.Replace("{tag:link}", "/tag.aspx?tid=" + tagID);
+                    Result = Result.Replace("{tag:description}", LorvobexFunction.OutputText(dr["Description"].ToString()));
+                }
+                dr.Close();
+                dr.Dispose();
+                Result = Result.Replace("【■▲■】", "\n");
+            }
+            catch (Exception ex)
+            {
+                HttpContext.Current.Response.Write("Htm_S02<br/>" + ex.Message);
+                HttpContext.Current.Response.End();
+            }
+            return Result;
+        }
+
+        /// <summary>
+        /// 注册页
+        /// </summary>
+        public static string out_register()
+        {
+            string Result = "";
+            try
+            {
+                Result = HtmlRead(gThemePath + "template/register.html");                      // 读取模板
+                Result = FuncE(Result, 0);                                                      // 处理循环函数
+                Result = SiteE(Result);                                                         // 替换系统标签
+                Result = Result.Replace("【■▲■】", "\n");
+            }
+            catch (Exception ex)
+            {
+                HttpContext.Current.Response.Write("Htm_S03<br/>" + ex.Message);
+                HttpContext.Current.Response.End();
+            }
+            return Result;
+        }
+
+        /// <summary>
+        /// 生成标签词库和外链词库
+        /// </summary>
+        public static void creat_Tags()
+        {
+            try
+            {
+                string mTags = "";
+                string mLinks = "";
+                SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select * from [Lorvobex_Tags] order by [TagID]", null);
+                while (dr.Read())
+                {
+                    mTags = mTags + dr["TagName"].ToString() + "|";
+                    if (String.Compare(dr["LinkUrl"].ToString(), "") != 0)
+                    {
+                        mLinks = mLinks + dr["TagName"].ToString() + "|";          // 有外链的标签
+                    }
+                }
+                dr.Close();
+                dr.Dispose();
+                HtmlCreate(mTags.TrimEnd('|'), "/xml/ext_tags.config");
+                HtmlCreate(mLinks.TrimEnd('|'), "/xml/ext_links.config");
+            }
+            catch (Exception ex)
+            {
+                HttpContext.Current.Response.Write("Htm_S04<br/>" + ex.Message);
+                HttpContext.Current.Response.End();
+            }
         }
 
         #endregion

@@ -22,7 +22,7 @@ namespace Lorvobex.Blog
             }
             catch
             {  }
-            string iSiteUrl = LorvobexFunction.XMLRead(@"/xml/webconfig.config", "configuration.SiteUrl");
+            string iSiteUrl = LorvobexFunction.OutputText(LorvobexFunction.XMLRead(@"/xml/webconfig.config", "configuration.SiteUrl"));
             if (string.Compare(sUrl, "") == 0 | sUrl.IndexOf(iSiteUrl)<0)
             {
                 Response.Write("<script language='javascript'>alert('\\n提交错误！\\n');window.location.href='javascript:history.go(-1)';</script>");

@@ -1,0 +1,7 @@
+namespace Lorvobex.Blog
+{
+    public partial class admin_Post_CommentShow
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlTableCell fshow;
+    }
+}
