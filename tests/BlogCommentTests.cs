@@ -12,12 +12,7 @@ public class BlogCommentTests : IClassFixture<BlogWithTestData>
     readonly BlogWithTestData site;
     public BlogCommentTests(BlogWithTestData site) => this.site = site;
 
-    async Task<HttpClient> Login(string user = InstalledBlog.Founder, string pass = InstalledBlog.FounderPass)
-    {
-        var client = Site.NewClient();
-        await site.Postback("/admin/Default.aspx", "Button1", new() { ["UserName"] = user, ["UserPass"] = pass }, client);
-        return client;
-    }
+    Task<HttpClient> Login(string user = InstalledBlog.Founder, string pass = InstalledBlog.FounderPass) => site.AdminLogin(user, pass);
 
     /// <summary>A visitor's browser that has loaded the captcha image; the code is the one scode.aspx keeps in the cookie vCode.</summary>
     async Task<(HttpClient client, string code)> Visitor()

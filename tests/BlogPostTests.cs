@@ -10,12 +10,7 @@ public class BlogPostTests : IClassFixture<BlogWithTestData>
     readonly BlogWithTestData site;
     public BlogPostTests(BlogWithTestData site) => this.site = site;
 
-    async Task<HttpClient> Login(string user = InstalledBlog.Founder, string pass = InstalledBlog.FounderPass)
-    {
-        var client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
-        await site.Postback("/admin/Default.aspx", "Button1", new() { ["UserName"] = user, ["UserPass"] = pass }, client);
-        return client;
-    }
+    Task<HttpClient> Login(string user = InstalledBlog.Founder, string pass = InstalledBlog.FounderPass) => site.AdminLogin(user, pass);
 
     /// <summary>Writes a post through PostAdd.aspx (auto intro, tags and description), with an optional picture.</summary>
     Task<string> AddPost(HttpClient client, string title, string alias, string content, string category = "2", byte[] picture = null) =>

@@ -13,13 +13,7 @@ public class CmsContentTests : IClassFixture<CmsSite>
     /// <summary>A fresh name part (hex), so that each test makes its own columns, templates, labels and links.</summary>
     static string U() => Guid.NewGuid().ToString("N")[..8];
 
-    async Task<HttpClient> LoggedIn()
-    {
-        var client = Site.NewClient();
-        Assert.Contains("id=\"LeftMenu\"", await site.Postback("/admin/Default.aspx", "Button1",
-            new() { ["AdminName"] = "admin@example.com", ["AdminPass"] = "123456" }, client));
-        return client;
-    }
+    Task<HttpClient> LoggedIn() => site.AdminLogin("admin@example.com", "123456");
 
     long Num(string sql) => Convert.ToInt64(site.Query(sql));
     string Text(string sql) => (string)site.Query(sql);

@@ -8,12 +8,12 @@ public class GroupContentTests : IClassFixture<InstalledGroup>
 {
     static readonly byte[] Gif = Convert.FromBase64String("R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==");
     readonly InstalledGroup site;
-    readonly HttpClient admin = Site.NewClient();
+    readonly HttpClient admin;
 
     public GroupContentTests(InstalledGroup site)
     {
         this.site = site;
-        site.Postback("/admin/Default.aspx", "Button1", new() { ["UserName"] = InstalledGroup.Founder, ["UserPass"] = InstalledGroup.FounderPass }, admin).Wait();
+        admin = site.AdminLogin(InstalledGroup.Founder, InstalledGroup.FounderPass).Result;
     }
 
     Task<string> Get(string path) => site.Get(path, admin);

@@ -48,12 +48,7 @@ public class GroupPublicTests : IClassFixture<InstalledGroup>
         return (client, (long)site.Query($"select UserID from Lorvobex_Users where NickName='{nick}'"), nick + "@example.com");
     }
 
-    async Task<HttpClient> Admin()
-    {
-        var admin = Site.NewClient();
-        await site.Postback("/admin/Default.aspx", "Button1", new() { ["UserName"] = InstalledGroup.Founder, ["UserPass"] = InstalledGroup.FounderPass }, admin);
-        return admin;
-    }
+    Task<HttpClient> Admin() => site.AdminLogin(InstalledGroup.Founder, InstalledGroup.FounderPass);
 
     /// <summary>The link in the newest mail to the address, as the SMTP receiver printed it (base64 HTML body).</summary>
     string MailLink(string to)

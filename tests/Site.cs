@@ -67,6 +67,15 @@ public class Site : IDisposable
         return form;
     }
 
+    /// <summary>A new browser logged in through /admin/Default.aspx (the CMS names its fields AdminName, AdminPass).</summary>
+    public async Task<HttpClient> AdminLogin(string user, string pass)
+    {
+        var client = NewClient();
+        var (u, p) = Name == "cms" ? ("AdminName", "AdminPass") : ("UserName", "UserPass");
+        await Postback("/admin/Default.aspx", "Button1", new() { [u] = user, [p] = pass }, client);
+        return client;
+    }
+
     /// <summary>Step 3 of an installer: the stand-in's address, login and a database named after the site.</summary>
     public Task<string> InstallDatabase(HttpClient client, string password = SqlPassword) =>
         Postback("/Install/step3.aspx", "Button1", new()
