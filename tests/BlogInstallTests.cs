@@ -1,3 +1,4 @@
+using System.Net;
 using Xunit;
 
 namespace Lorvobex.Tests;
@@ -19,6 +20,7 @@ public abstract class InstalledBlog : Site
         if (testData) fields["CheckBox1"] = "on";
         Step4 = Postback("/Install/step4.aspx", "Button1", fields, client).Result;
         Succeed = Get("/Install/succeed.aspx", client).Result;
+        WaitForTheInstallerToGo();
     }
 }
 
@@ -34,7 +36,7 @@ public class BlogInstallTests : IClassFixture<BlogWithTestData>, IClassFixture<B
     public BlogInstallTests(BlogWithTestData full, BlogWithoutTestData bare, FreshBlog fresh) => (this.full, this.bare, this.fresh) = (full, bare, fresh);
 
     [Fact]
-    public void InstallingWithTestDataCreatesFounderAndTestDataThenRemovesTheInstaller()
+    public async Task InstallingWithTestDataCreatesFounderAndTestDataThenRemovesTheInstaller()
     {
         var site = full;
         Assert.Contains("SetPorgressBar('90'", site.Step4);
@@ -52,6 +54,8 @@ public class BlogInstallTests : IClassFixture<BlogWithTestData>, IClassFixture<B
         Assert.False(Directory.Exists(Path.Combine(site.Dir, "Install")));
         Assert.False(File.Exists(Path.Combine(site.Dir, "Default.aspx")));
         Assert.False(File.Exists(Path.Combine(site.Dir, "bin/Lorvobex.Blog.Install.dll")));
+        Assert.Equal(HttpStatusCode.NotFound, (await Site.NewClient().GetAsync(site.Url("/Install/step3.aspx"))).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await Site.NewClient().GetAsync(site.Url("/Default.aspx"))).StatusCode);
     }
 
     [Fact]

@@ -139,13 +139,13 @@ public class BlogPostTests : IClassFixture<BlogWithTestData>
     public async Task TitleSearchFindsPostsAndActsOnThem()
     {
         var admin = await Login();
-        await AddPost(admin, "独一无二的标题", "unique", "<p>x</p>");
-        var id = PostID("独一无二的标题");
-        var page = await site.Get("/admin/Post/pSearch.aspx?skey=独一无二", admin);
-        Assert.Contains("<font color=\"#FF0000\">独一无二</font>的标题", page);
+        await AddPost(admin, "独一无二的Portland", "unique", "<p>x</p>");
+        var id = PostID("独一无二的P┱or┱tl┱and┱");
+        var page = await site.Get("/admin/Post/pSearch.aspx?skey=Portland", admin);
+        Assert.Contains("独一无二的<font color=\"#FF0000\">Portland</font>", page);
         Assert.DoesNotContain("欢迎使用博客", page);
         Assert.Contains("请输入关键词！", await site.Get("/admin/Post/pSearch.aspx", admin));
-        await site.Get("/admin/Post/pSearch.aspx?skey=独一无二&Page=1&PostID=" + id + "&IsElite=1", admin);
+        await site.Get("/admin/Post/pSearch.aspx?skey=Portland&Page=1&PostID=" + id + "&IsElite=1", admin);
         Assert.Equal(1L, site.Query("select IsElite from Lorvobex_Posts where PostID=" + id));
     }
 

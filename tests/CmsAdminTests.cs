@@ -58,12 +58,13 @@ public class CmsAdminTests : IClassFixture<CmsSite>
     [Fact]
     public async Task LoginIsRefusedAfterMoreThanFiveFailuresFromOneAddress()
     {
+        await AddAdmin(await LoggedIn(), "editor@example.com", "editor1");
         var client = Site.NewClient();
         client.DefaultRequestHeaders.Add("X-Forwarded-For", "10.20.30.40");
-        for (int i = 0; i < 6; i++) Assert.Contains("帐号/密码错误", await Login(client, pass: "wrong" + i));
-        Assert.Contains("尝试次数太多，请稍后", await Login(client));
+        for (int i = 0; i < 6; i++) Assert.Contains("帐号/密码错误", await Login(client, "editor@example.com", "wrong" + i));
+        Assert.Contains("尝试次数太多，请稍后", await Login(client, "editor@example.com", "editor1"));
         Assert.Equal(6L, site.Query("select FailNum from Lorvobex_Fails where LoginIP='10.20.30.40'"));
-        await LoggedIn();
+        await LoggedIn("editor@example.com", "editor1");
     }
 
     [Fact]

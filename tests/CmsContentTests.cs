@@ -75,6 +75,7 @@ public class CmsContentTests : IClassFixture<CmsSite>
         long info = await AddInfo(client, idC, "待删除文章", "<p>内容</p>");
         var deleted = await site.Get("/admin/Info/ColumnShow.aspx?delID=" + idC, client);
         Assert.Contains("SetCompleted('ColumnShow.aspx')", deleted);
+        Assert.DoesNotContain("Headers have already been sent", deleted);
         Assert.Equal(0L, Num("select count(*) from Lorvobex_Column where ColumnID=" + idC));
         Assert.Equal(0L, Num("select count(*) from Lorvobex_Info where InfoID=" + info));
     }
@@ -539,10 +540,10 @@ public class CmsContentTests : IClassFixture<CmsSite>
     {
         var client = await LoggedIn();
         long column = await AddColumn(client, "s" + U());
-        string key = "搜" + U();
-        InsertInfos(column, key + "标题", 11);
-        site.Query("insert into Lorvobex_Info(ColumnID,Title,Intro,Keywords,PubTime,AddTime) values(" + column + ",'简介命中','" + key + "简介','','2026-02-01 10:00:00','2026-02-01 10:00:00')");
-        site.Query("insert into Lorvobex_Info(ColumnID,Title,Keywords,IsAudit,PubTime,AddTime) values(" + column + ",'未审核','" + key + "',1,'2026-02-01 10:00:00','2026-02-01 10:00:00')");
+        string key = "搜for" + U(), stored = key.Replace("or", "┱or┱");
+        InsertInfos(column, stored + "标题", 11);
+        site.Query("insert into Lorvobex_Info(ColumnID,Title,Intro,Keywords,PubTime,AddTime) values(" + column + ",'简介命中','" + stored + "简介','','2026-02-01 10:00:00','2026-02-01 10:00:00')");
+        site.Query("insert into Lorvobex_Info(ColumnID,Title,Keywords,IsAudit,PubTime,AddTime) values(" + column + ",'未审核','" + stored + "',1,'2026-02-01 10:00:00','2026-02-01 10:00:00')");
         var visitor = Site.NewClient();
         var page1 = await site.Get("/search.aspx?wd=" + Uri.EscapeDataString(key), visitor);
         Assert.Contains("搜索“" + key + "”，共找到 12 条信息", page1);

@@ -1,3 +1,4 @@
+using System.Net;
 using System.Text;
 using Xunit;
 
@@ -18,6 +19,7 @@ public class InstalledGroup : Site
             ["UserName"] = Founder, ["UserPass1"] = FounderPass, ["UserPass2"] = FounderPass, ["NickName"] = "创始人"
         }, client).Result;
         Succeed = Get("/Install/succeed.aspx", client).Result;
+        WaitForTheInstallerToGo();
     }
 }
 
@@ -27,7 +29,7 @@ public class GroupSiteTests : IClassFixture<InstalledGroup>
     public GroupSiteTests(InstalledGroup site) => this.site = site;
 
     [Fact]
-    public void InstallingCreatesSchemaFounderAndTestDataThenRemovesTheInstaller()
+    public async Task InstallingCreatesSchemaFounderAndTestDataThenRemovesTheInstaller()
     {
         Assert.Contains("SetPorgressBar('82'", site.Step4);
         Assert.Contains("SetCompleted('succeed.aspx')", site.Step4);
@@ -41,6 +43,8 @@ public class GroupSiteTests : IClassFixture<InstalledGroup>
         Assert.False(File.Exists(Path.Combine(site.Dir, "Default.aspx")));
         Assert.False(File.Exists(Path.Combine(site.Dir, "bin/Lorvobex.Group.Install.dll")));
         Assert.True(File.Exists(Path.Combine(site.Dir, "bin/Lorvobex.Groupt.dll")));
+        Assert.Equal(HttpStatusCode.NotFound, (await Site.NewClient().GetAsync(site.Url("/Install/step3.aspx"))).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await Site.NewClient().GetAsync(site.Url("/Default.aspx"))).StatusCode);
     }
 
     [Fact]

@@ -83,6 +83,12 @@ public class Site : IDisposable
             ["SqlName"] = Name, ["SqlUsername"] = SqlUser, ["SqlPassword"] = password, ["SqlIP"] = "127.0.0.1," + SqlPort
         }, client);
 
+    /// <summary>Waits until the installer answers 404: succeed.aspx unloads the application in the background.</summary>
+    public void WaitForTheInstallerToGo()
+    {
+        for (int i = 0; i < 100 && NewClient().GetAsync(Url("/Install/step3.aspx")).Result.StatusCode != HttpStatusCode.NotFound; i++) Thread.Sleep(200);
+    }
+
     /// <summary>Runs a query on the site's database file (the stand-in keeps one SQLite file per database).</summary>
     public object Query(string sql)
     {

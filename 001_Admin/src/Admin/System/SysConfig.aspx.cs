@@ -19,7 +19,7 @@ public partial class admin_System_SysConfig : System.Web.UI.Page
 		{        
 			string SiteDomain=System.Web.HttpContext.Current.Request.Url.AbsoluteUri.ToString().Replace("/System/SysConfig.aspx","");
 			SiteDomain=SiteDomain.Substring(0,SiteDomain.LastIndexOf("/"));
-			string SiteUrlText=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.SiteUrl");
+			string SiteUrlText=LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.SiteUrl"));
 			if (string.Compare(SiteUrlText,"")==0)
 			{
 				SiteUrl.Text=SiteDomain;
@@ -32,12 +32,12 @@ public partial class admin_System_SysConfig : System.Web.UI.Page
 			{
 				SiteUrl.Text=SiteDomain;
 			}            
-			SiteName.Text=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.SiteName");
-			SiteKey.Text=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.SiteKey");
-			SiteDes.Text=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.SiteDes");
-			ServerSmtp.Text=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.ServerSmtp");
-			ServerUserName.Text=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.ServerUserName");
-			ServerPassword.Attributes.Add("value",LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.ServerPassword"));
+			SiteName.Text=LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.SiteName"));
+			SiteKey.Text=LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.SiteKey"));
+			SiteDes.Text=LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.SiteDes"));
+			ServerSmtp.Text=LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.ServerSmtp"));
+			ServerUserName.Text=LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.ServerUserName"));
+			ServerPassword.Attributes.Add("value",LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.ServerPassword")));
 			RwSuffix.SelectedValue=LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.RwSuffix");
 			if(Convert.ToInt32(LorvobexFunction.XMLRead("/xml/webconfig.config","configuration.RegM"))==0)
 			{

@@ -558,15 +558,15 @@ namespace Lorvobex.Blog
                 string strSql = "";
                 if (nType == 7)
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [UserID]=" + nid + " and  [CategoryID]<>0 and [Title] like @skey ", new SqlParameter[] { new SqlParameter("@skey", "%" + mkey + "%") }) + sPageBar - 1) / sPageBar);
+                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [UserID]=" + nid + " and  [CategoryID]<>0 and [Title] like @skey ", new SqlParameter[] { new SqlParameter("@skey", "%" + LorvobexFunction.InputText(mkey) + "%") }) + sPageBar - 1) / sPageBar);
                     strSql = "select top " + sPageBar + " * from [Lorvobex_Posts] where [UserID]=" + nid + " and   [CategoryID]<>0 and [Title] like @skey and  ([PostID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [PostID] from [Lorvobex_Posts] where [UserID]=" + nid + " and  [CategoryID]<>0  and [Title] like @skey  ORDER BY [PostID] DESC)) ORDER BY  [PostID] DESC";
                 }
                 else
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [CategoryID]<>0 and [Title] like @skey ", new SqlParameter[] { new SqlParameter("@skey", "%" + mkey + "%") }) + sPageBar - 1) / sPageBar);
+                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [CategoryID]<>0 and [Title] like @skey ", new SqlParameter[] { new SqlParameter("@skey", "%" + LorvobexFunction.InputText(mkey) + "%") }) + sPageBar - 1) / sPageBar);
                     strSql = "select top " + sPageBar + " * from [Lorvobex_Posts] where  [CategoryID]<>0 and [Title] like @skey and  ([PostID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [PostID] from [Lorvobex_Posts] where [CategoryID]<>0  and [Title] like @skey  ORDER BY [PostID] DESC)) ORDER BY  [PostID] DESC";
                 }
-                SqlDataReader sdr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, strSql, new SqlParameter[] { new SqlParameter("@skey", "%" + mkey + "%") });
+                SqlDataReader sdr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, strSql, new SqlParameter[] { new SqlParameter("@skey", "%" + LorvobexFunction.InputText(mkey) + "%") });
                 while (sdr.Read())
                 {
                     Html = Html + "<tr onmouseover=\"bgColor='#f5f5f5';\" onmouseout=\"bgColor='#FFFFFF';\" >";

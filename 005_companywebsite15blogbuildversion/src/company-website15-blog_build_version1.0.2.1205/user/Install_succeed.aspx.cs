@@ -10,6 +10,7 @@ namespace Lorvobex.Blog.Install
             FileDelete("/bin/Lorvobex.Blog.Install.dll");
             FileDelete("/Default.aspx");
             FolderDelete("/Install/");
+            System.Web.HttpRuntime.UnloadAppDomain();
          
         }
         /// <summary>

@@ -1737,13 +1737,13 @@ namespace Lorvobex.CMS
                 {
                     string pList = mTags[0].ToString();          //取出分页标签
                     int PageCountP = SearchPageNum(pList, mKeys);
-                    strHtml = strHtml.Replace("{search:wd}", mKeys);
+                    strHtml = strHtml.Replace("{search:wd}", LorvobexFunction.OutputText(mKeys));
                     strHtml = strHtml.Replace("{search:rt}", SearchCountNum(mKeys).ToString());
                     strHtml = strHtml.Replace(pList, searchReplace(pList, mKeys, currentPage));       // 替换分页列表
                     strHtml = f_loop(strHtml);                      // 处理信息循环函数                          
                     strHtml = f_column(strHtml, 0);         // 处理栏目标签函数                          
                     strHtml = SiteE(strHtml);                       // 替换系统标签                                             
-                    strHtml = strHtml.Replace("{func:paging}", SearchPage("search.aspx?wd=" + HttpContext.Current.Server.UrlPathEncode(mKeys) + "&", PageCountP, currentPage));
+                    strHtml = strHtml.Replace("{func:paging}", SearchPage("search.aspx?wd=" + HttpContext.Current.Server.UrlPathEncode(LorvobexFunction.OutputText(mKeys)) + "&", PageCountP, currentPage));
                     Resutl = Resutl + strHtml;
                 }
                 Resutl = Resutl.Replace("【■▲■】", "\n");

@@ -20,6 +20,7 @@ namespace Lorvobex.Group.Install
             FileDelete("/Default.aspx");
             FolderDelete("/Install/");
             SNCreate("tgroup","/bin/Lorvobex.Groupt.dll");
+            HttpRuntime.UnloadAppDomain();
         }
 
         #region FileDelete

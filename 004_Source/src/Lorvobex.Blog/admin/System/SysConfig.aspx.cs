@@ -38,7 +38,7 @@ namespace Lorvobex.Blog
                     }
                 }
                 SiteKey.Text = LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.SiteKey"));
-                SiteDes.Text = LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.SiteDes");
+                SiteDes.Text = LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.SiteDes"));
                 
                 ModelPage.Text = LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.ModelPage"));
                 ModelPost.Text = LorvobexFunction.OutputText(LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.ModelPost"));

@@ -46,7 +46,7 @@ namespace Lorvobex.CMS
             string xAdminPass = LorvobexFunction.MD5(AdminPass.Text.ToString());
 
             string ClientIP = LorvobexFunction.GetClientIP();
-            int NumLoginFail = LorvobexSystem.LoginFailNum(xAdminName);
+            int NumLoginFail = LorvobexSystem.LoginFailNum(LorvobexFunction.InputText(xAdminName));
 
             if (!LorvobexFunction.IsEmail(xAdminName))
             {

@@ -27,7 +27,7 @@ namespace Lorvobex.CMS
 			{
 				LorvobexInfo.ColumnDel(Convert.ToInt32(Request["delID"].ToString()));
 				LorvobexHtml.gHtmlAll("ColumnShow.aspx");
-				Response.Redirect("ColumnShow.aspx");
+				Response.End();
 			}
 
 
