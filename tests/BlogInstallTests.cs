@@ -7,7 +7,7 @@ namespace Lorvobex.Tests;
 public abstract class InstalledBlog : Site
 {
     public const string Founder = "admin@lorvobex.example", FounderPass = "admin888";
-    public readonly string Step4, Succeed;
+    public readonly string Step4;
 
     protected InstalledBlog(bool testData) : base("blog")
     {
@@ -19,7 +19,8 @@ public abstract class InstalledBlog : Site
         };
         if (testData) fields["CheckBox1"] = "on";
         Step4 = Postback("/Install/step4.aspx", "Button1", fields, client).Result;
-        Succeed = Get("/Install/succeed.aspx", client).Result;
+        try { Get("/Install/succeed.aspx", client).Wait(); }
+        catch (AggregateException) { }   // the page unloads the application, which may cut its own answer off
         WaitForTheInstallerToGo();
     }
 }

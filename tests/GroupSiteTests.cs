@@ -8,7 +8,7 @@ namespace Lorvobex.Tests;
 public class InstalledGroup : Site
 {
     public const string Founder = "admin@lorvobex.example", FounderPass = "admin888";
-    public readonly string Step4, Succeed;
+    public readonly string Step4;
 
     public InstalledGroup() : base("group")
     {
@@ -18,7 +18,8 @@ public class InstalledGroup : Site
         {
             ["UserName"] = Founder, ["UserPass1"] = FounderPass, ["UserPass2"] = FounderPass, ["NickName"] = "创始人"
         }, client).Result;
-        Succeed = Get("/Install/succeed.aspx", client).Result;
+        try { Get("/Install/succeed.aspx", client).Wait(); }
+        catch (AggregateException) { }   // the page unloads the application, which may cut its own answer off
         WaitForTheInstallerToGo();
     }
 }

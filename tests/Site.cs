@@ -86,7 +86,11 @@ public class Site : IDisposable
     /// <summary>Waits until the installer answers 404: succeed.aspx unloads the application in the background.</summary>
     public void WaitForTheInstallerToGo()
     {
-        for (int i = 0; i < 100 && NewClient().GetAsync(Url("/Install/step3.aspx")).Result.StatusCode != HttpStatusCode.NotFound; i++) Thread.Sleep(200);
+        for (int i = 0; i < 100; i++, Thread.Sleep(200))
+        {
+            try { if (new HttpClient { Timeout = TimeSpan.FromSeconds(2) }.GetAsync(Url("/Install/step3.aspx")).Result.StatusCode == HttpStatusCode.NotFound) return; }
+            catch (AggregateException) { }   // a request cut off or dropped while the old application unloads
+        }
     }
 
     /// <summary>Runs a query on the site's database file (the stand-in keeps one SQLite file per database).</summary>
