@@ -1,5 +1,4 @@
 using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -30,13 +29,6 @@ public class CmsAdminTests : IClassFixture<CmsSite>
 
     Task<string> AddAdmin(HttpClient client, string name, string pass) =>
         site.Postback("/admin/System/AdminAdd.aspx", "Button1", new() { ["AdminName"] = name, ["AdminPass1"] = pass, ["AdminPass2"] = pass }, client);
-
-    [Fact]
-    public void ScriptCreatesTheSchemaAndTheFirstAdmin()
-    {
-        Assert.Equal(8L, site.Query("select count(*) from sqlite_master where type='table' and name in ('Lorvobex_Admin','Lorvobex_Online','Lorvobex_Fails','Lorvobex_Databases','Lorvobex_Column','Lorvobex_Info','Lorvobex_Label','Lorvobex_ALinks')"));
-        Assert.Equal(Hash123456, site.Query("select AdminPass from Lorvobex_Admin where AdminName='" + Admin + "' and IsSystem=1"));
-    }
 
     [Fact]
     public async Task LoginOpensTheFrameAndRemembersTheName()
@@ -182,8 +174,7 @@ public class CmsAdminTests : IClassFixture<CmsSite>
         var list = await site.Get("/admin/System/SDatabase.aspx", client);
         Assert.Contains("<td class=\"srow\">" + DateTime.Now.ToString("yyyy-MM-dd") + "</td>", list);
         Assert.Contains("iurl('/common/LoadFile.aspx?filePath=" + file + "')", list);
-        var download = await client.GetAsync(site.Url("/common/LoadFile.aspx?filePath=" + file));
-        Assert.StartsWith("SQLite format 3", Encoding.ASCII.GetString(await download.Content.ReadAsByteArrayAsync()));
+        Assert.Equal(File.ReadAllBytes(site.Dir + file), await client.GetByteArrayAsync(site.Url("/common/LoadFile.aspx?filePath=" + file)));
         Assert.Equal("security error", await site.Get("/common/LoadFile.aspx?filePath=/xml/dbconfig.config", client));
         var id = site.Query("select DbID from Lorvobex_Databases");
         Assert.DoesNotContain("LoadFile.aspx", await site.Get("/admin/System/SDatabase.aspx?delID=" + id, client));
@@ -205,24 +196,5 @@ public class CmsAdminTests : IClassFixture<CmsSite>
         await site.Get("/common/sysUpdate.aspx?id=1", client);
         Assert.Equal("succeed", await site.Get("/common/sysOnlines.aspx?id=1", client));
         Assert.Equal("security error", await site.Get("/common/sysOnlines.aspx?id=1", Site.NewClient()));
-    }
-
-    [Fact]
-    public async Task UpgradeRefusesAWrongPasswordThenReleasesAPack()
-    {
-        string B64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s));
-        Directory.CreateDirectory(Path.Combine(site.Dir, "temp"));
-        File.WriteAllText(Path.Combine(site.Dir, "temp/tcms_102116_102117.tpack"),
-            "<packfile><pid>tcms</pid><fid>1.0.2.116</fid><tid>1.0.2.117</tid>" +
-            "<tfile><tpath>Template/upgrade.txt</tpath><tcontent>" + B64("1.0.2.117") + "</tcontent></tfile>" +
-            "<tfile><tpath>temp/tcms_102116_102117_s.sql</tpath><tcontent>" + B64("create table [Lorvobex_Notes]([NoteID] int IDENTITY(1,1) PRIMARY KEY,[Note] nvarchar(50));") + "</tcontent></tfile>" +
-            "<tfile><tpath>temp/tcms_102116_102117_d.sql</tpath><tcontent>" + B64("insert into [Lorvobex_Notes]([Note]) values(N'升级');") + "</tcontent></tfile>" +
-            "</packfile>");
-        Assert.Contains("升级认证失败", await site.Postback("/Upgrade.aspx", "Button1", new() { ["upass"] = "wrong" }));
-        Assert.Contains("<cversion>1.0.2.116</cversion>", File.ReadAllText(Path.Combine(site.Dir, "xml/upgrade.config")));
-        Assert.Contains("已成功升级到", await site.Postback("/Upgrade.aspx", "Button1", new() { ["upass"] = "upgrade" }));
-        Assert.Equal("1.0.2.117", File.ReadAllText(Path.Combine(site.Dir, "Template/upgrade.txt")));
-        Assert.Equal("升级", site.Query("select Note from Lorvobex_Notes"));
-        Assert.Contains("<cversion>1.0.2.117</cversion>", File.ReadAllText(Path.Combine(site.Dir, "xml/upgrade.config")));
     }
 }

@@ -133,8 +133,7 @@ public class GroupAdminTests : IClassFixture<InstalledGroup>
         Assert.Contains("\"创建数据库备份\"操作成功", await site.Get("/admin/System/SysDatabase.aspx?backup=1", b.Client));
         Assert.Contains("已经存在有相同日期的备份", await site.Get("/admin/System/SysDatabase.aspx?backup=1", b.Client));
         Assert.Contains("/common/LoadFile.aspx?filePath=" + bak, await site.Get("/admin/System/SysDatabase.aspx", b.Client));
-        var file = await b.Client.GetByteArrayAsync(site.Url("/common/LoadFile.aspx?filePath=" + bak));
-        Assert.StartsWith("SQLite format 3", System.Text.Encoding.ASCII.GetString(file, 0, 15));
+        Assert.Equal(File.ReadAllBytes(site.Dir + bak), await b.Client.GetByteArrayAsync(site.Url("/common/LoadFile.aspx?filePath=" + bak)));
         var id = site.Query("select DbID from Qwx_Databases");
         Assert.DoesNotContain(bak, await site.Get("/admin/System/SysDatabase.aspx?delID=" + id, b.Client));
         Assert.False(File.Exists(Path.Combine(site.Dir, bak.TrimStart('/'))));

@@ -7,9 +7,9 @@ using Microsoft.Data.Sqlite;
 
 namespace Lorvobex.SqlServer;
 
-enum ColType { Int, BigInt, Bit, DateTime, Float, NVarChar, NVarCharMax }
+enum ColType { Int, DateTime, NVarChar, NVarCharMax }
 
-/// <summary>One SELECT's rows, typed for TDS (values: int, long, bool, DateTime, double, string or null).</summary>
+/// <summary>One SELECT's rows, typed for TDS (values: int, DateTime, string or null).</summary>
 sealed class ResultSet
 {
     public string[] Names;
@@ -65,9 +65,7 @@ static class Engine
             foreach (string raw in Translate.Split(batch))
             {
                 if (Translate.IsBackup(raw, out string bdb, out string path)) { BackupTo(conn, db, bdb, path); results.Add(new StatementResult()); continue; }
-                string stmt = Translate.StripIgnored(raw);
-                if (stmt.Length == 0) { results.Add(new StatementResult()); continue; }
-                results.Add(Execute(conn, Translate.Statement(stmt, parameters?.Keys), parameters));
+                results.Add(Execute(conn, Translate.Statement(raw, parameters?.Keys), parameters));
             }
         }
         catch (SqlFailure f) { failure = f; }
@@ -134,39 +132,26 @@ static class Engine
     static ColType TypeOf(string decl, List<object[]> rows, int col)
     {
         var values = rows.Select(r => r[col]).Where(v => v != null).ToList();
-        bool allLong = values.All(v => v is long);
         bool fitsInt = values.All(v => v is long l && l >= int.MinValue && l <= int.MaxValue);
-        bool allNumber = values.All(v => v is long || v is double);
         bool longText = values.Any(v => v is string s && s.Length > 4000);
         switch (decl)
         {
-            case "int": case "integer": case "smallint": case "tinyint":
-                if (allLong) return fitsInt ? ColType.Int : ColType.BigInt;
+            case "int": case "integer":
+                if (fitsInt) return ColType.Int;
                 break;
-            case "bigint":
-                if (allLong) return ColType.BigInt;
-                break;
-            case "bit":
-                if (allLong) return ColType.Bit;
-                break;
-            case "datetime": case "smalldatetime": case "date": case "datetime2":
+            case "datetime":
                 if (values.All(v => v is string s && Translate.TryParseDate(s, out _, out _))) return ColType.DateTime;
-                break;
-            case "float": case "real": case "double": case "decimal": case "numeric": case "money":
-                if (allNumber) return ColType.Float;
                 break;
             case "ntext": case "text":
                 return ColType.NVarCharMax;
             case null: case "": case "blob":
                 break;
             default:
-                if (decl.Contains("char") || decl.Contains("text") || decl.Contains("clob"))
-                    return longText ? ColType.NVarCharMax : ColType.NVarChar;
+                if (decl.Contains("char")) return longText ? ColType.NVarCharMax : ColType.NVarChar;
                 break;
         }
         if (values.Count == 0) return ColType.NVarChar;
-        if (allLong) return fitsInt ? ColType.Int : ColType.BigInt;
-        if (allNumber) return ColType.Float;
+        if (fitsInt) return ColType.Int;
         return longText ? ColType.NVarCharMax : ColType.NVarChar;
     }
 
@@ -176,9 +161,6 @@ static class Engine
         switch (t)
         {
             case ColType.Int: return (int)(long)v;
-            case ColType.BigInt: return (long)v;
-            case ColType.Bit: return (long)v != 0;
-            case ColType.Float: return System.Convert.ToDouble(v, CultureInfo.InvariantCulture);
             case ColType.DateTime: Translate.TryParseDate((string)v, out var d, out _); return d;
             default:
                 return v switch
@@ -191,14 +173,12 @@ static class Engine
         }
     }
 
-    /// <summary>A client parameter value as SQLite stores it (dates as text, booleans as 0/1).</summary>
+    /// <summary>A client parameter value as SQLite stores it (dates as text).</summary>
     static object ToSqlite(object v) => v switch
     {
         null => DBNull.Value,
         string s => Translate.NormalizeDate(s) ?? s,
         DateTime d => Translate.FormatDate(d),
-        bool b => b ? 1L : 0L,
-        decimal m => m == decimal.Truncate(m) && m >= long.MinValue && m <= long.MaxValue ? (object)(long)m : (double)m,
         _ => v
     };
 

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft SQL Server: speaks TDS 7.4 to System.Data.SqlClient and runs statements on SQLite.
-//   SqlServer --data <folder> [--port 1433] [--user sa] [--password <pw>]    serve on 127.0.0.1:port
-//   SqlServer --data <folder> --script <database> <file.sql>                  run a script (one batch) into a database
+//   SqlServer --data <folder> [--port 1433]                      serve on 127.0.0.1:port (login sa / Lorvobex#2026)
+//   SqlServer --data <folder> --script <database> <file.sql>     run a script (one batch) into a database
 // One SQLite file per database name (<folder>/<name>.db, created on first login); the T-SQL the sites send is
 // translated in Translate.cs, run in Engine.cs, and framed in Tds.cs.
 using System.Net;
@@ -24,11 +24,9 @@ static class Program
             {
                 case "--data": Engine.DataDir = Path.GetFullPath(Next()); break;
                 case "--port": port = int.Parse(Next()); break;
-                case "--user": User = Next(); break;
-                case "--password": Password = Next(); break;
                 case "--script": scriptDb = Next(); script = Next(); break;
                 default:
-                    Console.Error.WriteLine("usage: SqlServer --data <folder> [--port 1433] [--user sa] [--password <pw>]\n" +
+                    Console.Error.WriteLine("usage: SqlServer --data <folder> [--port 1433]\n" +
                                             "       SqlServer --data <folder> --script <database> <file.sql>");
                     return 2;
             }
@@ -114,8 +112,6 @@ static class Program
                         break;
                     case 0x06:   // attention
                         { var w = new TokenWriter(); w.Done(0xFD, 0x20, 0, 0); tds.Write(w.ToArray()); break; }
-                    case 0x0E:   // transaction manager: accepted, nothing done
-                        { var w = new TokenWriter(); w.Done(0xFD, 0, 0, 0); tds.Write(w.ToArray()); break; }
                     default: return;
                 }
             }

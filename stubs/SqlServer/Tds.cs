@@ -3,7 +3,6 @@
 // in the layouts System.Data.SqlClient expects (see shared/tds-notes.md).
 using System.Buffers.Binary;
 using System.Net.Sockets;
-using System.Numerics;
 using System.Text;
 
 namespace Lorvobex.SqlServer;
@@ -12,7 +11,6 @@ namespace Lorvobex.SqlServer;
 sealed class TdsMessage
 {
     public byte Type;
-    public byte Status;
     public byte[] Body;
 }
 
@@ -37,7 +35,7 @@ sealed class TdsStream
             if (len < 0) return null;
             var data = new byte[len];
             if (!ReadExact(data, len)) return null;
-            if (body.Length == 0) { msg.Type = header[0]; msg.Status = header[1]; }
+            if (body.Length == 0) msg.Type = header[0];
             body.Write(data, 0, len);
             if ((header[1] & 0x01) != 0) break;
         }
@@ -139,10 +137,7 @@ sealed class TokenWriter
             switch (rs.Types[i])
             {
                 case ColType.Int: Byte(0x26); Byte(4); break;
-                case ColType.BigInt: Byte(0x26); Byte(8); break;
-                case ColType.Bit: Byte(0x68); Byte(1); break;
                 case ColType.DateTime: Byte(0x6F); Byte(8); break;
-                case ColType.Float: Byte(0x6D); Byte(8); break;
                 case ColType.NVarChar: Byte(0xE7); UShort(8000); Bytes(Collation); break;
                 case ColType.NVarCharMax: Byte(0xE7); UShort(0xFFFF); Bytes(Collation); break;
             }
@@ -159,9 +154,6 @@ sealed class TokenWriter
             switch (rs.Types[i])
             {
                 case ColType.Int: if (v == null) Byte(0); else { Byte(4); Int((int)v); } break;
-                case ColType.BigInt: if (v == null) Byte(0); else { Byte(8); Long((long)v); } break;
-                case ColType.Bit: if (v == null) Byte(0); else { Byte(1); Byte((bool)v ? (byte)1 : (byte)0); } break;
-                case ColType.Float: if (v == null) Byte(0); else { Byte(8); Long(BitConverter.DoubleToInt64Bits((double)v)); } break;
                 case ColType.DateTime:
                     if (v == null) Byte(0);
                     else
@@ -277,49 +269,26 @@ static class TdsRequest
         public byte[] Take(int n) { var a = b.AsSpan(Pos, n).ToArray(); Pos += n; return a; }
         public string Str(int chars) => Encoding.Unicode.GetString(Take(chars * 2));
 
-        /// <summary>Reads TYPE_INFO then the value of one RPC parameter.</summary>
+        /// <summary>Reads TYPE_INFO then the value of one RPC parameter: the sites send only int, datetime and nvarchar.</summary>
         public object Value()
         {
             byte type = Byte();
             switch (type)
             {
-                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x6E: case 0x24:   // INTN BITN FLTN DATETIMN MONEYN GUID
+                case 0x26: case 0x6F:   // INTN(4) DATETIMN(8)
                     {
                         Byte();
                         int len = Byte();
                         if (len == 0) return null;
                         var v = Take(len);
-                        switch (type)
-                        {
-                            case 0x26: return len switch { 1 => (long)v[0], 2 => (long)BitConverter.ToInt16(v), 4 => (long)BitConverter.ToInt32(v), _ => BitConverter.ToInt64(v) };
-                            case 0x68: return v[0] != 0;
-                            case 0x6D: return len == 4 ? (double)BitConverter.ToSingle(v) : BitConverter.ToDouble(v);
-                            case 0x24: return new Guid(v).ToString();
-                            case 0x6E:
-                                return len == 4 ? BitConverter.ToInt32(v) / 10000m
-                                    : (((long)BitConverter.ToInt32(v, 0) << 32) | BitConverter.ToUInt32(v, 4)) / 10000m;
-                            default:
-                                if (len == 4)
-                                    return new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(v, 0)).AddMinutes(BitConverter.ToUInt16(v, 2));
-                                return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0))
-                                    .AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) * 10.0 / 3.0));
-                        }
+                        if (type == 0x26) return (long)BitConverter.ToInt32(v);
+                        return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(v, 0))
+                            .AddMilliseconds(Math.Round(BitConverter.ToUInt32(v, 4) * 10.0 / 3.0));
                     }
-                case 0x6A: case 0x6C:   // DECIMALN NUMERICN
-                    {
-                        Byte(); Byte(); int scale = Byte();
-                        int len = Byte();
-                        if (len == 0) return null;
-                        bool positive = Byte() == 1;
-                        var mag = new BigInteger(Take(len - 1), isUnsigned: true, isBigEndian: false);
-                        decimal d = (decimal)mag / (decimal)Math.Pow(10, scale);
-                        return positive ? d : -d;
-                    }
-                case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:   // (N)VARCHAR (N)CHAR VARBINARY BINARY
+                case 0xE7:   // NVARCHAR, (max) as PLP chunks
                     {
                         int max = UShort();
-                        bool text = type != 0xA5 && type != 0xAD;
-                        if (text) Take(5);
+                        Take(5);
                         byte[] data;
                         if (max == 0xFFFF)
                         {
@@ -335,27 +304,11 @@ static class TdsRequest
                             if (len == 0xFFFF) return null;
                             data = Take(len);
                         }
-                        return Decode(type, data);
+                        return Encoding.Unicode.GetString(data);
                     }
-                case 0x63: case 0x23: case 0x22:   // NTEXT TEXT IMAGE
-                    {
-                        Int();
-                        if (type != 0x22) Take(5);
-                        int len = Int();
-                        if (len == -1) return null;
-                        return Decode(type, Take(len));
-                    }
-                case 0x1F: return null;
                 default:
                     throw new NotSupportedException("Parameter type 0x" + type.ToString("X2") + " is not supported.");
             }
         }
-
-        static object Decode(byte type, byte[] data) => type switch
-        {
-            0xE7 or 0xEF or 0x63 => Encoding.Unicode.GetString(data),
-            0xA7 or 0xAF or 0x23 => Encoding.UTF8.GetString(data),
-            _ => data
-        };
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Microsoft SQL Server: turns the T-SQL the Lorvobex sites and scripts send into SQLite SQL.
-// Only what they use: TOP n (also in subqueries) -> LIMIT, IDENTITY(1,1), N'...', COLLATE, nvarchar(max),
-// getdate(), isnull(), len(), @@IDENTITY / SCOPE_IDENTITY() / IDENT_CURRENT(), newid(), [dbo]. prefixes,
-// and dates written as culture strings, stored as 'yyyy-MM-dd HH:mm:ss' so that they compare and sort as dates.
+// Only what they use: TOP n (also in subqueries) -> LIMIT, IDENTITY(1,1), N'...', COLLATE, getdate(), and dates
+// with a time written as culture strings, stored as 'yyyy-MM-dd HH:mm:ss' so that they compare and sort as dates.
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -12,7 +11,7 @@ static class Translate
 {
     const RegexOptions IC = RegexOptions.IgnoreCase | RegexOptions.CultureInvariant;
 
-    /// <summary>Splits a batch into statements at ';' (and lines holding only GO), outside literals, brackets, comments.</summary>
+    /// <summary>Splits a batch into statements at ';' outside literals and brackets.</summary>
     public static List<string> Split(string batch)
     {
         var list = new List<string>();
@@ -26,30 +25,11 @@ static class Translate
                 int end = SkipQuoted(batch, i);
                 cur.Append(batch, i, end - i); i = end;
             }
-            else if (c == '-' && i + 1 < batch.Length && batch[i + 1] == '-')
-            {
-                while (i < batch.Length && batch[i] != '\n') i++;
-            }
-            else if (c == '/' && i + 1 < batch.Length && batch[i + 1] == '*')
-            {
-                int end = batch.IndexOf("*/", i + 2, StringComparison.Ordinal);
-                i = end < 0 ? batch.Length : end + 2;
-                cur.Append(' ');
-            }
             else if (c == ';') { list.Add(cur.ToString()); cur.Clear(); i++; }
-            else if ((c == 'G' || c == 'g') && AtGoLine(batch, i)) { list.Add(cur.ToString()); cur.Clear(); i += 2; }
             else { cur.Append(c); i++; }
         }
         list.Add(cur.ToString());
         return list.Where(s => s.Trim().Length > 0).Select(s => s.Trim()).ToList();
-    }
-
-    static bool AtGoLine(string s, int i)
-    {
-        if (i + 2 > s.Length || char.ToUpperInvariant(s[i + 1]) != 'O') return false;
-        int a = i - 1; while (a >= 0 && (s[a] == ' ' || s[a] == '\t')) a--;
-        int b = i + 2; while (b < s.Length && (s[b] == ' ' || s[b] == '\t' || s[b] == '\r')) b++;
-        return (a < 0 || s[a] == '\n') && (b >= s.Length || s[b] == '\n');
     }
 
     /// <summary>Index just after the quoted part starting at i ('...' with '' escapes, [...] with ]] escapes, "...").</summary>
@@ -71,7 +51,6 @@ static class Translate
 
     static readonly Regex Backup = new Regex(
         @"^(?:use\s+\S+\s+)?backup\s+database\s+(?:\[([^\]]+)\]|(\w+))\s+to\s+disk\s*=\s*N?'((?:[^']|'')*)'", IC | RegexOptions.Singleline);
-    static readonly Regex UsePrefix = new Regex(@"^use\s+(?:\[[^\]]+\]|\w+)\s*", IC);
 
     /// <summary>Recognises `[use master] backup database [x] to disk='path'`.</summary>
     public static bool IsBackup(string stmt, out string database, out string path)
@@ -82,32 +61,14 @@ static class Translate
         return m.Success;
     }
 
-    /// <summary>Statements that SQLite has no use for: USE, SET options, transaction keywords.</summary>
-    public static string StripIgnored(string stmt)
-    {
-        string s = stmt.Trim();
-        if (Regex.IsMatch(s, @"^use\s", IC)) s = UsePrefix.Replace(s, "", 1).Trim();
-        if (Regex.IsMatch(s, @"^(set|begin\s+tran|begin\s+transaction|commit|rollback|print)\b", IC)) return "";
-        return s;
-    }
-
-    static readonly Regex Top = new Regex(@"\bselect(\s+distinct)?\s+top\s*(?:\(\s*(@?\w+)\s*\)|(\d+))(\s+percent)?\s*", IC);
+    static readonly Regex Top = new Regex(@"\bselect\s+top\s+(\d+)\s*", IC);
     static readonly Regex Identity = new Regex(
         @"\b(?:tinyint|smallint|int|bigint|integer|numeric\s*\(\s*\d+\s*(?:,\s*0\s*)?\))\s+identity\s*(?:\(\s*\d+\s*,\s*\d+\s*\))?(?:\s+not\s+null)?(?:\s+(?:constraint\s+\S+\s+)?primary\s+key(?:\s+(?:clustered|nonclustered))?)?", IC);
-    static readonly Regex TablePk = new Regex(
-        @",\s*(?:constraint\s+\S+\s+)?primary\s+key\s*(?:clustered|nonclustered)?\s*\([^)]*\)(?:\s*with\s*\([^)]*\))?(?:\s*on\s+\u0001\d+\u0002)?", IC);
-    static readonly Regex OnFileGroup = new Regex(@"\)\s*(?:(?:textimage_)?on\s+\u0001\d+\u0002\s*)+$", IC);
-    static readonly Regex BracketedType = new Regex(
-        @"(?<=\]\s+)\[(int|bigint|smallint|tinyint|bit|datetime|smalldatetime|date|nvarchar|varchar|nchar|char|ntext|text|float|real|decimal|numeric|money)\]", IC);
-    static readonly Regex TextType = new Regex(@"\b(n?varchar|n?char|n?text)\b(\s*\(\s*(?:\d+|max)\s*\))?(\s+collate\s+\w+)?", IC);
+    static readonly Regex TextType = new Regex(@"\b(n?varchar|n?char|n?text)\b(\s*\(\s*\d+\s*\))?(\s+collate\s+\w+)?", IC);
 
     /// <summary>Translates one T-SQL statement to SQLite. paramNames: the names the client sent (case fixed up).</summary>
     public static string Statement(string stmt, ICollection<string> paramNames)
     {
-        // Scripted CREATE TABLE writes types in brackets ([ID] [int] IDENTITY(1,1), [Title] [nvarchar](80)): unbracket them.
-        if (Regex.IsMatch(stmt, @"^\s*create\s+table\b", IC))
-            stmt = BracketedType.Replace(stmt, "$1");
-
         // 1. Literals and bracketed names out of the way: placeholders \u0001n\u0002.
         var parts = new List<string>();
         var code = new StringBuilder();
@@ -118,8 +79,6 @@ static class Translate
             {
                 int end = SkipQuoted(stmt, i);
                 string q = stmt.Substring(i, end - i);
-                if (c == '[' && string.Equals(q, "[dbo]", StringComparison.OrdinalIgnoreCase) && end < stmt.Length && stmt[end] == '.')
-                { i = end + 1; continue; }
                 if (c == '\'')
                 {
                     // N'...' -> '...'
@@ -136,15 +95,9 @@ static class Translate
             else { code.Append(c); i++; }
         }
         string s = code.ToString();
-        s = Regex.Replace(s, @"\bdbo\s*\.", "", IC);
 
         // 2. Functions and names.
-        s = Regex.Replace(s, @"\bisnull\s*\(", "ifnull(", IC);
-        s = Regex.Replace(s, @"\blen\s*\(", "length(", IC);
         s = Regex.Replace(s, @"\bgetdate\s*\(\s*\)", "datetime('now','localtime')", IC);
-        s = Regex.Replace(s, @"@@identity\b|\bscope_identity\s*\(\s*\)", "last_insert_rowid()", IC);
-        s = Regex.Replace(s, @"\bident_current\s*\(\s*(\u0001\d+\u0002)\s*\)", "(select seq from sqlite_sequence where name=$1 collate nocase)", IC);
-        s = Regex.Replace(s, @"\bnewid\s*\(\s*\)", "lower(hex(randomblob(16)))", IC);
         s = Regex.Replace(s, @"\bcollate\s+\w+", "COLLATE NOCASE", IC);
         if (paramNames != null && paramNames.Count > 0)
             s = Regex.Replace(s, @"@\w+", m => paramNames.FirstOrDefault(n => string.Equals(n, m.Value, StringComparison.OrdinalIgnoreCase)) ?? m.Value);
@@ -152,21 +105,13 @@ static class Translate
         // 3. CREATE TABLE: identity key, text columns case-insensitive like SQL Server's default collation.
         if (Regex.IsMatch(s, @"^\s*create\s+table\b", IC))
         {
-            if (Identity.IsMatch(s))
-            {
-                s = Identity.Replace(s, "INTEGER PRIMARY KEY AUTOINCREMENT");
-                s = TablePk.Replace(s, "");
-            }
-            s = TextType.Replace(s, m => m.Groups[1].Value + Regex.Replace(m.Groups[2].Value, "max", "1073741823", IC) + " COLLATE NOCASE");
-            s = OnFileGroup.Replace(s, ")");
+            s = Identity.Replace(s, "INTEGER PRIMARY KEY AUTOINCREMENT");
+            s = TextType.Replace(s, m => m.Groups[1].Value + m.Groups[2].Value + " COLLATE NOCASE");
         }
-        s = Regex.Replace(s, @"\(\s*max\s*\)", "(1073741823)", IC);
 
         // 4. TOP n -> LIMIT n at the end of that SELECT (before the closing parenthesis of a subquery).
         for (var m = Top.Match(s); m.Success; m = Top.Match(s))
         {
-            string n = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value;
-            string head = "select" + (m.Groups[1].Success ? " distinct" : "") + " ";
             int end = m.Index + m.Length, depth = 0;
             while (end < s.Length)
             {
@@ -175,7 +120,7 @@ static class Translate
                 end++;
             }
             string body = s.Substring(m.Index + m.Length, end - (m.Index + m.Length)).TrimEnd();
-            s = s.Substring(0, m.Index) + head + body + " LIMIT " + n + s.Substring(end);
+            s = s.Substring(0, m.Index) + "select " + body + " LIMIT " + m.Groups[1].Value + s.Substring(end);
         }
 
         // 5. Put literals and names back.
@@ -223,12 +168,9 @@ static class Translate
         return true;
     }
 
-    /// <summary>The stored form of a date string, or null when the text is not one of the date forms.</summary>
-    public static string NormalizeDate(string text)
-    {
-        if (!TryParseDate(text, out var d, out bool hasTime)) return null;
-        return hasTime ? FormatDate(d) : d.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-    }
+    /// <summary>The stored form of a date with a time (as DateTime.Now gives it in text), or null for any other text:
+    /// a date alone (a title such as 2026/1/2) is stored as given.</summary>
+    public static string NormalizeDate(string text) => TryParseDate(text, out var d, out bool hasTime) && hasTime ? FormatDate(d) : null;
 
     public static string FormatDate(DateTime d) =>
         d.ToString(d.Millisecond != 0 ? "yyyy-MM-dd HH:mm:ss.fff" : "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);

@@ -6,7 +6,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Security;
-using System.Xml;
 
 namespace Lorvobex
 {
@@ -376,25 +375,7 @@ namespace Lorvobex
         /// <returns></returns>
         public static string XMLRead(string filePath, string nodeName)
         {
-            string XmlValue = "";
-            try
-            {
-                string xmlNode = nodeName;
-                string[] xmlNa = xmlNode.Split('.');
-                string xmlNodeName = xmlNa[0];
-                string xmlNodeKey = xmlNa[1];
-                XmlDocument xmldoc = new XmlDocument();
-
-                xmldoc.Load(HttpContext.Current.Server.MapPath(filePath));
-
-                XmlValue = xmldoc.SelectSingleNode(xmlNodeName).SelectSingleNode(xmlNodeKey).InnerText;
-            }
-            catch (Exception errmsg)
-            {
-                HttpContext.Current.Response.Write("读取XML出错<br/>" + errmsg.Message);
-                HttpContext.Current.Response.End();
-            }
-            return XmlValue;
+            return Lorvobex.Upgrade.LorvobexUpgrade.XmlRead(filePath, nodeName);
         }
         #endregion
 
@@ -407,23 +388,7 @@ namespace Lorvobex
         /// <param name="nodeValue">XML节点新值</param>
         public static void XMLUpdate(string filePath, string nodeName, string nodeValue)
         {
-            try
-            {
-                string xmlNode = nodeName;
-                string[] xmlNa = xmlNode.Split('.');
-                string xmlNodeName = xmlNa[0];
-                string xmlNodeKey = xmlNa[1];
-                XmlDocument xmldoc = new XmlDocument();
-
-                xmldoc.Load(HttpContext.Current.Server.MapPath(filePath));
-                xmldoc.SelectSingleNode(xmlNodeName).SelectSingleNode(xmlNodeKey).InnerText = nodeValue;
-                xmldoc.Save(HttpContext.Current.Server.MapPath(filePath));
-            }
-            catch (Exception errmsg)
-            {
-                HttpContext.Current.Response.Write("保存XML出错<br/>" + errmsg.Message);
-                HttpContext.Current.Response.End();
-            }
+            Lorvobex.Upgrade.LorvobexUpgrade.XmlUpdate(filePath, nodeName, nodeValue);
         }
         #endregion
 
@@ -672,8 +637,7 @@ namespace Lorvobex
         /// <returns></returns>
         public static int TimeDiffer(DateTime a, DateTime b)
         {
-            double seconds = (a - b).TotalSeconds;
-            return (int)Math.Max(-int.MaxValue, Math.Min(int.MaxValue, seconds));
+            return (int)(a - b).TotalSeconds;
         }
         #endregion
 
@@ -691,7 +655,6 @@ namespace Lorvobex
             {
                 return "";
             }
-            url = (url ?? "").Replace("\"", "%22");
             if (currentPage < 1) { currentPage = 1; }
             if (currentPage > pageCount) { currentPage = pageCount; }
             string result = "共" + pageCount + "页&nbsp;";

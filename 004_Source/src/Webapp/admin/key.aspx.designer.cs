@@ -3,6 +3,5 @@ namespace Lorvobex.Blog
     public partial class admin_key
     {
         protected global::System.Web.UI.WebControls.TextBox SN;
-        protected global::System.Web.UI.WebControls.Button Button1;
     }
 }

@@ -1819,15 +1819,7 @@ namespace Lorvobex.CMS
                 mPara = TagStr.Substring(TagStr.IndexOf("(") + 1, TagStr.IndexOf(")") - 11);
                 string[] mStr = mPara.Split(',');
                 int num = Convert.ToInt32(mStr[0].ToString());
-                string where = "";
-                if (mStr.Length > 1)
-                {
-                    int xPic = LorvobexFunction.ExportNumber(mStr[1].ToString(), 0);
-                    if (xPic == 1) { where = where + " and [IsPic]=1 "; }
-                    if (xPic == 2) { where = where + " and [IsPic]=0 "; }
-                }
-                string sqlKeys = SqlText(mKeys);
-                PageCount = ((int)LorvobexSqlHelper.ExecuteScalar("SELECT count(*) FROM [Lorvobex_Info] where (([IsAudit]=0 and [Title] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Intro] like '%" + sqlKeys + "%') or ([IsAudit]=0 and [Keywords] like '%" + sqlKeys + "%')) " + where) + num - 1) / num;
+                PageCount = (SearchCountNum(mKeys) + num - 1) / num;
             }
             catch
             {

@@ -6,6 +6,5 @@ namespace Lorvobex.Blog
         protected global::System.Web.UI.WebControls.TextBox Content;
         protected global::System.Web.UI.WebControls.TextBox ReplyContent;
         protected global::System.Web.UI.HtmlControls.HtmlTableCell ftitle;
-        protected global::System.Web.UI.WebControls.Button Button1;
     }
 }

@@ -7,7 +7,6 @@ namespace Lorvobex.Blog
         protected global::System.Web.UI.WebControls.TextBox Description;
         protected global::System.Web.UI.WebControls.TextBox LinkUrl;
         protected global::System.Web.UI.WebControls.Label Label1;
-        protected global::System.Web.UI.WebControls.Button Button1;
         protected global::System.Web.UI.HtmlControls.HtmlTableCell ftitle;
     }
 }

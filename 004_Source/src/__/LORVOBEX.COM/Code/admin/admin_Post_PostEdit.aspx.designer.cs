@@ -14,6 +14,5 @@ namespace Lorvobex.Blog
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl xispic;
         protected global::System.Web.UI.WebControls.Label OldPicPath;
         protected global::System.Web.UI.WebControls.Label Label2;
-        protected global::System.Web.UI.WebControls.Button Button1;
     }
 }
