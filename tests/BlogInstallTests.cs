@@ -19,9 +19,7 @@ public abstract class InstalledBlog : Site
         };
         if (testData) fields["CheckBox1"] = "on";
         Step4 = Postback("/Install/step4.aspx", "Button1", fields, client).Result;
-        try { Get("/Install/succeed.aspx", client).Wait(); }
-        catch (AggregateException) { }   // the page unloads the application, which may cut its own answer off
-        WaitForTheInstallerToGo();
+        FinishInstall(client);
     }
 }
 

@@ -18,9 +18,7 @@ public class InstalledGroup : Site
         {
             ["UserName"] = Founder, ["UserPass1"] = FounderPass, ["UserPass2"] = FounderPass, ["NickName"] = "创始人"
         }, client).Result;
-        try { Get("/Install/succeed.aspx", client).Wait(); }
-        catch (AggregateException) { }   // the page unloads the application, which may cut its own answer off
-        WaitForTheInstallerToGo();
+        FinishInstall(client);
     }
 }
 

@@ -83,13 +83,16 @@ public class Site : IDisposable
             ["SqlName"] = Name, ["SqlUsername"] = SqlUser, ["SqlPassword"] = password, ["SqlIP"] = "127.0.0.1," + SqlPort
         }, client);
 
-    /// <summary>Waits until the installer answers 404: succeed.aspx unloads the application in the background.</summary>
-    public void WaitForTheInstallerToGo()
+    /// <summary>Opens succeed.aspx, then waits until the installer answers 404: the page unloads the application in the
+    /// background, which may cut its own answer off, and requests sent meanwhile are dropped.</summary>
+    public void FinishInstall(HttpClient client)
     {
+        try { Get("/Install/succeed.aspx", client).Wait(); }
+        catch (AggregateException) { }
         for (int i = 0; i < 100; i++, Thread.Sleep(200))
         {
             try { if (new HttpClient { Timeout = TimeSpan.FromSeconds(2) }.GetAsync(Url("/Install/step3.aspx")).Result.StatusCode == HttpStatusCode.NotFound) return; }
-            catch (AggregateException) { }   // a request cut off or dropped while the old application unloads
+            catch (AggregateException) { }
         }
     }
 
