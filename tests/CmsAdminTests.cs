@@ -165,6 +165,14 @@ public class CmsAdminTests : IClassFixture<CmsSite>
     }
 
     [Fact]
+    public async Task GeneratingAllOnASiteWithNoArticleEndsAndWritesTheHomePage()
+    {
+        var client = await LoggedIn();
+        Assert.Contains("SetCompleted('InfoIndex.aspx')", await site.Get("/admin/Info/InfoIndex.aspx?create=1", client));
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync(site.Url("/"))).StatusCode);
+    }
+
+    [Fact]
     public async Task BacksUpOnceADayListsDownloadsAndDeletesTheBackup()
     {
         var client = await LoggedIn();

@@ -1366,7 +1366,7 @@ namespace Lorvobex.CMS
                 LorvobexProgressBar.beginProgress();
                 int w = 0;
                 int w1 = (int)LorvobexSqlHelper.ExecuteScalar("select count(*) from [Lorvobex_Info]");
-                LorvobexProgressBar.setProgress(Convert.ToString(w * 100 / w1), "正在清空垃圾文件");
+                LorvobexProgressBar.setProgress("0", "正在清空垃圾文件");
                 try
                 {
                     AllHtmlDelete();
@@ -1393,7 +1393,7 @@ namespace Lorvobex.CMS
                 dr1.Close();
                 dr1.Dispose();
 
-                LorvobexProgressBar.setProgress(Convert.ToString((w * 90) / w1), "正在创建栏目列表");
+                LorvobexProgressBar.setProgress("90", "正在创建栏目列表");
                 try
                 {
                     gHtmlColumn();                                              // 列表页--------------------------
@@ -1401,7 +1401,7 @@ namespace Lorvobex.CMS
                 catch
                 {
                 }
-                LorvobexProgressBar.setProgress(Convert.ToString((w * 99) / w1), "正在创建首页");
+                LorvobexProgressBar.setProgress("99", "正在创建首页");
                 try
                 {
                     HtmlIndex();                                                // 首页----------------------------
