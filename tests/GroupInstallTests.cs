@@ -49,6 +49,30 @@ public class GroupInstallerTests : IClassFixture<FreshGroup>
     }
 
     [Fact]
+    public async Task Step4StopsWithTheErrorWhenAScriptCannotRun()
+    {
+        var client = Site.NewClient();
+        var configs = new[] { "xml/dbconfig.config", "xml/webconfig.config" }.ToDictionary(f => f, f => File.ReadAllText(Path.Combine(site.Dir, f)));
+        var script = Path.Combine(site.Dir, "Install/sqlscript/setup2.sql");
+        File.Move(script, script + ".off");
+        try
+        {
+            await site.InstallDatabase(client);
+            var page = await site.Postback("/Install/step4.aspx", "Button1", new()
+            {
+                ["UserName"] = "founder@lorvobex.example", ["UserPass1"] = "admin888", ["UserPass2"] = "admin888", ["NickName"] = "founder"
+            }, client);
+            Assert.Contains("[FI_A05]", page);
+            Assert.DoesNotContain("SetCompleted('succeed.aspx')", page);
+        }
+        finally
+        {
+            File.Move(script + ".off", script);
+            foreach (var f in configs) File.WriteAllText(Path.Combine(site.Dir, f.Key), f.Value);
+        }
+    }
+
+    [Fact]
     public async Task UpgradeRefusesAWrongPassword()
     {
         var page = await site.Postback("/Upgrade.aspx", "Button1", new() { ["upass"] = "wrong" });

@@ -36,18 +36,20 @@ namespace Lorvobex.Group.Install
             string userpass = LorvobexInstall.MD5(UserPass1.Text.ToString());
             string nickname = LorvobexInstall.InputText(NickName.Text.ToString());
             String SqlStr = "insert into [Lorvobex_Users]([IsLocked],[UserType],[UserName],[UserPass],[NickName],[UserFace],[UserSign],[AddTime],[LoginIP],[LoginTime],[ViewCount],[TopicCount],[PostCount],[GroupCount],[IsExpert]) values(0,@UserType,@UserName,@UserPass,@NickName,'','网站创始人',@AddTime,@LoginIP,@LoginTime,0,0,0,0,0)";
-            SqlConnection con = new SqlConnection(Session["ConnectionString"].ToString());
-            con.Open();
-            SqlCommand cmd = new SqlCommand(SqlStr, con);
-            cmd.Parameters.AddWithValue("@UserType", superid.ToString());
-            cmd.Parameters.AddWithValue("@UserName", username ?? "");
-            cmd.Parameters.AddWithValue("@UserPass", userpass ?? "");
-            cmd.Parameters.AddWithValue("@NickName", nickname ?? "");
-            cmd.Parameters.AddWithValue("@AddTime", DateTime.Now.ToString());
-            cmd.Parameters.AddWithValue("@LoginIP", LorvobexInstall.GetClientIP() ?? "");
-            cmd.Parameters.AddWithValue("@LoginTime", DateTime.Now.ToString());
-            cmd.ExecuteNonQuery();
-            con.Close(); con.Dispose();
+            using (SqlConnection con = new SqlConnection(Session["ConnectionString"].ToString()))
+            {
+                con.Open();
+                SqlCommand cmd = new SqlCommand(SqlStr, con);
+                cmd.Parameters.AddWithValue("@UserType", superid.ToString());
+                cmd.Parameters.AddWithValue("@UserName", username ?? "");
+                cmd.Parameters.AddWithValue("@UserPass", userpass ?? "");
+                cmd.Parameters.AddWithValue("@NickName", nickname ?? "");
+                cmd.Parameters.AddWithValue("@AddTime", DateTime.Now.ToString());
+                cmd.Parameters.AddWithValue("@LoginIP", LorvobexInstall.GetClientIP() ?? "");
+                cmd.Parameters.AddWithValue("@LoginTime", DateTime.Now.ToString());
+                cmd.ExecuteNonQuery();
+                con.Close(); con.Dispose();
+            }
 
             //3.初始化分类数据库//
             LorvobexInstall.setProgress("39", "正在创建测试小组");

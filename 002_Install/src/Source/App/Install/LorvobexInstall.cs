@@ -30,8 +30,8 @@ namespace Lorvobex.Group.Install
                     File.Delete(filename); return true;
                 }
                 StreamReader sr = new StreamReader(filename); string content = sr.ReadToEnd(); sr.Close();
-                content = content + " ";
-                StreamWriter swf = new StreamWriter(filename, false); swf.Write(content); swf.Close();
+                //以追加方式打开只验证写入权限，不改写文件（改写 Web.config 会使站点重启）
+                StreamWriter swf = new StreamWriter(filename, true); swf.Close();
             }
             catch
             {
@@ -205,8 +205,10 @@ namespace Lorvobex.Group.Install
                     }
                 }
             }
-            catch
+            catch (Exception myerr)
             {
+                HttpContext.Current.Response.Write("[FI_A05]:<br/>" + myerr.Message);
+                HttpContext.Current.Response.End();
             }
         }
         #endregion
