@@ -38,10 +38,8 @@ namespace Lorvobex.Blog.Install
                 string testdata = strm0.ReadToEnd();
                 strm0.Close();
 
-                testdata += " ";
-
-                StreamWriter strm = new StreamWriter(filename, false);
-                strm.Write(testdata);
+                //以追加方式打开只验证写入权限，不改写文件（改写 Web.config 会使站点重启）
+                StreamWriter strm = new StreamWriter(filename, true);
                 strm.Close();
 
                 bresult = true;
@@ -228,8 +226,8 @@ namespace Lorvobex.Blog.Install
                 sr.Dispose();
             }
 
+            using (SqlConnection Connection2 = new SqlConnection(System.Web.HttpContext.Current.Session["ConnectionString"].ToString()))
             {
-                SqlConnection Connection2 = new SqlConnection(System.Web.HttpContext.Current.Session["ConnectionString"].ToString());
                 Connection2.Open();
                 {
                     SqlCommand Command2 = new SqlCommand(executesql, Connection2);

@@ -15,7 +15,7 @@ namespace Lorvobex.Blog.Install
 
         protected void Button1_Click(object sender, EventArgs e)
         {
-
+            if (Session["ConnectionString"] == null) { Response.Write("<script language='javascript'>alert('数据库连接失败');window.location.href='step3.aspx';</script>"); return; }
             LorvobexInstall.beginProgress();
             LorvobexInstall.setProgress("10", "正在创建数据库结构");
             LorvobexInstall.ExecuteSql("setup1.sql");
@@ -31,20 +31,22 @@ namespace Lorvobex.Blog.Install
             string executesql = "insert into [Lorvobex_Users]([IsLocked],[UserType],[UserName],[NickName],[UserPass],[UserFace],[UserSign],[AddTime],[LoginIP],[LoginTime],[ViewCount],[PostCount],[IsExpert],[VisitDir],[VisitUrl]) values(@IsLocked,@UserType,@UserName,@NickName,@UserPass,'','',@AddTime,@LoginIP,@LoginTime,0,0,0,'','')";
 
 
-            SqlConnection Connection2 = new SqlConnection(Session["ConnectionString"].ToString());
-            Connection2.Open();
-            SqlCommand Command2 = new SqlCommand(executesql, Connection2);
-            Command2.Parameters.AddWithValue("@IsLocked", Locked);
-            Command2.Parameters.AddWithValue("@UserType", userType);
-            Command2.Parameters.AddWithValue("@UserName", username);
-            Command2.Parameters.AddWithValue("@NickName", nickname);
-            Command2.Parameters.AddWithValue("@UserPass", userpass);
-            Command2.Parameters.AddWithValue("@AddTime", DateTime.Now);
-            Command2.Parameters.AddWithValue("@LoginIP", LorvobexInstall.GetClientIP() ?? "");
-            Command2.Parameters.AddWithValue("@LoginTime", DateTime.Now);
-            Command2.ExecuteNonQuery();
-            Connection2.Close();
-            Connection2.Dispose();
+            using (SqlConnection Connection2 = new SqlConnection(Session["ConnectionString"].ToString()))
+            {
+                Connection2.Open();
+                SqlCommand Command2 = new SqlCommand(executesql, Connection2);
+                Command2.Parameters.AddWithValue("@IsLocked", Locked);
+                Command2.Parameters.AddWithValue("@UserType", userType);
+                Command2.Parameters.AddWithValue("@UserName", username);
+                Command2.Parameters.AddWithValue("@NickName", nickname);
+                Command2.Parameters.AddWithValue("@UserPass", userpass);
+                Command2.Parameters.AddWithValue("@AddTime", DateTime.Now);
+                Command2.Parameters.AddWithValue("@LoginIP", LorvobexInstall.GetClientIP() ?? "");
+                Command2.Parameters.AddWithValue("@LoginTime", DateTime.Now);
+                Command2.ExecuteNonQuery();
+                Connection2.Close();
+                Connection2.Dispose();
+            }
 
             if (CheckBox1.Checked)
             {
