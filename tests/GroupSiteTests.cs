@@ -53,6 +53,13 @@ public class GroupSiteTests : IClassFixture<InstalledGroup>
         Directory.CreateDirectory(Path.Combine(site.Dir, "temp"));
         File.WriteAllText(Path.Combine(site.Dir, "temp/tgroup_136_137.tpack"),
             "<packfile><pid>tgroup</pid><fid>1.3.6</fid><tid>1.3.7</tid>" +
+            "<tfile><tpath>temp/tgroup_136_137_s.sql</tpath><tcontent>" + B64("insert into [Lorvobex_Missing]([Note]) values(N'升级');") + "</tcontent></tfile>" +
+            "</packfile>");
+        var failed = await site.Postback("/Upgrade.aspx", "Button1", new() { ["upass"] = "upgrade" });
+        Assert.Contains("数据库升级失败", failed);
+        Assert.Contains("<cversion>1.3.6</cversion>", File.ReadAllText(Path.Combine(site.Dir, "xml/upgrade.config")));
+        File.WriteAllText(Path.Combine(site.Dir, "temp/tgroup_136_137.tpack"),
+            "<packfile><pid>tgroup</pid><fid>1.3.6</fid><tid>1.3.7</tid>" +
             "<tfile><tpath>theme/default/upgrade.txt</tpath><tcontent>" + B64("1.3.7") + "</tcontent></tfile>" +
             "<tfile><tpath>temp/tgroup_136_137_s.sql</tpath><tcontent>" + B64("create table [Lorvobex_Notes]([NoteID] int IDENTITY(1,1) PRIMARY KEY,[Note] nvarchar(50));") + "</tcontent></tfile>" +
             "<tfile><tpath>temp/tgroup_136_137_d.sql</tpath><tcontent>" + B64("insert into [Lorvobex_Notes]([Note]) values(N'升级');") + "</tcontent></tfile>" +

@@ -477,15 +477,17 @@ namespace Lorvobex.Upgrade
                             try
                             {
                                    SqlCodeS = LorvobexUpgrade.SqlCodeRead("/temp/" + mPackFile + "_s.sql");
-                                   LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, SqlCodeS);
+                                   if (String.Compare(SqlCodeS, "") != 0)
+                                          LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, SqlCodeS);
  
                                    SqlCodeD = LorvobexUpgrade.SqlCodeRead("/temp/" + mPackFile + "_d.sql");
-                                   LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, SqlCodeD);
+                                   if (String.Compare(SqlCodeD, "") != 0)
+                                          LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, SqlCodeD);
+                                   UpdResult = true;
                             }
                             catch
                             {
                             }
-                            UpdResult = true;
                      }
                      catch (Exception errmsg)
                      {
@@ -701,11 +703,17 @@ namespace Lorvobex.Upgrade
                                                  {
                                                         bar_set("正在升级数据库......");
                                                         // 升级数据库
-                                                        LorvobexUpgrade.UpDataDb(PackFileName);
-                                                        // 更新当前信息
-                                                        bar_set("正在更新升级后的信息......");
-                                                        LorvobexUpgrade.XmlUpdate("/xml/upgrade.config", "ucf.cversion", mtid);
-                                                        bar_set("已成功升级到：<font color=\"#ff0000\">" + mtid + "</font>");
+                                                        if (LorvobexUpgrade.UpDataDb(PackFileName))
+                                                        {
+                                                               // 更新当前信息
+                                                               bar_set("正在更新升级后的信息......");
+                                                               LorvobexUpgrade.XmlUpdate("/xml/upgrade.config", "ucf.cversion", mtid);
+                                                               bar_set("已成功升级到：<font color=\"#ff0000\">" + mtid + "</font>");
+                                                        }
+                                                        else
+                                                        {
+                                                               bar_set("数据库升级失败！");
+                                                        }
                                                         upass.Visible = false;
                                                         Button1.Visible = false;
                                                  }
