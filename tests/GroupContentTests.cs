@@ -188,6 +188,14 @@ public class GroupContentTests : IClassFixture<InstalledGroup>
         Assert.Equal("新标题|摄影小组：摄影交流，旅行分享，摄影！|摄影,小组,旅行,交流,分享",
             Query($"select Title||'|'||Intro||'|'||Keywords from Lorvobex_Topics where TopicID={tid}"));
         Assert.Equal("摄影小组：摄影交流，旅行分享，摄影！", Query($"select Description from Lorvobex_Topics where TopicID={tid}"));
+
+        File.WriteAllText(Path.Combine(site.Dir, "xml/ext_tags.config"), "社区|小组|摄影|");
+        page = await site.Postback($"/admin/Group/TopicModify.aspx?Page=2&TopicID={tid}", "Button1", new()
+        {
+            ["Title"] = "新标题", ["Content"] = "<p>摄影小组</p>", ["Keywords"] = "", ["Description"] = ""
+        }, admin);
+        Assert.Contains("帖子修改成功", page);
+        Assert.Equal("小组,摄影", Query($"select Keywords from Lorvobex_Topics where TopicID={tid}"));
     }
 
     // Job 8

@@ -18,6 +18,7 @@ namespace Lorvobex
         //链接替换
         public static string LinksReplace(string mContent, string mFile = "/xml/ext_links.config", string mSql = "select * from [Lorvobex_Tags] where [TagName]=@TagName", bool mInput = false, string mDes = "Description")
         {
+            string mSource = mContent;
             try
             {
                 //暂存已有的链接
@@ -116,7 +117,7 @@ namespace Lorvobex
             }
             catch
             {
-                return mContent;
+                return mSource;
             }
         }
 
@@ -133,7 +134,7 @@ namespace Lorvobex
                 string mTags = HtmlRead(mFile).Trim();
                 if (mTags.Length > 1)
                 {
-                    string[] alltags = mTags.Split('|');
+                    string[] alltags = mTags.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                     int kkk = 0;
                     foreach (int i in KeyCount)
                     {
@@ -217,7 +218,7 @@ namespace Lorvobex
                 string mTags = HtmlRead("/xml/ext_tags.config").Trim();
                 if (mTags.Length > 1)
                 {
-                    string[] alltags = mTags.Split('|');
+                    string[] alltags = mTags.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                     int kkk = 0;
                     foreach (int i in KeyCount)
                     {
