@@ -248,19 +248,26 @@ namespace Lorvobex
                 return "";
             }
             string tags = "script|style|iframe|frame|frameset|object|embed|applet|meta|link|base";
-            s = Regex.Replace(s, @"<(" + tags + @")\b[^>]*>.*?</\1\s*>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            s = Regex.Replace(s, @"</?(" + tags + @")\b[^>]*>?", "", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"<[^>]+>", delegate (Match m)
+            string old;
+            // 重复过滤直到不再变化：去除后拼出的标记、解码后出现的事件属性也一并去除
+            do
             {
-                string tag = Regex.Replace(m.Value, @"[\s/]+on\w+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]*)", " ", RegexOptions.IgnoreCase);
-                string plain = HttpUtility.HtmlDecode(tag);
-                if (Regex.IsMatch(plain, @"(java|vb)\s*script\s*:|expression\s*\(", RegexOptions.IgnoreCase))
+                old = s;
+                s = Regex.Replace(s, @"<(" + tags + @")\b[^>]*>.*?</\1\s*>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                s = Regex.Replace(s, @"</?(" + tags + @")\b[^>]*>?", "", RegexOptions.IgnoreCase);
+                s = Regex.Replace(s, @"<[^>]+>", delegate (Match m)
                 {
-                    tag = Regex.Replace(plain, @"(java|vb)\s*script\s*:", "", RegexOptions.IgnoreCase);
-                    tag = Regex.Replace(tag, @"expression\s*\(", "(", RegexOptions.IgnoreCase);
-                }
-                return tag;
-            });
+                    string tag = Regex.Replace(m.Value, @"[\s/]+on\w+\s*=\s*(""[^""]*""|'[^']*'|[^\s>]*)", " ", RegexOptions.IgnoreCase);
+                    string plain = HttpUtility.HtmlDecode(tag);
+                    if (Regex.IsMatch(plain, @"(java|vb)\s*script\s*:|expression\s*\(", RegexOptions.IgnoreCase))
+                    {
+                        tag = Regex.Replace(plain, @"(java|vb)\s*script\s*:", "", RegexOptions.IgnoreCase);
+                        tag = Regex.Replace(tag, @"expression\s*\(", "(", RegexOptions.IgnoreCase);
+                    }
+                    return tag;
+                });
+            }
+            while (s != old);
             return s;
         }
         #endregion
