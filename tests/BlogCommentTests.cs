@@ -14,14 +14,15 @@ public class BlogCommentTests : IClassFixture<BlogWithTestData>
 
     Task<HttpClient> Login(string user = InstalledBlog.Founder, string pass = InstalledBlog.FounderPass) => site.AdminLogin(user, pass);
 
-    /// <summary>A visitor's browser that has loaded the captcha image; the code is the one scode.aspx keeps in the cookie vCode.</summary>
+    /// <summary>A visitor's browser that has loaded the captcha image; the code is the one scode.aspx keeps in the session
+    /// (Session["vCode"]), read through a page this test adds to its copy of the site.</summary>
     async Task<(HttpClient client, string code)> Visitor()
     {
-        var jar = new CookieContainer();
-        var client = new HttpClient(new HttpClientHandler { CookieContainer = jar });
+        var client = Site.NewClient();
         var image = await client.GetAsync(site.Url("/common/scode.aspx"));
         Assert.Equal("image/gif", image.Content.Headers.ContentType.MediaType);
-        return (client, jar.GetCookies(new Uri(site.Url("/")))["vCode"].Value);
+        File.WriteAllText(File_("/common/vcode.aspx"), "<%@ Page Language=\"C#\" %><%= Session[\"vCode\"] %>");
+        return (client, await site.Get("/common/vcode.aspx", client));
     }
 
     /// <summary>Posts a form as a browser does from the page at referer (null: no Referer).</summary>
@@ -78,10 +79,11 @@ public class BlogCommentTests : IClassFixture<BlogWithTestData>
     {
         var (visitor, code) = await Visitor();
         Assert.Contains("验证码错误！", await Comment(visitor, code + "x", "访客", "验证码不对"));
+        Assert.Contains("验证码错误！", await Comment(Site.NewClient(), "", "访客", "没有验证码"));
         Assert.Contains("请你填写评论！", await Comment(visitor, code, "访客", ""));
         Assert.Contains("提交错误！", await Comment(visitor, code, "访客", "没有来源", null));
         Assert.Contains("提交错误！", await Comment(visitor, code, "访客", "别的网站", "http://other.example/post/welcome.html"));
-        Assert.Equal(0L, site.Query("select count(*) from Lorvobex_Comments where Content in ('验证码不对','没有来源','别的网站')"));
+        Assert.Equal(0L, site.Query("select count(*) from Lorvobex_Comments where Content in ('验证码不对','没有验证码','没有来源','别的网站')"));
     }
 
     [Fact]
@@ -222,6 +224,7 @@ public class BlogCommentTests : IClassFixture<BlogWithTestData>
         Assert.Contains(">欢迎使用博客</a></h2>", await site.Get(Search("第一篇")));
         Assert.Contains("共找到 0 篇文章", await site.Get(Search("关于本博客")));
         Assert.Contains("<h2>搜索：R&amp;D</h2>", await site.Get(Search("R&D")));
+        Assert.Contains("<a href=\"search.aspx?wd=%e5%8d%9a%e5%ae%a2%3f+R%26D&pn=1\">上一页</a>", await site.Get(Search("博客? R&D") + "&pn=2"));
 
         var template = File_("/theme/default/template/search.html");
         var original = File.ReadAllText(template);
@@ -267,6 +270,7 @@ public class BlogCommentTests : IClassFixture<BlogWithTestData>
     {
         var (visitor, code) = await Visitor();
         Assert.Contains("验证码错误！", await Register(visitor, code + "x", "refused@blog.example", "被拒者"));
+        Assert.Contains("验证码错误！", await Register(Site.NewClient(), "", "refused@blog.example", "被拒者"));
         Assert.Contains("请输入正确的邮箱格式！", await Register(visitor, code, "refused", "被拒者"));
         Assert.Contains("邮箱已注册过！", await Register(visitor, code, InstalledBlog.Founder, "被拒者"));
         Assert.Equal(0L, site.Query("select count(*) from Lorvobex_Users where NickName='被拒者'"));

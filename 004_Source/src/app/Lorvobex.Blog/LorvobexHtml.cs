@@ -912,7 +912,7 @@ namespace Lorvobex.Blog
                 string mWhere = "[IsAudit]=0 and [CategoryID]<>0 and ([Title] like @wd or [Intro] like @wd)";
                 SqlParameter[] parms = new SqlParameter[] { new SqlParameter("@wd", "%" + key + "%") };
                 Result = HtmlRead(gThemePath + "template/search.html");                        // 读取模板
-                Result = HtmlQuery(Result, mWhere, "search.aspx?wd=" + HttpContext.Current.Server.UrlPathEncode(LorvobexFunction.OutputText(key)) + "&", page, parms);
+                Result = HtmlQuery(Result, mWhere, "search.aspx?wd=" + HttpUtility.UrlEncode(LorvobexFunction.OutputText(key)) + "&", page, parms);
                 Result = Result.Replace("{search:wd}", HttpUtility.HtmlEncode(LorvobexFunction.OutputText(key)));
                 Result = Result.Replace("{search:rt}", LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where " + mWhere, parms).ToString());
                 Result = Result.Replace("【■▲■】", "\n");

@@ -30,8 +30,8 @@ namespace Lorvobex.Blog
                 {
                     icode=Request["icode"].ToString().ToLower();
                 }
-                string vCode = Request.Cookies["vCode"].Value.ToString().ToLower();
-                if (String.Compare(icode, vCode) != 0)
+                string vCode = Convert.ToString(Session["vCode"]);
+                if (vCode == "" || String.Compare(icode, vCode) != 0)
                 {
                     Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，验证码错误！\\n');window.location.href='register.aspx';</script>");
                     Response.End();

@@ -55,11 +55,11 @@ namespace Lorvobex.Blog
             {
                 mcode=Request["mcode"].ToString();
             }
-            if (Request.Cookies["vCode"] != null)
+            if (Session["vCode"] != null)
             { 
-                vcode=Request.Cookies["vCode"].Value.ToString();
+                vcode=Session["vCode"].ToString();
             }
-            if (String.Compare(mcode, vcode) != 0)
+            if (vcode == "" || String.Compare(mcode, vcode) != 0)
             {
                 Response.Write("<script language='javascript'>alert('\\n验证码错误！\\n');window.location.href='javascript:history.go(-1)';</script>");
                 Response.End();
@@ -92,6 +92,11 @@ namespace Lorvobex.Blog
             if (Request["returnURL"] != null)
             {
                 iReturnURL = Request["returnURL"].ToString();
+                //只返回本站地址
+                if (!iReturnURL.StartsWith("/") || iReturnURL.StartsWith("//") || iReturnURL.StartsWith("/\\"))
+                {
+                    iReturnURL = "/";
+                }
             }
             //如为空则提示返回
             if (String.Compare("", iContent) == 0)
@@ -121,7 +126,7 @@ namespace Lorvobex.Blog
             //审核通过情况
             if (LorvobexHtml.gCommentAudit == 1)
             {
-                Response.Write("<script language='javascript'>alert('\\n谢谢您的评论,审核通过就会显示\\n');window.location.href='" + iReturnURL + "';</script>");
+                Response.Write("<script language='javascript'>alert('\\n谢谢您的评论,审核通过就会显示\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(iReturnURL) + "';</script>");
                 Response.End();
             }
             else
@@ -129,7 +134,7 @@ namespace Lorvobex.Blog
                 //更新文章
                 LorvobexHtml.HtmlPost(iPostID);
                 Random r = new Random();
-                Response.Write("<script language='javascript'>alert('\\n谢谢您的评论\\n');window.location.href='" + iReturnURL + "?" + r.Next() + "';</script>");
+                Response.Write("<script language='javascript'>alert('\\n谢谢您的评论\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(iReturnURL) + "?" + r.Next() + "';</script>");
                 Response.End();
             }
 

@@ -44,10 +44,7 @@ namespace Lorvobex.Blog
             {
                 return;
             }
-            HttpCookie ck = new HttpCookie("vCode");
-            ck.Value = checkCode.ToLower();
-            ck.Expires = DateTime.Now.AddDays(+1);
-            HttpContext.Current.Response.Cookies.Add(ck);
+            Session["vCode"] = checkCode.ToLower();
             Random random = new Random();
             Color[] colors = { Color.Red, Color.Green, Color.Blue, Color.Black, Color.Orange };
             string[] fonts = { "Arial", "Helvetica", "Times New Roman", "Times", "Georgia" };
