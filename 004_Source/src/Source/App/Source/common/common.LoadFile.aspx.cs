@@ -15,11 +15,12 @@ namespace Lorvobex.Blog
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            //检测安全性
+            //检测安全性（仅限登录后台的用户，且文件在站点目录内）
+            LorvobexSystem.security_ifrm();
             string[] iArray = { ".rar", ".doc", ".docx", ".zip", ".gif", ".png", ".jpg", ".bak", ".bzt" };
             string filePath = Server.MapPath(Request["filePath"].ToString());
             string sExt = filePath.Substring(filePath.LastIndexOf("."), filePath.Length - filePath.LastIndexOf("."));
-            if (Array.IndexOf<string>(iArray, sExt) < 0)
+            if (Array.IndexOf<string>(iArray, sExt) < 0 || !Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(Server.MapPath("/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
             {
                 System.Web.HttpContext.Current.Response.Write("security error");
                 System.Web.HttpContext.Current.Response.End();
@@ -46,7 +47,7 @@ namespace Lorvobex.Blog
                     }
                     if (!range.EndsWith("-"))
                     {
-                        endPosition = long.Parse(range.Substring(range.IndexOf('-') + 1));
+                        endPosition = Math.Min(long.Parse(range.Substring(range.IndexOf('-') + 1)), oFileInfo.Length - 1);
                     }
                 }
                 Response.AppendHeader("Content-Range", "bytes " + startPosition.ToString() + "-" + endPosition.ToString() + "/" + oFileInfo.Length.ToString());
