@@ -35,9 +35,12 @@ public class BlogPostTests : IClassFixture<BlogWithTestData>
     {
         var admin = await Login();
         File.WriteAllText(File_("/xml/ext_tags.config"), "摄影|旅行");
+        site.Query("insert into Lorvobex_Attachments(UserID,PostID,AttPath,AttName) values(1,1,'/upfile/att/old.zip','old.zip'),(1,0,'/upfile/att/new.zip','new.zip')");
         var page = await AddPost(admin, "去海边", "seaside", "<p>这次旅行去了海边，旅行很愉快。</p>", picture: Png);
         Assert.Contains("\"文章添加\"操作成功", page);
         var id = PostID("去海边");
+        Assert.Equal(1L, site.Query("select PostID from Lorvobex_Attachments where AttName='old.zip'"));
+        Assert.Equal(id, site.Query("select PostID from Lorvobex_Attachments where AttName='new.zip'"));
         var pic = (string)site.Query("select PicPath from Lorvobex_Posts where PostID=" + id);
         Assert.Matches(@"^/upfile/syspic/\d{6}/\d+cut\.png$", pic);
         Assert.True(File.Exists(File_(pic)));
@@ -144,6 +147,8 @@ public class BlogPostTests : IClassFixture<BlogWithTestData>
         var page = await site.Get("/admin/Post/pSearch.aspx?skey=Portland", admin);
         Assert.Contains("独一无二的<font color=\"#FF0000\">Portland</font>", page);
         Assert.DoesNotContain("欢迎使用博客", page);
+        await AddPost(admin, "Why? It's Portland", "whyrain", "<p>x</p>");
+        Assert.Contains("iurl('PostEdit.aspx?skey=Why%3f+It%27s&Page=1&PostID=", await site.Get("/admin/Post/pSearch.aspx?skey=" + Uri.EscapeDataString("Why? It's"), admin));
         Assert.Contains("请输入关键词！", await site.Get("/admin/Post/pSearch.aspx", admin));
         await site.Get("/admin/Post/pSearch.aspx?skey=Portland&Page=1&PostID=" + id + "&IsElite=1", admin);
         Assert.Equal(1L, site.Query("select IsElite from Lorvobex_Posts where PostID=" + id));

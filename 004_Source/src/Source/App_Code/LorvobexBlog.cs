@@ -285,7 +285,7 @@ namespace Lorvobex.Blog
                 int nid = 1;
                 if (HttpContext.Current.Request.Cookies["tUser"] != null) { nid = Convert.ToInt32(HttpContext.Current.Request.Cookies["tUser"]["tUserID"].ToString()); }
                 int sLastID = (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select top 1 [PostID] from [Lorvobex_Posts] where [UserID]=" + nid + " order by [PostID] DESC", null);
-                LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Attachments] set [PostID]=" + sLastID + " where [UserID]=" + nid, null);
+                LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Attachments] set [PostID]=" + sLastID + " where [UserID]=" + nid + " and [PostID]=0", null);
             }
             catch (Exception ex) { HttpContext.Current.Response.Write("D05<br/>" + ex.Message.ToString()); HttpContext.Current.Response.End(); }
         }
@@ -583,17 +583,17 @@ namespace Lorvobex.Blog
                     Html = Html + "<td class=\"srow\" >";
                     if (nType == 7)
                     {
-                        Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:itip('确定要删除该日记？','?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&Page=" + currentPage + "&delID=" + sdr["PostID"].ToString() + "');return false;\" >删除</a>";
-                        Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('PostEdit.aspx?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "');return false;\" >编辑</a>";
+                        Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:itip('确定要删除该日记？','?skey=" + HttpUtility.UrlEncode(mkey) + "&Page=" + currentPage + "&delID=" + sdr["PostID"].ToString() + "');return false;\" >删除</a>";
+                        Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('PostEdit.aspx?skey=" + HttpUtility.UrlEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "');return false;\" >编辑</a>";
                     }
                     else
                     {
-                        Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:itip('确定要删除该日记？','?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&Page=" + currentPage + "&delID=" + sdr["PostID"].ToString() + "');return false;\" >删除</a>";
-                        if (Convert.ToInt32(sdr["IsTop"].ToString()) == 1) { Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "&IsTop=0');\" >取消置顶</a>&nbsp;&nbsp;"; }
-                        else { Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "&IsTop=1');\" >设为置顶</a>&nbsp;&nbsp;"; }
-                        if (Convert.ToInt32(sdr["IsElite"].ToString()) == 1) { Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "&IsElite=0');\" >取消推荐</a>&nbsp;&nbsp;"; }
-                        else { Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "&IsElite=1');\" >设为推荐</a>&nbsp;&nbsp;"; }
-                        Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('PostEdit.aspx?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "');return false;\" >编辑</a>";
+                        Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:itip('确定要删除该日记？','?skey=" + HttpUtility.UrlEncode(mkey) + "&Page=" + currentPage + "&delID=" + sdr["PostID"].ToString() + "');return false;\" >删除</a>";
+                        if (Convert.ToInt32(sdr["IsTop"].ToString()) == 1) { Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?skey=" + HttpUtility.UrlEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "&IsTop=0');\" >取消置顶</a>&nbsp;&nbsp;"; }
+                        else { Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?skey=" + HttpUtility.UrlEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "&IsTop=1');\" >设为置顶</a>&nbsp;&nbsp;"; }
+                        if (Convert.ToInt32(sdr["IsElite"].ToString()) == 1) { Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?skey=" + HttpUtility.UrlEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "&IsElite=0');\" >取消推荐</a>&nbsp;&nbsp;"; }
+                        else { Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('?skey=" + HttpUtility.UrlEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "&IsElite=1');\" >设为推荐</a>&nbsp;&nbsp;"; }
+                        Html = Html + "<a href=\"javascript:igoto();\" onClick=\"javascript:iurl('PostEdit.aspx?skey=" + HttpUtility.UrlEncode(mkey) + "&Page=" + currentPage + "&PostID=" + sdr["PostID"].ToString() + "');return false;\" >编辑</a>";
                     }
                     Html = Html + "</td>";
                     Html = Html + "</tr>\r\n";
@@ -602,7 +602,7 @@ namespace Lorvobex.Blog
                 sdr.Dispose();
                 Html = Html + "<tr>";
                 Html = Html + "<td colspan=\"6\" class=\"spage\">";
-                Html = Html + LorvobexFunction.PageShow("?skey=" + HttpContext.Current.Server.UrlPathEncode(mkey) + "&", sContPage, currentPage);
+                Html = Html + LorvobexFunction.PageShow("?skey=" + HttpUtility.UrlEncode(mkey) + "&", sContPage, currentPage);
                 Html = Html + "</td>";
                 Html = Html + "</tr>\r\n";
                 Html = Html + "</table>\r\n";

@@ -15,7 +15,7 @@ namespace Lorvobex.Blog
             string gAdminPath = LorvobexFunction.XMLRead(@"/xml/webconfig.config", "configuration.AdminPath");
             string sOut = "";
             //如果是登录的直接进后台
-            if (System.Web.HttpContext.Current.Request.Cookies["tUser"] != null)
+            if (System.Web.HttpContext.Current.Request.Cookies["tUser"] != null && Request.Cookies["tGUID"] != null)
             {
                 sOut = "<a href=\"/" + gAdminPath + "/main.aspx?id=" + Request.Cookies["tGUID"].Value.ToString() + "\"  target=\"_blank\">后台管理</a><a href=\"/" + gAdminPath + "/sysQuit.aspx\" >退出</a>";
             }

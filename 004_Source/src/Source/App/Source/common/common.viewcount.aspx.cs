@@ -21,7 +21,7 @@ namespace Lorvobex.Blog
             {
                 iViewCount = iViewCount+1;
                 Response.Write("document.write(\"" + iViewCount + "\");");
-                LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Posts] set [ViewCount]=" + iViewCount + " where [PostID]=" + iID, null);
+                LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Posts] set [ViewCount]=[ViewCount]+1 where [PostID]=" + iID, null);
             }
             else
             {
