@@ -316,5 +316,9 @@ public class BlogAdminTests : IClassFixture<BlogWithoutTestData>
         }, admin);
         Assert.Contains("模板编辑成功", page);
         Assert.Equal("<h1>{site:title}</h1>", File.ReadAllText(Path.Combine(dir, "t20.html")));
+        Assert.DoesNotContain("DbPassword", await site.Get("/admin/System/TemplateEdit.aspx?tPath=/xml/dbconfig.config", admin));
+        File.WriteAllText(Path.Combine(site.Dir, "t20.html"), "<p>x</p>");
+        Assert.Contains("模板路径错误", await site.Postback("/admin/System/TemplateEdit.aspx?tPath=/t20.html", "Button1", new() { ["TemplateContent"] = "<p>y</p>" }, admin));
+        Assert.Equal("<p>x</p>", File.ReadAllText(Path.Combine(site.Dir, "t20.html")));
     }
 }

@@ -5,6 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
+using System.IO;
 
 namespace Lorvobex.Blog
 {
@@ -29,10 +30,11 @@ namespace Lorvobex.Blog
                 {
                     tPath = Request["tPath"].ToString();
                 }
+                TemplateCheck(ThemePath, tPath);
 
                 ftitle.InnerHtml = "模板编辑&nbsp;&nbsp;<a  href=\"javascript:igoto();\""
                                  + " onClick=\"javascript:iurl('TemplateShow.aspx?tPath=" + ThemePath + "');\" >返回管理</a>";
-                fPath.InnerHtml = tPath;
+                fPath.InnerHtml = HttpUtility.HtmlEncode(tPath);
                 TemplateContent.Text = LorvobexSystem.TemplateRead(tPath);
             }
         }
@@ -45,12 +47,26 @@ namespace Lorvobex.Blog
             {
                 tPath = Request["tPath"].ToString();
             }
+            TemplateCheck(ThemePath, tPath);
 
             string content = TemplateContent.Text.ToString();
             LorvobexSystem.FileCreate(content, tPath);
 
             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板编辑成功！\\n');"
                          + "window.location.href='TemplateShow.aspx?tPath=" + ThemePath + "';</script>");
+        }
+
+        //只能编辑当前主题模板目录下的html、css文件
+        private void TemplateCheck(string ThemePath, string tPath)
+        {
+            string folder = Path.GetFullPath(Server.MapPath(ThemePath + "template/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string ext = Path.GetExtension(tPath).ToLower();
+            if (!Path.GetFullPath(Server.MapPath(tPath)).StartsWith(folder) || (ext != ".html" && ext != ".css"))
+            {
+                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板路径错误！\\n');"
+                             + "window.location.href='TemplateShow.aspx?tPath=" + ThemePath + "';</script>");
+                Response.End();
+            }
         }
     }
 }
