@@ -278,6 +278,9 @@ public class BlogAdminTests : IClassFixture<BlogWithoutTestData>
         await site.Get("/admin/System/ThemeShow.aspx?qThemePath=/theme/default/", admin);
         await site.Get("/admin/System/ThemeShow.aspx?delThemePath=/theme/t19/", admin);
         Assert.False(Directory.Exists(Path.Combine(site.Dir, "theme/t19")));
+        Directory.CreateDirectory(Path.Combine(site.Dir, "upfile/t19"));
+        Assert.Contains("这不是主题目录", await site.Get("/admin/System/ThemeShow.aspx?delThemePath=/upfile/t19/", admin));
+        Assert.True(Directory.Exists(Path.Combine(site.Dir, "upfile/t19")));
         Assert.Contains("<ThemePath>/theme/default/</ThemePath>", File.ReadAllText(Path.Combine(site.Dir, "xml/webconfig.config")));
         Assert.Equal("security error", await site.Get("/common/LoadFile.aspx?filePath=/xml/dbconfig.config", admin));
     }

@@ -36,6 +36,11 @@ namespace Lorvobex.Blog
 
             if (Request["delThemePath"] != null)
             {
+                if (LorvobexSystem.ThemeFolder(Request["delThemePath"].ToString()) == "")
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，这不是主题目录！\\n');window.location.href='ThemeShow.aspx';</script>");
+                    Response.End();
+                }
                 LorvobexFunction.FolderDelete(Request["delThemePath"].ToString());
 
                 Response.Redirect("ThemeShow.aspx");

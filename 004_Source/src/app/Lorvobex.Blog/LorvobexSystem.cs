@@ -517,9 +517,15 @@ namespace Lorvobex.Blog
 				XmlDoc.XmlResolver=null;
 				XmlDoc.Load(HttpContext.Current.Server.MapPath(mPackPath));
 				string themePath=LorvobexFunction.XMLRead(mPackPath, "themefile.id");
+				string themeFolder=ThemeFolder("/theme/"+themePath+"/");
 				XmlNodeList xnlist=XmlDoc.SelectNodes("/themefile/tfile");
 				foreach(XmlNode xn in xnlist)
 				{
+					//文件须在主题目录之内
+					if(themeFolder==""||!Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/"+themePath+"/"+xn["tpath"].InnerText)).StartsWith(themeFolder))
+					{
+						return false;
+					}
 					BinaryToFile("/theme/"+themePath+"/"+xn["tpath"].InnerText,xn["tcontent"].InnerText.ToString());
 				}
 				ResultB=true;
@@ -530,6 +536,13 @@ namespace Lorvobex.Blog
 				HttpContext.Current.Response.End();
 			}
 			return ResultB;
+		}
+		//主题目录（/theme/下一级目录）的物理路径，不是主题目录返回空
+		public static string ThemeFolder(string mThemePath)
+		{
+			string root=Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/")).TrimEnd(Path.DirectorySeparatorChar);
+			string folder=Path.GetFullPath(HttpContext.Current.Server.MapPath(mThemePath)).TrimEnd(Path.DirectorySeparatorChar);
+			return string.Compare(Path.GetDirectoryName(folder),root)==0 ? folder+Path.DirectorySeparatorChar : "";
 		}
 		#region Function
 		public static FileInfo[] GetFilelist(string filePath)
