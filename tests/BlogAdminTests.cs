@@ -57,11 +57,15 @@ public class BlogAdminTests : IClassFixture<BlogWithoutTestData>
     }
 
     [Fact]
-    public async Task FrameAndItsPagesRefuseAWrongIdOrMissingCookies()
+    public async Task FrameAndItsPagesRefuseAWrongIdMissingCookiesOrCookiesWithoutALogin()
     {
         var (client, _, _) = await Login(Founder, FounderPass);
         Assert.Contains("alert(\"security error\")", await site.Get("/admin/main.aspx?id=0", client));
         Assert.Contains("alert(\"security error\")", await site.Get("/admin/System/UserShow.aspx", Site.NewClient()));
+        var cookies = new HttpClient(new HttpClientHandler { UseCookies = false });
+        cookies.DefaultRequestHeaders.Add("Cookie", "tUser=tUserID=1; tGUID=0");
+        Assert.Contains("alert(\"security error\")", await site.Get("/admin/main.aspx?id=0", cookies));
+        Assert.Contains("alert(\"security error\")", await site.Get("/admin/System/UserShow.aspx", cookies));
     }
 
     [Fact]

@@ -135,6 +135,8 @@ namespace Lorvobex.Blog
 				HC.Value=aGUID;
 				HC.Expires = DateTime.Now.AddDays(1);
 				HttpContext.Current.Response.Cookies.Add(HC);
+				//服务器端保存，用于后台校验
+				HttpContext.Current.Session["tGUID"]=aGUID;
 			}
 			catch(Exception ex)
 			{
@@ -167,7 +169,7 @@ namespace Lorvobex.Blog
 					HttpContext.Current.Response.End();
 				}
 				string id=HttpContext.Current.Request["id"].ToString();
-				if(string.Compare(id,HttpContext.Current.Request.Cookies["tGUID"].Value.ToString())!=0)
+				if(HttpContext.Current.Session["tGUID"]==null||string.Compare(id,HttpContext.Current.Session["tGUID"].ToString())!=0)
 				{
 					HttpContext.Current.Response.Write("<script type=\"text/javascript\">alert(\"security error\");window.location.href=\"Default.aspx\";</script>");
 					HttpContext.Current.Response.End();
@@ -189,7 +191,7 @@ namespace Lorvobex.Blog
 					HttpContext.Current.Response.Write("<script language='javascript'>alert(\"security error\");parent.location.reload();window.location.href='../Default.aspx';</script>");
 					HttpContext.Current.Response.End();
 				}
-				if(HttpContext.Current.Request.Cookies["tGUID"]==null)
+				if(HttpContext.Current.Request.Cookies["tGUID"]==null||HttpContext.Current.Session["tGUID"]==null||string.Compare(HttpContext.Current.Request.Cookies["tGUID"].Value,HttpContext.Current.Session["tGUID"].ToString())!=0)
 				{
 					HttpContext.Current.Response.Write("<script language='javascript'>alert(\"security error\");parent.location.reload();window.location.href='../Default.aspx';</script>");
 					HttpContext.Current.Response.End();
