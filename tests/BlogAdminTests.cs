@@ -195,6 +195,9 @@ public class BlogAdminTests : IClassFixture<BlogWithoutTestData>
         var face = (string)site.Query("select UserFace from Lorvobex_Users where UserName='d┱or┱a@blog.example'");
         Assert.True(File.Exists(site.Dir + face));
         Assert.Contains("<span id=\"OldUserFace\">" + face + "</span>", await site.Get("/admin/System/Profile.aspx", client));
+        Assert.Contains("头像只能上传", await site.Upload("/admin/System/Profile.aspx", "Button1", new() { ["UserSign"] = "" },
+            new() { ["FileUpload1"] = ("notes.txt", "notes"u8.ToArray()) }, client));
+        Assert.Equal(face, site.Query("select UserFace from Lorvobex_Users where UserName='d┱or┱a@blog.example'"));
         Assert.Contains("id=\"LeftMenu\"", (await Login("dora@blog.example", "dora5678")).page);
         Assert.Contains("密码不正确", (await Login("dora@blog.example", "dora1234", "10.0.0.15")).page);
     }

@@ -59,6 +59,11 @@ namespace Lorvobex.Blog
 
             if (FileUpload1.HasFile)
             {
+                if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".gif", ".png", ".bmp" }, System.IO.Path.GetExtension(FileUpload1.FileName).ToLower()) < 0)
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n头像只能上传jpg、gif、png、bmp图片！\\n');window.location.href='Profile.aspx';</script>");
+                    Response.End();
+                }
                 try
                 {
                     string fileName = "/upfile/user_face_original/" + LorvobexFunction.GetFileName(FileUpload1.FileName);
@@ -75,6 +80,7 @@ namespace Lorvobex.Blog
                 }
                 catch
                 {
+                    UserFace = OldFace;
                 }
             }
             else

@@ -51,6 +51,11 @@ namespace Lorvobex.Blog
 
             if (FileUpload1.HasFile)
             {
+                if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".gif", ".png", ".bmp" }, System.IO.Path.GetExtension(FileUpload1.FileName).ToLower()) < 0)
+                {
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n头像只能上传jpg、gif、png、bmp图片！\\n');window.location.href='UserEdit.aspx?Page=" + Page + "&UserID=" + UserID + "';</script>");
+                    Response.End();
+                }
                 try
                 {
                     //上传图片
@@ -68,7 +73,7 @@ namespace Lorvobex.Blog
                     LorvobexFunction.FileDelete(OldUserFace0);
                     LorvobexFunction.FileDelete(OldUserFace0.Replace("/user_face/", "/user_face_original/"));
                 }
-                catch { }
+                catch { UserFace0 = OldUserFace0; }
             }
             else
             {
