@@ -38,17 +38,17 @@ namespace Lorvobex.Blog
             if (Request["delID"] != null)
             {
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "delete from [Lorvobex_Posts] where [PostID] in (" + IdList(Request["delID"].ToString()) + ")");
-                Response.Redirect("pSearch.aspx?skey=" + Server.UrlPathEncode(skey) + "&Page=" + page);
+                Response.Redirect("pSearch.aspx?skey=" + HttpUtility.UrlEncode(skey) + "&Page=" + page);
             }
             if (Request["IsElite"] != null)
             {
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Posts] set [IsElite]=" + Convert.ToInt32(Request["IsElite"].ToString()) + " where [PostID] in (" + IdList(Request["PostID"].ToString()) + ")");
-                Response.Redirect("pSearch.aspx?skey=" + Server.UrlPathEncode(skey) + "&Page=" + page);
+                Response.Redirect("pSearch.aspx?skey=" + HttpUtility.UrlEncode(skey) + "&Page=" + page);
             }
             if (Request["IsTop"] != null)
             {
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Posts] set [IsTop]=" + Convert.ToInt32(Request["IsTop"].ToString()) + " where [PostID] in (" + IdList(Request["PostID"].ToString()) + ")");
-                Response.Redirect("pSearch.aspx?skey=" + Server.UrlPathEncode(skey) + "&Page=" + page);
+                Response.Redirect("pSearch.aspx?skey=" + HttpUtility.UrlEncode(skey) + "&Page=" + page);
             }
         }
 

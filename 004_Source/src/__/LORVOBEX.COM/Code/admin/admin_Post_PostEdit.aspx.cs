@@ -54,7 +54,7 @@ namespace Lorvobex.Blog
 					this.ftitle.InnerHtml = "编辑文章&nbsp;&nbsp;<a  href=\"javascript:igoto();\" onClick=\"javascript:iurl('PostShow.aspx?Page=" + page + "');\" >返回管理</a>";
 				}
 				else{
-					this.ftitle.InnerHtml = "编辑文章&nbsp;&nbsp;<a  href=\"javascript:igoto();\" onClick=\"javascript:iurl('pSearch.aspx?skey=" + Server.UrlPathEncode(skey) + "&Page=" + page + "');\" >返回管理</a>";
+					this.ftitle.InnerHtml = "编辑文章&nbsp;&nbsp;<a  href=\"javascript:igoto();\" onClick=\"javascript:iurl('pSearch.aspx?skey=" + HttpUtility.UrlEncode(skey) + "&Page=" + page + "');\" >返回管理</a>";
 				}
 			}
 		}
@@ -193,7 +193,7 @@ namespace Lorvobex.Blog
 				Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"文章编辑\"操作成功！\\n');window.location.href='PostShow.aspx?Page=" + page + "';</script>");
 			}
 			else{
-				Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"文章编辑\"操作成功！\\n');window.location.href='pSearch.aspx?skey=" + Server.UrlPathEncode(skey) + "&Page=" + page + "';</script>");
+				Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"文章编辑\"操作成功！\\n');window.location.href='pSearch.aspx?skey=" + HttpUtility.UrlEncode(skey) + "&Page=" + page + "';</script>");
 			}
 		}
 	}
