@@ -47,6 +47,7 @@ namespace Lorvobex.Blog
                 if (Convert.ToInt32(dr["IsLocked"].ToString()) == 1)
                 {
                     HttpContext.Current.Response.Write("<script type=\"text/javascript\">alert(\"帐号审核中，请耐心等待或联系管理员！\");window.location.href=\"/\";</script>");
+                    dr.Close();
                     HttpContext.Current.Response.End();
                     return;
                 }
@@ -60,6 +61,7 @@ namespace Lorvobex.Blog
                     if (string.Compare(dr["UserPass"].ToString(), xUserPass) == 0)
                     {
                         LorvobexSystem.LoginSuccess(Convert.ToInt32(dr["UserID"].ToString()), xUserName, CheckBox1.Checked);
+                        dr.Close();
                         Response.Redirect("main.aspx?id=" + LorvobexSystem.LoginGUID());
                     }
                     else

@@ -244,12 +244,13 @@ namespace Lorvobex.Blog
         public static string GetUpgrade(string cPV)
         {
             string mReturn = "";
+            WebResponse wResponse = null;
             try
             {
                 string returnUrl = "";
                 string mUrl = "http://www.lorvobex.example/UpdatePack/pack_list.txt";
                 WebRequest wRequest = WebRequest.Create(mUrl);
-                WebResponse wResponse = wRequest.GetResponse();
+                wResponse = wRequest.GetResponse();
                 Stream stream = wResponse.GetResponseStream();
                 StreamReader streamReader = new StreamReader(stream, System.Text.Encoding.Default);
                 StringBuilder str = new StringBuilder();
@@ -272,6 +273,10 @@ namespace Lorvobex.Blog
             }
             catch
             {
+                if (wResponse != null)
+                {
+                    wResponse.Close();
+                }
             }
             return mReturn;
         }

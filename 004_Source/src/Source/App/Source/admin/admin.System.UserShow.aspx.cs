@@ -35,13 +35,13 @@ namespace Lorvobex.Blog
                 Response.Redirect("UserShow.aspx?page=" + iPage);
             }
             //审核通过
-            if (Request["IsExpert"] != null)
+            if (Request["IsExpert"] != null && Request["UserID"] != null)
             {
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Users] set [IsExpert]=" + Convert.ToInt32(Request["IsExpert"].ToString()) + " where [UserID] in ("+IdList(Request["UserID"].ToString())+")", null);
                 Response.Redirect("UserShow.aspx?page=" + iPage);
             }
             //锁定
-            if (Request["IsLocked"] != null)
+            if (Request["IsLocked"] != null && Request["UserID"] != null)
             {
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "update [Lorvobex_Users] set [IsLocked]=" + Convert.ToInt32(Request["IsLocked"].ToString()) + " where [UserID] in (" + IdList(Request["UserID"].ToString()) + ")", null);
                 Response.Redirect("UserShow.aspx?page=" + iPage);        
