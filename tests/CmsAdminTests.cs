@@ -80,8 +80,16 @@ public class CmsAdminTests : IClassFixture<CmsSite>
     public async Task AdminPagesRefuseAVisitorAndAWrongFrameID()
     {
         Assert.Contains("alert(\"security error\");window.location.href='/admin/Default.aspx'", await site.Get("/admin/System/AdminShow.aspx", Site.NewClient()));
-        var client = await LoggedIn();
+        var jar = new CookieContainer();
+        var client = new HttpClient(new HttpClientHandler { CookieContainer = jar });
+        Assert.Contains("id=\"LeftMenu\"", await Login(client));
         Assert.Contains("alert(\"security error\")", await site.Get("/admin/main.aspx?id=0123456789abcdef0123456789abcdef", client));
+        // the browser closed and opened again: its session ended, the day-long cookies remain
+        var reopened = new CookieContainer();
+        foreach (Cookie c in jar.GetAllCookies()) if (c.Name != "ASP.NET_SessionId") reopened.Add(c);
+        var browser = new HttpClient(new HttpClientHandler { CookieContainer = reopened });
+        Assert.Contains("alert(\"security error\")", await site.Get("/admin/System/AdminShow.aspx", browser));
+        Assert.Contains("alert(\"security error\")", await site.Get("/admin/main.aspx?id=" + jar.GetCookies(new Uri(site.Url("/")))["SecurityID"].Value, browser));
     }
 
     [Fact]
@@ -184,6 +192,11 @@ public class CmsAdminTests : IClassFixture<CmsSite>
         Assert.Contains("iurl('/common/LoadFile.aspx?filePath=" + file + "')", list);
         Assert.Equal(File.ReadAllBytes(site.Dir + file), await client.GetByteArrayAsync(site.Url("/common/LoadFile.aspx?filePath=" + file)));
         Assert.Equal("security error", await site.Get("/common/LoadFile.aspx?filePath=/xml/dbconfig.config", client));
+        Assert.Contains("alert(\"security error\")", await site.Get("/common/LoadFile.aspx?filePath=" + file, Site.NewClient()));
+        var range = new HttpRequestMessage(HttpMethod.Get, site.Url("/common/LoadFile.aspx?filePath=" + file));
+        range.Headers.Range = new System.Net.Http.Headers.RangeHeaderValue(0, new FileInfo(site.Dir + file).Length + 10000);
+        using (var cut = new CancellationTokenSource(TimeSpan.FromSeconds(30)))
+            Assert.Equal(File.ReadAllBytes(site.Dir + file), await (await client.SendAsync(range, cut.Token)).Content.ReadAsByteArrayAsync(cut.Token));
         var id = site.Query("select DbID from Lorvobex_Databases");
         Assert.DoesNotContain("LoadFile.aspx", await site.Get("/admin/System/SDatabase.aspx?delID=" + id, client));
         Assert.False(File.Exists(site.Dir + file));

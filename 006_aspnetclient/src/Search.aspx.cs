@@ -90,6 +90,7 @@ namespace Lorvobex.CMS
             SqlDataReader Lorvobex_Online_Reader = LorvobexSqlHelper.ExecuteReader("SELECT * FROM [Lorvobex_Online] where [AdminName]='" + LorvobexFunction.InputText(Request.Cookies["tAdmin"]["AdminName"].ToString()) + "' and [OSessionID]='" + Request.Cookies["tAdmin"]["SessionID"].ToString() + "'");
             if (!Lorvobex_Online_Reader.Read())
             {//安全验证
+                Lorvobex_Online_Reader.Close();
                 System.Web.HttpContext.Current.Response.Write("security error");
                 System.Web.HttpContext.Current.Response.End();
             }
@@ -98,6 +99,7 @@ namespace Lorvobex.CMS
                 int TimeAmount = Math.Abs(LorvobexFunction.TimeDiffer(DateTime.Now,(DateTime)Lorvobex_Online_Reader["UpdateTime"] ));
                 if (TimeAmount > 3000)
                 {
+                    Lorvobex_Online_Reader.Close();
                     System.Web.HttpContext.Current.Response.Write("security error");
                     System.Web.HttpContext.Current.Response.End();
                 }
@@ -123,6 +125,7 @@ namespace Lorvobex.CMS
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            LorvobexSystem.security_ifrm();
             string[] checklh=new string[8];
             checklh[0] = ".rar";
             checklh[1] = ".doc";
@@ -135,7 +138,7 @@ namespace Lorvobex.CMS
             string[] aryEx = checklh;
             string serverPath = Server.MapPath(Request["filePath"].ToString());
             string ex = serverPath.Substring(serverPath.LastIndexOf("."), serverPath.Length - serverPath.LastIndexOf("."));
-            if (Array.IndexOf(aryEx, ex) >= 0)
+            if (Array.IndexOf(aryEx, ex) >= 0 && Path.GetFullPath(serverPath).StartsWith(Path.GetFullPath(Server.MapPath("/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
             {
                 Server.ScriptTimeout = 30000000;
                 Stream myFile = null;
@@ -155,9 +158,13 @@ namespace Lorvobex.CMS
                         {
                             startBytes = long.Parse(range.Substring(0, range.IndexOf('-')));
                         }
-                        if (!range.EndsWith("-"))
+                        else
                         {
-                            endBytes = long.Parse(range.Substring(range.IndexOf('-') + 1));
+                            startBytes = Math.Max(0, fileInfo.Length - long.Parse(range.Substring(1)));
+                        }
+                        if (!range.EndsWith("-") && !range.StartsWith("-"))
+                        {
+                            endBytes = Math.Min(long.Parse(range.Substring(range.IndexOf('-') + 1)), fileInfo.Length - 1);
                         }
                     }
                     Response.AppendHeader("Content-Range", "bytes " + startBytes.ToString() + "-" + endBytes.ToString() + "/" + fileInfo.Length.ToString());

@@ -124,6 +124,7 @@ namespace Lorvobex.CMS
                 cookies.Value = mID;
                 cookies.Expires = DateTime.Now.AddDays(1);
                 HttpContext.Current.Response.Cookies.Add(cookies);
+                HttpContext.Current.Session["SecurityID"] = mID;
             }
             catch (Exception ex)
             {
@@ -139,7 +140,7 @@ namespace Lorvobex.CMS
         public static void security_main()
         {
             HttpRequest xRequest = HttpContext.Current.Request;
-            if (xRequest["id"] == null || xRequest.Cookies["tAdmin"] == null || xRequest.Cookies["SecurityID"] == null || string.Compare(xRequest["id"].ToString(), xRequest.Cookies["SecurityID"].Value.ToString()) != 0 || xRequest["id"].ToString().Length != 32)
+            if (xRequest["id"] == null || xRequest.Cookies["tAdmin"] == null || xRequest.Cookies["SecurityID"] == null || string.Compare(xRequest["id"].ToString(), xRequest.Cookies["SecurityID"].Value.ToString()) != 0 || xRequest["id"].ToString().Length != 32 || string.Compare(xRequest["id"].ToString(), (string)HttpContext.Current.Session["SecurityID"]) != 0)
             {
                 HttpContext.Current.Response.Write("<script type=\"text/javascript\">alert(\"security error\");window.location.href=\"Default.aspx\";</script>");
                 HttpContext.Current.Response.End();
@@ -149,7 +150,7 @@ namespace Lorvobex.CMS
         //内页验证
         public static void security_ifrm()
         {
-            if (HttpContext.Current.Request.Cookies["tAdmin"] == null || HttpContext.Current.Request.Cookies["SecurityID"] == null)
+            if (HttpContext.Current.Request.Cookies["tAdmin"] == null || HttpContext.Current.Request.Cookies["SecurityID"] == null || HttpContext.Current.Session["SecurityID"] == null || string.Compare(HttpContext.Current.Request.Cookies["SecurityID"].Value, (string)HttpContext.Current.Session["SecurityID"]) != 0)
             {
                 HttpContext.Current.Response.Write("<script language='javascript'>alert(\"security error\");window.location.href='/admin/Default.aspx';</script>");
                 HttpContext.Current.Response.End();
