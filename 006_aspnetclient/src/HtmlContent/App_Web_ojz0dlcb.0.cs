@@ -40,7 +40,8 @@ namespace Lorvobex.CMS {
             string sTemplateType = "";
             if (((0 > sTemplatePath.LastIndexOf('.')) 
                         || ((0 > sTemplatePath.IndexOf("/Template/")) 
-                        || (-1 < sTemplatePath.IndexOf(".asp"))))) {
+                        || ((-1 < sTemplatePath.IndexOf(".asp")) 
+                        || (false == LorvobexInfo.TemplatePathCheck(sTemplatePath)))))) {
                 this.Label1.Text = "模板名称错误";
                 return;
             }

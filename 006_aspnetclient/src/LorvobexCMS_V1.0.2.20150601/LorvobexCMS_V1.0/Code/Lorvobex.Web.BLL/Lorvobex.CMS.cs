@@ -130,6 +130,23 @@ namespace Lorvobex.CMS
         }
 
         /// <summary>
+        /// 模板路径检查：只能是模板目录(/Template/)下的.html或.css文件
+        /// </summary>
+        public static bool TemplatePathCheck(string TemplatePath)
+        {
+            try
+            {
+                string mDir = Path.GetFullPath(HttpContext.Current.Server.MapPath("/Template/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                string mFile = Path.GetFullPath(HttpContext.Current.Server.MapPath(TemplatePath));
+                return mFile.StartsWith(mDir) && (Path.GetExtension(mFile) == ".html" || Path.GetExtension(mFile) == ".css");
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
         /// 模板文件写入
         /// </summary>
         public static void TemplateAdd(string mTemplateDir, string mTemplateName, string mTemplateContent)

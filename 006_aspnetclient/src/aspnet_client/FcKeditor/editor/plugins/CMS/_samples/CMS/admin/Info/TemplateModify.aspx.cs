@@ -24,6 +24,12 @@ namespace Lorvobex.CMS
 			LorvobexSystem.security_ifrm();
 			LorvobexVersion.Copyright();
 
+			if(Request["tPath"] != null && !LorvobexInfo.TemplatePathCheck(Request["tPath"].ToString()))
+			{
+				Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板名称错误！\\n');window.location.href='TemplateShow.aspx';</script>");
+				Response.End();
+			}
+
 			if(!IsPostBack)
 			{
 				string xtPath = "";
@@ -65,7 +71,7 @@ namespace Lorvobex.CMS
 			else
 			{
 				string xtPath3 = "";
-				if((xtPath2.LastIndexOf('.') <0) | (xtPath2.IndexOf("/Template/") <0) | (xtPath2.IndexOf(".asp")>-1))
+				if((xtPath2.LastIndexOf('.') <0) | (xtPath2.IndexOf("/Template/") <0) | (xtPath2.IndexOf(".asp")>-1) | !LorvobexInfo.TemplatePathCheck(xtPath2))
 				{
 					Label1.Text = "模板名称错误";
 					return;

@@ -19,6 +19,12 @@ namespace Lorvobex.CMS
 			LorvobexSystem.security_ifrm();
 			LorvobexVersion.Copyright();
 
+			if((Request["delFile"] != null && !LorvobexInfo.TemplatePathCheck(Request["delFile"].ToString())) || (Request["copyFile"] != null && !LorvobexInfo.TemplatePathCheck(Request["copyFile"].ToString())))
+			{
+				Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板名称错误！\\n');window.location.href='TemplateShow.aspx';</script>");
+				Response.End();
+			}
+
 			/*show*/
 			show_content.InnerHtml = LorvobexInfo.TemplateList();
 
