@@ -156,6 +156,7 @@ public class CmsContentTests : IClassFixture<CmsSite>
         var client = await LoggedIn();
         long column = await AddColumn(client, "o" + U());
         long page = await AddColumn(client, "q" + U(), type: 3);
+        long empty = await AddColumn(client, "z" + U());
         await AddInfo(client, column, "概览文章", "<p>内容</p>");
         var overview = await site.Get("/admin/Info/InfoIndex.aspx", client);
         var listUrl = Text("select VisitUrl from Lorvobex_Column where ColumnID=" + column);
@@ -168,6 +169,7 @@ public class CmsContentTests : IClassFixture<CmsSite>
         Assert.Contains("SetPorgressBar('99','正在创建首页')", all);
         Assert.Contains("SetCompleted('InfoIndex.aspx')", all);
         Assert.Contains("概览文章", Generated("/index.html"));
+        Assert.True(Exists(Text("select VisitUrl from Lorvobex_Column where ColumnID=" + empty)));
 
         File.Delete(Path.Combine(site.Dir, "index.html"));
         Assert.Contains("首页生成完毕", await site.Get("/admin/Info/InfoIndex.aspx?cindex=1", client));
@@ -201,6 +203,7 @@ public class CmsContentTests : IClassFixture<CmsSite>
         await site.Get("/admin/Info/InfoShow.aspx?ColumnID=" + column + "&Page=1&delID=" + info, client);
         Assert.Equal(0L, Num("select count(*) from Lorvobex_Info where InfoID=" + info));
         Assert.DoesNotContain("列表文章", Generated(listUrl));
+        Assert.Contains("旧文章", await site.Get("/admin/Info/InfoShow.aspx?ColumnID=" + column + "&Page=1&delID=" + info, client));
     }
 
     [Fact]
@@ -243,6 +246,10 @@ public class CmsContentTests : IClassFixture<CmsSite>
         Assert.Contains("<meta name=\"keywords\" content=\"产品,公司,企业\" />", article);
         Assert.Contains("<a href=\"" + url + "\"><font color=\"#ff0000\">新产品发布</font></a>",
             Generated(Text("select VisitUrl from Lorvobex_Column where ColumnID=" + column)));
+
+        Assert.Contains("图片格式错误", await site.Upload(page, "Button1", new() { ["Title"] = "说明文档", ["Content"] = "x" },
+            new() { ["FileUpload1"] = ("notes.txt", "说明"u8.ToArray()) }, client));
+        Assert.Equal(0L, Num("select count(*) from Lorvobex_Info where Title='说明文档'"));
     }
 
     [Fact]
@@ -280,6 +287,11 @@ public class CmsContentTests : IClassFixture<CmsSite>
         Assert.Contains("<h1><font color=\"#0000ff\">修改后</font></h1>", article);
         Assert.Contains("<div class=\"content\"><p>新内容</p></div>", article);
         Assert.Contains("时间：2026-05-06 07:08:09　作者：李四", article);
+
+        Assert.Contains("图片格式错误", await site.Upload(page, "Button1", new() { ["Title"] = "再修改", ["Content"] = "x" },
+            new() { ["FileUpload1"] = ("notes.txt", "说明"u8.ToArray()) }, client));
+        Assert.Equal("修改后", Text("select Title from Lorvobex_Info where InfoID=" + info));
+        Assert.Equal("", Text("select InfoPic from Lorvobex_Info where InfoID=" + info));
     }
 
     [Fact]

@@ -87,6 +87,10 @@ namespace Lorvobex.CMS {
             string sVisitFile = LorvobexFunction.FileNameFilter(this.VisitFile.Text.ToString());
             string sVisitUrl = "";
             if ((true == this.FileUpload1.HasFile)) {
+                if ((0 > System.Array.IndexOf(new string[] { ".jpg", ".jpeg", ".gif", ".png", ".bmp" }, System.IO.Path.GetExtension(this.FileUpload1.FileName).ToLower()))) {
+                    this.Label1.Text = "图片格式错误，只能上传jpg、gif、png、bmp图片";
+                    return;
+                }
                 try {
                     sInfoPic = ("/upfile/syspic/" + (System.DateTime.Now.ToString("yyyyMM") + ("/" + LorvobexFunction.GetFileName(this.FileUpload1.FileName))));
                     LorvobexFunction.FolderCreat(("/upfile/syspic/" + (System.DateTime.Now.ToString("yyyyMM") + "/")));
@@ -94,8 +98,9 @@ namespace Lorvobex.CMS {
                     this.FileUpload1.Dispose();
                     iIsPic = 1;
                 }
-                catch {
-                    ;
+                catch (System.Exception ex) {
+                    this.Label1.Text = ("图片上传失败：" + ex.Message);
+                    return;
                 }
             }
             sKeywords = sKeywords.Replace("，", ",").Replace("、", ",");

@@ -1224,7 +1224,7 @@ namespace Lorvobex.CMS
                     if (mTags.Count > 0)
                     {
                         string pList = mTags[0].ToString();          //取出分页标签
-                        int PageCountP = GetPageNum(pList, mColumnID);
+                        int PageCountP = Math.Max(GetPageNum(pList, mColumnID), 1);   // 没有信息时也生成第一页
                         for (int i = 0; i < PageCountP; i++)
                         {
                             filePath = GetFilePath(VisitUrl, i + 1);                // 生成文件路径

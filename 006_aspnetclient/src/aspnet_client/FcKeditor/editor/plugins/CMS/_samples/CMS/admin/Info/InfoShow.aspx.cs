@@ -50,7 +50,7 @@ namespace Lorvobex.CMS
 			{
 				string xDelIDs = IDList(Request["delID"].ToString());
 				//首先找出一个信息ID，更新整个栏目
-				int xidColumn = (int) LorvobexSqlHelper.ExecuteScalar("select top 1 [ColumnID] from [Lorvobex_Info] where [InfoID] in (" + xDelIDs + ")");
+				int xidColumn = Convert.ToInt32(LorvobexSqlHelper.ExecuteScalar("select top 1 [ColumnID] from [Lorvobex_Info] where [InfoID] in (" + xDelIDs + ")"));
 				//删除信息
 				LorvobexSqlHelper.ExecuteNonQuery("delete from  [Lorvobex_Info] where [InfoID] in (" + xDelIDs + ")");
 				//更新栏目生成的内容
