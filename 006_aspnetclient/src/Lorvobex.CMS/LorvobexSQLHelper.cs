@@ -9,7 +9,8 @@ namespace Lorvobex.CMS
     // 对象SqlHelper Connection字符串
     public class LorvobexSqlHelper
     {
-        private static readonly string connectionString = "Data Source=" + DbcRead("DbHostIP") + ";User ID=" + DbcRead("DbUsername") + ";Password=" + DbcRead("DbPassword") + ";Initial Catalog=" + DbcRead("DbName") + ";Pooling=true;";
+        private static string connString = null;
+        private static string connectionString { get { return connString ?? (connString = "Data Source=" + DbcRead("DbHostIP") + ";User ID=" + DbcRead("DbUsername") + ";Password=" + DbcRead("DbPassword") + ";Initial Catalog=" + DbcRead("DbName") + ";Pooling=true;"); } }
         public LorvobexSqlHelper()
         {
 
@@ -78,6 +79,7 @@ namespace Lorvobex.CMS
             }
             catch (System.Data.SqlClient.SqlException e)
             {
+                connection.Close();
                 throw e;
             }
         }
