@@ -47,6 +47,21 @@ public class GroupSiteTests : IClassFixture<InstalledGroup>
     }
 
     [Fact]
+    public async Task BackupDownloadIsTheLoggedInAdminsAndARangePastTheEndStopsAtTheFile()
+    {
+        var admin = await site.AdminLogin(InstalledGroup.Founder, InstalledGroup.FounderPass);
+        var bak = "/backup/" + DateTime.Now.ToString("yyyyMMdd") + ".bak";
+        await site.Get("/admin/System/SysDatabase.aspx?backup=1", admin);
+        var link = site.Url("/common/LoadFile.aspx?filePath=" + bak);
+        Assert.Equal(File.ReadAllBytes(site.Dir + bak), await admin.GetByteArrayAsync(link));
+        Assert.Equal("security error", await Site.NewClient().GetStringAsync(link));
+        var ranged = new HttpRequestMessage(HttpMethod.Get, link);
+        ranged.Headers.Range = new System.Net.Http.Headers.RangeHeaderValue(0, new FileInfo(site.Dir + bak).Length + 10000);
+        var r = await admin.SendAsync(ranged, new CancellationTokenSource(TimeSpan.FromSeconds(30)).Token);
+        Assert.Equal(File.ReadAllBytes(site.Dir + bak), await r.Content.ReadAsByteArrayAsync());
+    }
+
+    [Fact]
     public async Task UpgradeReleasesAPackRunsItsSqlAndBumpsTheVersion()
     {
         string B64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s));

@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -17,12 +19,15 @@ namespace Lorvobex.Group
             string[] ArrExt = { ".rar", ".doc", ".docx", ".zip", ".gif", ".png", ".jpg", ".bak", ".gzt", ".bzt" };
 
             //客户端要下载的路径
-            string filePath = Server.MapPath(Request["filePath"].ToString());
+            string filePath = Path.GetFullPath(Server.MapPath(Request["filePath"].ToString()));
             //取得下载的文件的扩展名
             string strFileExt = filePath.Substring(filePath.LastIndexOf("."), filePath.Length - filePath.LastIndexOf("."));
 
 
-            if (Array.IndexOf(ArrExt, strFileExt) < 0)
+            //只限管理员下载站内文件
+            if (Array.IndexOf(ArrExt, strFileExt) < 0 || !filePath.StartsWith(Path.GetFullPath(Server.MapPath("/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)
+                || Request.Cookies["tUser"] == null || string.Compare(Session.SessionID, Request.Cookies["tUser"]["tSessionID"]) != 0
+                || (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_UOnlines] where [OSessionID]=@OSessionID", new SqlParameter[] { new SqlParameter("@OSessionID", Session.SessionID) }) == 0)
             {
                 HttpContext.Current.Response.Write("security error");
                 HttpContext.Current.Response.End();
@@ -56,7 +61,7 @@ namespace Lorvobex.Group
                     }
                     if (!range.EndsWith("-"))
                     {
-                        lastChunk = Int64.Parse(range.Substring(range.IndexOf('-') + 1));
+                        lastChunk = Math.Min(Int64.Parse(range.Substring(range.IndexOf('-') + 1)), file.Length - 1);
                     }
                 }
 

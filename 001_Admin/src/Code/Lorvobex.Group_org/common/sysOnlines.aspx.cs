@@ -56,6 +56,7 @@ namespace Lorvobex.Group
             SqlDataReader rdr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT * FROM [Lorvobex_UOnlines] where [UserName]=@UserName and [OSessionID]=@OSessionID", parms);
             if (!rdr.Read())
             {
+                rdr.Close();
                 HttpContext.Current.Response.Write("security error");
                 HttpContext.Current.Response.End();
             }
@@ -65,6 +66,7 @@ namespace Lorvobex.Group
 
                 if (timediff > 3000)
                 {
+                    rdr.Close();
                     HttpContext.Current.Response.Write("security error");
                     HttpContext.Current.Response.End();
 
