@@ -32,8 +32,8 @@ public class GroupPublicTests : IClassFixture<InstalledGroup>
         return await r.Content.ReadAsStringAsync();
     }
 
-    Task<string> Register(HttpClient client, string email, string nick) =>
-        Post(client, "/register.aspx", "act", "save", "iUserName", email, "iUserPass1", Pass, "iNickName", nick, "backurl", "/");
+    Task<string> Register(HttpClient client, string email, string nick, string backurl = "/") =>
+        Post(client, "/register.aspx", "act", "save", "iUserName", email, "iUserPass1", Pass, "iNickName", nick, "backurl", backurl);
 
     Task<string> Login(HttpClient client, string email, string pass = Pass) =>
         Post(client, "/login.aspx", "act", "login", "iUserName", email, "iUserPass", pass, "backurl", "/");
@@ -241,6 +241,8 @@ public class GroupPublicTests : IClassFixture<InstalledGroup>
         var m = await Member();
         Assert.Contains($"<a href=\"/user/{m.Id}.aspx\">", await site.Get("/", m.Client));
         Assert.Contains("邮箱已注册过", await Register(Site.NewClient(), m.Email, Unique("n")));
+        var back = Unique("b");
+        Assert.Contains("window.location.href='/search.aspx?wd=it\\u0027s'", await Register(Site.NewClient(), back + "@example.com", back, "/search.aspx?wd=it's"));
 
         RegM(1);
         var nick = Unique("w");
@@ -249,9 +251,22 @@ public class GroupPublicTests : IClassFixture<InstalledGroup>
         Assert.Equal(1L, site.Query($"select IsLocked from Lorvobex_Users where NickName='{nick}'"));
         Assert.Contains("帐号处于禁用状态", await Login(client, nick + "@example.com"));
         Assert.Contains("/login.aspx", await site.Get("/", client));
+        var waiting = Unique("w");
+        Assert.Contains("window.location.href='/search.aspx?wd=it\\u0027s'", await Register(Site.NewClient(), waiting + "@example.com", waiting, "/search.aspx?wd=it's"));
 
         var captcha = await Site.NewClient().GetAsync(site.Url("/common/SecurityCode.aspx"));
         Assert.Equal("image/gif", captcha.Content.Headers.ContentType.MediaType);
+    }
+
+    [Fact]
+    public async Task MembersRegisteringAtOnceAreEachLoggedInAsThemselves()
+    {
+        RegM(0);
+        var nicks = Enumerable.Range(0, 8).Select(_ => Unique("c")).ToArray();
+        var clients = nicks.Select(_ => Site.NewClient()).ToArray();
+        await Task.WhenAll(nicks.Select((nick, i) => Register(clients[i], nick + "@example.com", nick)));
+        for (int i = 0; i < nicks.Length; i++)
+            Assert.Contains($"<a href=\"/user/{site.Query($"select UserID from Lorvobex_Users where NickName='{nicks[i]}'")}.aspx\">", await site.Get("/", clients[i]));
     }
 
     // Job 26

@@ -16,13 +16,13 @@ namespace Lorvobex.Group
             string sReturnUrl="/";
             if (Request.UrlReferrer != null)
             {
-                sReturnUrl = Request.UrlReferrer.ToString();
+                sReturnUrl = Request.UrlReferrer.PathAndQuery;
             }
             if (Request["backurl"] != null)
             {
                 sReturnUrl = Request["backurl"].ToString();
             }
-            if (sReturnUrl.IndexOf("register.") > -1 | sReturnUrl.IndexOf("login.") > -1 | sReturnUrl.IndexOf("active.") > -1 | sReturnUrl.IndexOf("setpass.") > -1 | sReturnUrl.IndexOf("password.") > -1 | sReturnUrl.IndexOf("profile.") > -1)
+            if (sReturnUrl.IndexOf("register.") > -1 | sReturnUrl.IndexOf("login.") > -1 | sReturnUrl.IndexOf("active.") > -1 | sReturnUrl.IndexOf("setpass.") > -1 | sReturnUrl.IndexOf("password.") > -1 | sReturnUrl.IndexOf("profile.") > -1 | !sReturnUrl.StartsWith("/") | sReturnUrl.StartsWith("//") | sReturnUrl.StartsWith("/\\"))
             {
                 sReturnUrl = "/";
             }
@@ -57,17 +57,17 @@ namespace Lorvobex.Group
                 iNickName = LorvobexFunction.stringCutDb(iNickName, 24);
                 if (LorvobexFunction.IsEmail(iUserName) == false)
                 {
-                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入正确的邮箱格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入正确的邮箱格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(sReturnUrl) + "';</script>");
                     Response.End();
                 }
                 if (LorvobexFunction.IsPass(iUserPass1) == false)
                 {
-                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入6～20字节正确的密码格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入6～20字节正确的密码格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(sReturnUrl) + "';</script>");
                     Response.End();
                 }
                 if (LorvobexFunction.IsNickName(iNickName) == false)
                 {
-                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入4～24字节正确的昵称格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入4～24字节正确的昵称格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(sReturnUrl) + "';</script>");
                     Response.End();
                 }
                 //格式处理
@@ -77,13 +77,13 @@ namespace Lorvobex.Group
                 //检查邮箱
                 if ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Users] where [UserName]=@UserName", new SqlParameter[] { new SqlParameter("@UserName", iUserName) }) > 0)
                 {
-                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，邮箱已注册过！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，邮箱已注册过！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(sReturnUrl) + "';</script>");
                     return;
                 }
                 //检查昵称
                 if ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Users] where [NickName]=@NickName", new SqlParameter[] { new SqlParameter("@NickName", iNickName) }) > 0)
                 {
-                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，昵称已存在！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，昵称已存在！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(sReturnUrl) + "';</script>");
                     return;
                 }
                 //未存在则写入数据库
@@ -98,19 +98,19 @@ namespace Lorvobex.Group
                 //执行添加命令
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, strSQL, regParams);
                 //读取自动ID
-                int iUserID = (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select top 1 [UserID] from [Lorvobex_Users] order by [UserID] DESC");
+                int iUserID = (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select [UserID] from [Lorvobex_Users] where [UserName]=@UserName", new SqlParameter[] { new SqlParameter("@UserName", iUserName) });
                 //需要审核
                 if (RegM == 1)
                 {
                     if (Convert.ToInt32(LorvobexFunction.XMLRead("/xml/webconfig.config", "configuration.RegM")) == 1)//后台审核
                     {
-                        Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n帐号注册完成，管理员审核后即可使用！\\n');window.location.href='" + Request["backurl"].ToString() + "';</script>");
+                        Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n帐号注册完成，管理员审核后即可使用！\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(sReturnUrl) + "';</script>");
                         Response.End();
                     }
                     else//邮箱验证
                     {
                         LorvobexGroup.SvcSend(iUserID, 0);
-                        Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n帐号注册完成，请登录邮箱激活！\\n');window.location.href='" + Request["backurl"].ToString() + "';</script>");
+                        Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n帐号注册完成，请登录邮箱激活！\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(sReturnUrl) + "';</script>");
                         Response.End();
                     }
                 }
@@ -125,7 +125,9 @@ namespace Lorvobex.Group
                     oCookie["UserFace"] = "";
                     oCookie.Expires = DateTime.Now.AddDays(1);
                     HttpContext.Current.Response.Cookies.Add(oCookie);
-                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，新注册会员成功！\\n');window.location.href='" + Request["backurl"].ToString() + "';</script>");
+                    Session["fUserID"] = iUserID;
+                    Session["fUserType"] = iUserType;
+                    Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，新注册会员成功！\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(sReturnUrl) + "';</script>");
                 }
             }
         }

@@ -13,7 +13,7 @@ namespace Lorvobex.Group
         protected void Page_Load(object sender, EventArgs e)
         {
             //判断是否登录
-            if (Request.Cookies["fUser"] == null)
+            if (Request.Cookies["fUser"] == null || Session["fUserID"] == null)
             {
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n发表帖子，请先登录！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "';</script>");
                 Response.End();
@@ -41,8 +41,8 @@ namespace Lorvobex.Group
                 string iNickName = "";
                 if (Request.Cookies["fUser"] != null)//注册会员
                 {
-                    iUserID = Convert.ToInt32(Request.Cookies["fUser"]["UserID"].ToString());
-                    iUserType = Convert.ToInt32(HttpContext.Current.Request.Cookies["fUser"]["UserType"].ToString());
+                    iUserID = (int)Session["fUserID"];
+                    iUserType = (int)Session["fUserType"];
                     iNickName = Server.UrlDecode(Request.Cookies["fUser"]["NickName"].ToString());
                 }
                 //验证权限

@@ -641,7 +641,7 @@ namespace Lorvobex.Group
             {
                 xEmail = HttpContext.Current.Request.Cookies["remEmail"].Value;
             }
-            strHtml = strHtml.Replace("{login:backurl}", backurl);
+            strHtml = strHtml.Replace("{login:backurl}", HttpUtility.HtmlAttributeEncode(backurl));
             strHtml = strHtml.Replace("{login:email}", xEmail);
             return SiteE(strHtml);
         }
@@ -652,7 +652,7 @@ namespace Lorvobex.Group
         /// <param name="backurl">返回地址</param>
         public static string out_register(string backurl)
         {
-            return SiteE(TemplateRead("register").Replace("{register:backurl}", backurl));
+            return SiteE(TemplateRead("register").Replace("{register:backurl}", HttpUtility.HtmlAttributeEncode(backurl)));
         }
 
         /// <summary>

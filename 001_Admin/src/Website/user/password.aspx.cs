@@ -12,7 +12,7 @@ namespace Lorvobex.Group
         protected void Page_Load(object sender, EventArgs e)
         {
 
-            if (Request.Cookies["fUser"] == null)
+            if (Request.Cookies["fUser"] == null || Session["fUserID"] == null)
             {
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请先登录！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "';</script>");
                 Response.End();
@@ -34,10 +34,11 @@ namespace Lorvobex.Group
                 }
 
                 SqlDataReader rs = null;
-                rs = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select * from [Lorvobex_Users]  where [UserID]=" + Convert.ToInt32(HttpContext.Current.Request.Cookies["fUser"]["UserID"].ToString()), null);
+                rs = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select * from [Lorvobex_Users]  where [UserID]=" + (int)Session["fUserID"], null);
                 if (!rs.Read())
                 {
                     Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n修改密码失败！\\n');window.location.href='password." + LorvobexHtml.gRwSuffix + "';</script>");
+                    rs.Close();
                     Response.End();
                 }
                 else
@@ -45,6 +46,7 @@ namespace Lorvobex.Group
                     if (string.Compare(rs["UserPass"].ToString(), LorvobexFunction.MD5(uOldUserPass)) != 0)
                     {
                         Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n修改密码失败！\\n');window.location.href='password." + LorvobexHtml.gRwSuffix + "';</script>");
+                        rs.Close();
                         Response.End();
                     }
                     else
@@ -53,15 +55,18 @@ namespace Lorvobex.Group
                         if (uUserPass1.Length < 6)
                         {
                             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n修改密码失败！\\n');window.location.href='password." + LorvobexHtml.gRwSuffix + "';</script>");
+                            rs.Close();
                             Response.End();
                         }
                         else
                         {
-                            string sql = "update [Lorvobex_Users]  set [UserPass]='" + LorvobexFunction.MD5(uUserPass1) + "' where [UserID]=" + Convert.ToInt32(HttpContext.Current.Request.Cookies["fUser"]["UserID"].ToString());
+                            string sql = "update [Lorvobex_Users]  set [UserPass]='" + LorvobexFunction.MD5(uUserPass1) + "' where [UserID]=" + (int)Session["fUserID"];
                             LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, sql, null);
                             if (Request.Cookies["fUser"] != null)
                             {
                                 Response.Cookies["fUser"].Expires = System.DateTime.Now.AddDays(-88);
+                                Session.Remove("fUserID");
+                                Session.Remove("fUserType");
                             }
 
                             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，修改密码成功！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "';</script>");

@@ -13,7 +13,7 @@ namespace Lorvobex.Group
         protected void Page_Load(object sender, EventArgs e)
         {
             
-            if (Request.Cookies["fUser"] == null)
+            if (Request.Cookies["fUser"] == null || Session["fUserID"] == null)
             {
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，请先登录！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "';</script>");
                 Response.End();
@@ -30,7 +30,7 @@ namespace Lorvobex.Group
                 HttpPostedFile postedFile;
                 try
                 {
-                    uUserFace = (string)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select [UserFace] from [Lorvobex_Users] where [UserID]=" + Convert.ToInt32(HttpContext.Current.Request.Cookies["fUser"]["UserID"].ToString()), null);
+                    uUserFace = (string)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select [UserFace] from [Lorvobex_Users] where [UserID]=" + (int)Session["fUserID"], null);
                     postedFile = uploadFiles[0];
                     LocalPath = "";
                     LocalPath = Path.GetFileName(postedFile.FileName).ToString();
@@ -53,7 +53,7 @@ namespace Lorvobex.Group
                     uUserSign = LorvobexFunction.InputText(Request["iUserSign"].ToString());
                 }
                 uUserSign = LorvobexFunction.stringCutDb(uUserSign, 199);
-                string sql = "update [Lorvobex_Users]  set [UserFace]=@UserFace,[UserSign]=@UserSign where [UserID]=" + Convert.ToInt32(HttpContext.Current.Request.Cookies["fUser"]["UserID"].ToString());
+                string sql = "update [Lorvobex_Users]  set [UserFace]=@UserFace,[UserSign]=@UserSign where [UserID]=" + (int)Session["fUserID"];
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, sql, new SqlParameter[] { new SqlParameter("@UserFace", uUserFace ?? ""), new SqlParameter("@UserSign", uUserSign ?? "") });
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，修改个人信息成功！\\n');window.location.href='/user/profile." + LorvobexHtml.gRwSuffix + "';</script>");
             }

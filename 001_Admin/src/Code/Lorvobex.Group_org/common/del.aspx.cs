@@ -22,14 +22,14 @@ namespace Lorvobex.Group
          
             //判断是否有权限
            
-            if (Request.Cookies["fUser"] == null)
+            if (Request.Cookies["fUser"] == null || Session["fUserID"] == null)
             {
                 Response.Write("<script language='javascript'>alert('" + @"\n" + @"提示：" + @"\n" + @"\n" + @"编辑话题，请先登录！" + @"\n" + "');window.location.href='/login." + LorvobexHtml.gRwSuffix + "';</script>");
                 Response.End();
             }
             else
             {
-                user_id = Convert.ToInt32(Request.Cookies["fUser"]["UserID"].ToString());
+                user_id = (int)Session["fUserID"];
             }
 
            

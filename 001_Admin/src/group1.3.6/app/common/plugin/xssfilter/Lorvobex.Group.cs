@@ -46,7 +46,7 @@ namespace Lorvobex.Group
             {
                 if (string.Compare(Request["act"].ToString(), "save") == 0)
                 {
-                    if (Request.Cookies["fUser"] == null)
+                    if (Request.Cookies["fUser"] == null || Session["fUserID"] == null)
                     {
                         Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n发表话题，请先登录！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "';</script>");
                         Response.End();
@@ -66,8 +66,8 @@ namespace Lorvobex.Group
                     string fNickName = "";
                     if (Request.Cookies["fUser"] != null)
                     {
-                        fUserID = System.Convert.ToInt32(Request.Cookies["fUser"]["UserID"].ToString());
-                        fUserType = System.Convert.ToInt32(System.Web.HttpContext.Current.Request.Cookies["fUser"]["UserType"].ToString());
+                        fUserID = (int)Session["fUserID"];
+                        fUserType = (int)Session["fUserType"];
                         fNickName = Server.UrlDecode(Request.Cookies["fUser"]["NickName"].ToString());
                     }
 
@@ -158,7 +158,7 @@ namespace Lorvobex.Group
             string backurl = "/";
             if (!(Request.UrlReferrer == null))
             {
-                backurl = Request.UrlReferrer.ToString();
+                backurl = Request.UrlReferrer.PathAndQuery;
             }
 
             if (Request["backurl"] != null)
@@ -168,7 +168,8 @@ namespace Lorvobex.Group
 
             if (backurl.IndexOf("register.") > -1 | backurl.IndexOf("login.") > -1
                 | backurl.IndexOf("active.") > -1 | backurl.IndexOf("setpass.") > -1
-                | backurl.IndexOf("password.") > -1 | backurl.IndexOf("profile.") > -1)
+                | backurl.IndexOf("password.") > -1 | backurl.IndexOf("profile.") > -1
+                | !backurl.StartsWith("/") | backurl.StartsWith("//") | backurl.StartsWith("/\\"))
             {
                 backurl = "/";
             }
@@ -192,12 +193,12 @@ namespace Lorvobex.Group
 
                     if (LorvobexFunction.IsEmail(fIndent) == false)
                     {
-                        Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入正确的邮箱格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                        Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入正确的邮箱格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(backurl) + "';</script>");
                         Response.End();
                     }
                     if (LorvobexFunction.IsPass(fUserPass) == false)
                     {
-                        Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入6～20字节正确的密码格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                        Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，请输入6～20字节正确的密码格式！\\n');window.location.href='register." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(backurl) + "';</script>");
                         Response.End();
                     }
                     fUserPass = LorvobexFunction.MD5(fUserPass);
@@ -209,7 +210,7 @@ namespace Lorvobex.Group
                         {
                             if (System.Convert.ToInt32(L_DataReader["IsLocked"].ToString()) == 1)
                             {
-                                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，帐号处于禁用状态,请联系管理员解锁！\\n');window.location.href='" + Request["backurl"].ToString() + "';</script>");
+                                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，帐号处于禁用状态,请联系管理员解锁！\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(backurl) + "';</script>");
                                 Response.End();
                             }
                             else if ((((((((((string.Compare(L_DataReader["UserPass"].ToString(), fUserPass) == 0))))))))))
@@ -224,6 +225,8 @@ namespace Lorvobex.Group
 
                                 aCookies.Expires = System.DateTime.Now.AddDays(1.0D);
                                 System.Web.HttpContext.Current.Response.Cookies.Add(aCookies);
+                                Session["fUserID"] = System.Convert.ToInt32(L_DataReader["UserID"].ToString());
+                                Session["fUserType"] = System.Convert.ToInt32(L_DataReader["UserType"].ToString());
 
                                 int fREMEmail = 0;
                                 try
@@ -248,17 +251,17 @@ namespace Lorvobex.Group
                                     System.Web.HttpContext.Current.Response.Cookies["remEmail"].Expires = System.DateTime.Now.AddDays(0.0D);
                                 }
 
-                                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜你，登录成功！\\n');window.location.href='" + Request["backurl"].ToString() + "';</script>");
+                                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜你，登录成功！\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(backurl) + "';</script>");
                             }
                             else
                             {
-                                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，帐号/密码不正确！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                                Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，帐号/密码不正确！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(backurl) + "';</script>");
                                 Response.End();
                             }
                         }
                         else
                         {
-                            Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，帐号/密码不正确！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "?backurl=" + Server.UrlPathEncode(Request["backurl"].ToString()) + "';</script>");
+                            Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，帐号/密码不正确！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "?backurl=" + HttpUtility.UrlEncode(backurl) + "';</script>");
                             Response.End();
                         }
 
@@ -356,7 +359,7 @@ namespace Lorvobex.Group
                     int fUserID = 0;
                     if (Request.Cookies["fUser"] != null)
                     {
-                        fUserID = System.Convert.ToInt32(Request.Cookies["fUser"]["UserID"].ToString());
+                        fUserID = System.Convert.ToInt32(Session["fUserID"]);
                     }
                     string fCall = "";
                     string fEmail = "";
@@ -475,14 +478,14 @@ namespace Lorvobex.Group
         protected void Page_Load(object sender, System.EventArgs e)
         {
             int fUserID = 0;
-            if (Request.Cookies["fUser"] == null)
+            if (Request.Cookies["fUser"] == null || Session["fUserID"] == null)
             {
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n编辑话题，请先登录！\\n');window.location.href='/login." + LorvobexHtml.gRwSuffix + "';</script>");
                 Response.End();
             }
             else
             {
-                fUserID = System.Convert.ToInt32(Request.Cookies["fUser"]["UserID"].ToString());
+                fUserID = (int)Session["fUserID"];
             }
 
             int fID = LorvobexFunction.RequestIsNumber("id");
@@ -746,6 +749,8 @@ namespace Lorvobex.Group
             {
                 //删除当前进程中的Cookie
                 Response.Cookies["fUser"].Expires = System.DateTime.Now.AddDays(-88.0D);
+                Session.Remove("fUserID");
+                Session.Remove("fUserType");
             }
 
             string backurl = "/";
