@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.IO;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -23,8 +24,9 @@ namespace Lorvobex.Group
 			{
 				FilePath=Request["tPath"].ToString();
 			}            
+			PathCheck(tPath,FilePath);
 			show_title.InnerHtml="模板编辑&nbsp;&nbsp;<a  href=\"javascript:igoto();\" onClick=\"javascript:iurl('TemplateShow.aspx?tPath="+tPath+"');\" >返回管理</a>";
-			show_Path.InnerHtml=FilePath;
+			show_Path.InnerHtml=HttpUtility.HtmlEncode(FilePath);
 			TemplateContent.Text=LorvobexSystem.TemplateRead(FilePath);
         }
     }
@@ -36,9 +38,21 @@ namespace Lorvobex.Group
 	{
 		FilePath=Request["tPath"].ToString();
 	}    
+	PathCheck(tPath,FilePath);
 	string ContentText=TemplateContent.Text.ToString();    
 	LorvobexSystem.FileCreate(ContentText,FilePath);
     Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板编辑成功！\\n');window.location.href='TemplateShow.aspx?tPath="+tPath+"';</script>");		    
+    }
+    //只能编辑当前主题template目录下的模板（.html、.css）
+    private void PathCheck(string tPath,string FilePath)
+    {
+	string tFolder=Path.GetFullPath(Server.MapPath(tPath+"template/")).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
+	string tFile=Path.GetFullPath(Server.MapPath(FilePath));
+	if(!tFile.StartsWith(tFolder)||!(tFile.EndsWith(".html")||tFile.EndsWith(".css")))
+	{
+		Response.Write("T05"+"<br/>"+"模板路径错误");
+		Response.End();
+	}
     }
     }
 }
