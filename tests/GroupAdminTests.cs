@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Net;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -183,8 +184,14 @@ public class GroupAdminTests : IClassFixture<InstalledGroup>
     {
         var b = await Login();
         Assert.Contains("?export=true", await site.Get("/admin/System/ThemeShow.aspx", b.Client));
+        File.WriteAllText(Path.Combine(site.Dir, "theme/default/readme.txt"), "说明");
         var pack = await site.Get("/admin/System/ThemeShow.aspx?export=true", b.Client);
         Assert.Contains("<tpath>template/css/style.css</tpath>", pack);
+        Assert.Single(Regex.Matches(pack, "<tpath>readme.txt</tpath>"));
+        // the Mono server keeps no theme file open after an export
+        await site.Get("/admin/System/ThemeShow.aspx?export=true", b.Client);
+        var mono = Process.GetProcessesByName("mono").First(p => File.ReadAllText($"/proc/{p.Id}/cmdline").Contains("/:" + site.Dir + "\0"));
+        Assert.DoesNotContain(new DirectoryInfo($"/proc/{mono.Id}/fd").GetFiles(), f => f.LinkTarget?.StartsWith(site.Dir + "/theme/") == true);
         var blue = new Regex("<id>default</id>").Replace(pack, "<id>blue</id>", 1);
         Assert.Contains("\"主题上传\"操作成功", await Upload(b, "/admin/System/ThemeShow.aspx", "blue.gzt", blue));
         Assert.True(File.Exists(Path.Combine(site.Dir, "theme/blue/template/css/style.css")));

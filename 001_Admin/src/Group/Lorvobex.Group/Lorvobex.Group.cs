@@ -224,7 +224,7 @@ mySw.Close();
 public static System.IO.FileInfo[] GetFilelist(string filePath)
 {DirectoryInfo folder=new DirectoryInfo(filePath);
 System.IO.FileInfo[] dirInfo=folder.GetFiles("*.txt",SearchOption.AllDirectories);
-AddNewArray<System.IO.FileInfo>(ref dirInfo,folder.GetFiles("*.*",SearchOption.AllDirectories));
+AddNewArray<System.IO.FileInfo>(ref dirInfo,Array.FindAll(folder.GetFiles("*.*",SearchOption.AllDirectories),f=>!Array.Exists(dirInfo,t=>t.FullName==f.FullName)));
 return dirInfo;}
 
 static void AddNewArray<T>(ref T[] A,T[] B)
@@ -242,6 +242,8 @@ BinaryReader br=new BinaryReader(fs);
 int i;
 for(i=0;i<l;i++){br.Read(myData,0,l);}
 string returnStr=Convert.ToBase64String(myData);
+br.Close();
+fs.Close();
 return returnStr;
 }
 
@@ -339,8 +341,13 @@ try{XmlDocument xDoc=new XmlDocument();
 xDoc.XmlResolver=null;
 xDoc.Load(HttpContext.Current.Server.MapPath(mPackPath));
 String ThemeFileID=LorvobexFunction.XMLRead(mPackPath,"themefile.id");
+//主题文件只能写在/theme/下该主题自己的目录中
+String mRoot=Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/")).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
+String mDir=Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/"+ThemeFileID+"/")).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
+if(!mDir.StartsWith(mRoot)||mDir==mRoot){throw new Exception("主题编号错误");}
 System.Xml.XmlNodeList xNodeList=xDoc.SelectNodes("/themefile/tfile");
 foreach(System.Xml.XmlNode xNode in xNodeList){  
+  if(!Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/"+ThemeFileID+"/"+xNode["tpath"].InnerText)).StartsWith(mDir)){throw new Exception("主题文件路径错误");}
   BinaryToFile("/theme/"+ThemeFileID+"/"+xNode["tpath"].InnerText,xNode["tcontent"].InnerText.ToString());
 }returnID=true;}catch(Exception ex){HttpContext.Current.Response.Write("T03"+"<br/>"+ex.Message);HttpContext.Current.Response.End();returnID=false;}
 return returnID;}
