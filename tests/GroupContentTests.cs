@@ -96,6 +96,11 @@ public class GroupContentTests : IClassFixture<InstalledGroup>
         Assert.Contains($"value=\"社区,{tag}\"", form);
         Assert.Contains(icon, form);
         Assert.Contains("value=\"2\" checked=\"checked\"", form);
+        // an icon that is no image is refused, and the group keeps its icon
+        Assert.Contains("图标只能是图片", await site.Upload($"/admin/Group/GroupModify.aspx?GroupID={gid}", "Button1", new() { ["GroupName"] = name }, new() { ["FileUpload1"] = ("new.txt", Gif) }, admin));
+        Assert.Equal(icon, Query($"select GroupIcon from Lorvobex_Groups where GroupID={gid}"));
+        Assert.Contains("图标只能是图片", await site.Upload("/admin/Group/GroupAdd.aspx", "Button1", new() { ["GroupName"] = name + "二" }, new() { ["FileUpload1"] = ("icon.txt", Gif) }, admin));
+        Assert.Equal(0L, Query($"select count(*) from Lorvobex_Groups where GroupName='{name}二'"));
 
         page = await site.Upload($"/admin/Group/GroupModify.aspx?GroupID={gid}", "Button1", new()
         {

@@ -51,6 +51,11 @@ namespace Lorvobex.Group
             string Description = LorvobexFunction.InputText(this.Description.Text.ToString());
             if (FileUpload1.HasFile)
             {
+                if (Array.IndexOf(new string[] { ".gif", ".jpg", ".jpeg", ".png", ".bmp" }, System.IO.Path.GetExtension(FileUpload1.FileName).ToLower()) < 0)
+                {
+                    Label1.Text = "图标只能是图片";
+                    return;
+                }
                 try
                 {
                     LorvobexFunction.FolderCreat("/upfile/group/");
@@ -61,6 +66,8 @@ namespace Lorvobex.Group
                 }
                 catch
                 {
+                    Label1.Text = "图标上传失败";
+                    return;
                 }
             }
             else

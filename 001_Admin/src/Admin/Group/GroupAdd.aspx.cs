@@ -34,6 +34,11 @@ namespace Lorvobex.Group
 		//上传小组图标
 		if (FileUpload1.HasFile)
 		{
+			if (Array.IndexOf(new string[] { ".gif", ".jpg", ".jpeg", ".png", ".bmp" }, System.IO.Path.GetExtension(FileUpload1.FileName).ToLower()) < 0)
+			{
+				Label1.Text="图标只能是图片";
+				return;
+			}
 			try
 			{								
 				LorvobexFunction.FolderCreat("/upfile/group/");  
@@ -43,6 +48,8 @@ namespace Lorvobex.Group
 			}
 			catch
 			{
+				Label1.Text="图标上传失败";
+				return;
 			}
 		}                 
 		GroupTagsText=GroupTagsText.Replace("、",",").Replace("，",",");
