@@ -330,7 +330,7 @@ namespace Lorvobex.Group
                         {
                             string strSql = "insert into [Lorvobex_Tags]([TagName],[TagCount],[Keywords],[Description],[IsElite]) values(@TagName,0,@TagName,@TagName,0)";
                             LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, strSql, new SqlParameter[] { new SqlParameter("@TagName", sTag) });
-                            int sCha = (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select top 1 [TagID] from [Lorvobex_Tags] order by [TagID] DESC", null);
+                            int sCha = (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select top 1 [TagID] from [Lorvobex_Tags] where [TagName]=@TagName order by [TagID] DESC", new SqlParameter[] { new SqlParameter("@TagName", sTag) });
                             Html = Html + "{" + sCha + "},";
                         }
                     }

@@ -238,12 +238,13 @@ namespace Lorvobex.Group
         public static string GetUpgrade(string cPV)
         {
             string mReturn = "";
+            WebResponse wResponse = null;
             try
             {
                 string returnUrl = "";
                 string mUrl = "http://www.lorvobex.example/UpdatePack/pack_list.txt";
                 WebRequest wRequest = WebRequest.Create(mUrl);
-                WebResponse wResponse = wRequest.GetResponse();
+                wResponse = wRequest.GetResponse();
                 Stream stream = wResponse.GetResponseStream();
                 StreamReader streamReader = new StreamReader(stream, System.Text.Encoding.Default);
                 StringBuilder str = new StringBuilder();
@@ -266,6 +267,7 @@ namespace Lorvobex.Group
             }
             catch
             {
+                if (wResponse != null) wResponse.Close();
             }
             return mReturn;
         }

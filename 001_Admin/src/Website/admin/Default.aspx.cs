@@ -66,6 +66,7 @@ namespace Lorvobex.Group
                         {
 
                             LorvobexSystem.LoginSuccess(Convert.ToInt32(rs["UserID"].ToString()), uUserName, CheckBox1.Checked);
+                            rs.Close();
                             Response.Redirect("main.aspx?id=" + LorvobexSystem.LoginSecurityID());
 
                         }
