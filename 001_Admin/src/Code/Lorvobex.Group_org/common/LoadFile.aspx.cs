@@ -59,7 +59,11 @@ namespace Lorvobex.Group
                     {
                         startBytes = Int64.Parse(range.Substring(0, range.IndexOf('-')));
                     }
-                    if (!range.EndsWith("-"))
+                    else
+                    {
+                        startBytes = Math.Max(0, file.Length - Int64.Parse(range.Substring(1)));
+                    }
+                    if (!range.EndsWith("-") && !range.StartsWith("-"))
                     {
                         lastChunk = Math.Min(Int64.Parse(range.Substring(range.IndexOf('-') + 1)), file.Length - 1);
                     }

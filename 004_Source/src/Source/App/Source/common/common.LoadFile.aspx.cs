@@ -45,7 +45,11 @@ namespace Lorvobex.Blog
                     {
                         startPosition = long.Parse(range.Substring(0, range.IndexOf('-')));
                     }
-                    if (!range.EndsWith("-"))
+                    else
+                    {
+                        startPosition = Math.Max(0, oFileInfo.Length - long.Parse(range.Substring(1)));
+                    }
+                    if (!range.EndsWith("-") && !range.StartsWith("-"))
                     {
                         endPosition = Math.Min(long.Parse(range.Substring(range.IndexOf('-') + 1)), oFileInfo.Length - 1);
                     }
