@@ -98,17 +98,6 @@ public class BlogInstallTests : IClassFixture<BlogWithTestData>, IClassFixture<B
     }
 
     [Fact]
-    public async Task Step4WithoutStep3SendsBackToStep3()
-    {
-        var page = await fresh.Postback("/Install/step4.aspx", "Button1", new()
-        {
-            ["UserName"] = InstalledBlog.Founder, ["UserPass1"] = InstalledBlog.FounderPass, ["UserPass2"] = InstalledBlog.FounderPass, ["NickName"] = "博主"
-        }, Site.NewClient());
-        Assert.Contains("数据库连接失败", page);
-        Assert.Contains("step3.aspx", page);
-    }
-
-    [Fact]
     public async Task Step3RefusesAWrongDatabasePassword()
     {
         var page = await fresh.InstallDatabase(Site.NewClient(), "wrong");

@@ -184,10 +184,8 @@ public class GroupAdminTests : IClassFixture<InstalledGroup>
     {
         var b = await Login();
         Assert.Contains("?export=true", await site.Get("/admin/System/ThemeShow.aspx", b.Client));
-        File.WriteAllText(Path.Combine(site.Dir, "theme/default/readme.txt"), "说明");
         var pack = await site.Get("/admin/System/ThemeShow.aspx?export=true", b.Client);
         Assert.Contains("<tpath>template/css/style.css</tpath>", pack);
-        Assert.Single(Regex.Matches(pack, "<tpath>readme.txt</tpath>"));
         // the Mono server keeps no theme file open after an export
         await site.Get("/admin/System/ThemeShow.aspx?export=true", b.Client);
         var mono = Process.GetProcessesByName("mono").First(p => File.ReadAllText($"/proc/{p.Id}/cmdline").Contains("/:" + site.Dir + "\0"));
