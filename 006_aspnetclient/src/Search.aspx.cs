@@ -138,7 +138,7 @@ namespace Lorvobex.CMS
             string[] aryEx = checklh;
             string serverPath = Server.MapPath(Request["filePath"].ToString());
             string ex = serverPath.Substring(serverPath.LastIndexOf("."), serverPath.Length - serverPath.LastIndexOf("."));
-            if (Array.IndexOf(aryEx, ex) >= 0 && Path.GetFullPath(serverPath).StartsWith(Path.GetFullPath(Server.MapPath("/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+            if (Array.IndexOf(aryEx, ex) >= 0 && LorvobexFunction.IsInFolder(Request["filePath"].ToString(), "/"))
             {
                 Server.ScriptTimeout = 30000000;
                 Stream myFile = null;

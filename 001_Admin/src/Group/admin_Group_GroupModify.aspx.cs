@@ -51,7 +51,7 @@ namespace Lorvobex.Group
             string Description = LorvobexFunction.InputText(this.Description.Text.ToString());
             if (FileUpload1.HasFile)
             {
-                if (Array.IndexOf(new string[] { ".gif", ".jpg", ".jpeg", ".png", ".bmp" }, System.IO.Path.GetExtension(FileUpload1.FileName).ToLower()) < 0)
+                if (!LorvobexFunction.IsImage(FileUpload1.FileName))
                 {
                     Label1.Text = "图标只能是图片";
                     return;

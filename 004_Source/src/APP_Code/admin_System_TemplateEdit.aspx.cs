@@ -59,9 +59,8 @@ namespace Lorvobex.Blog
         //只能编辑当前主题模板目录下的html、css文件
         private void TemplateCheck(string ThemePath, string tPath)
         {
-            string folder = Path.GetFullPath(Server.MapPath(ThemePath + "template/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             string ext = Path.GetExtension(tPath).ToLower();
-            if (!Path.GetFullPath(Server.MapPath(tPath)).StartsWith(folder) || (ext != ".html" && ext != ".css"))
+            if (!LorvobexFunction.IsInFolder(tPath, ThemePath + "template/") || (ext != ".html" && ext != ".css"))
             {
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n模板路径错误！\\n');"
                              + "window.location.href='TemplateShow.aspx?tPath=" + ThemePath + "';</script>");

@@ -36,7 +36,7 @@ namespace Lorvobex.Blog
 
             if (Request["delThemePath"] != null)
             {
-                if (LorvobexSystem.ThemeFolder(Request["delThemePath"].ToString()) == "")
+                if (!LorvobexSystem.ThemeFolder(Request["delThemePath"].ToString()))
                 {
                     Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n很抱歉，这不是主题目录！\\n');window.location.href='ThemeShow.aspx';</script>");
                     Response.End();

@@ -119,7 +119,7 @@ namespace Lorvobex.CMS {
             string sDescription = LorvobexFunction.InputText(this.Description.Text.ToString());
             string sVisitFile = LorvobexFunction.FileNameFilter(this.VisitFile.Text.ToString());
             if ((true == this.FileUpload1.HasFile)) {
-                if ((0 > System.Array.IndexOf(new string[] { ".jpg", ".jpeg", ".gif", ".png", ".bmp" }, System.IO.Path.GetExtension(this.FileUpload1.FileName).ToLower()))) {
+                if ((false == LorvobexFunction.IsImage(this.FileUpload1.FileName))) {
                     this.Label1.Text = "图片格式错误，只能上传jpg、gif、png、bmp图片";
                     return;
                 }

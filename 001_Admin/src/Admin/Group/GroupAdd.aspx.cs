@@ -34,7 +34,7 @@ namespace Lorvobex.Group
 		//上传小组图标
 		if (FileUpload1.HasFile)
 		{
-			if (Array.IndexOf(new string[] { ".gif", ".jpg", ".jpeg", ".png", ".bmp" }, System.IO.Path.GetExtension(FileUpload1.FileName).ToLower()) < 0)
+			if (!LorvobexFunction.IsImage(FileUpload1.FileName))
 			{
 				Label1.Text="图标只能是图片";
 				return;

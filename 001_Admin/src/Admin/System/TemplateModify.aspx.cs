@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using System.IO;
 using System.Web;
 using System.Web.Security;
 using System.Web.UI;
@@ -46,9 +45,7 @@ namespace Lorvobex.Group
     //只能编辑当前主题template目录下的模板（.html、.css）
     private void PathCheck(string tPath,string FilePath)
     {
-	string tFolder=Path.GetFullPath(Server.MapPath(tPath+"template/")).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
-	string tFile=Path.GetFullPath(Server.MapPath(FilePath));
-	if(!tFile.StartsWith(tFolder)||!(tFile.EndsWith(".html")||tFile.EndsWith(".css")))
+	if(!LorvobexFunction.IsInFolder(FilePath,tPath+"template/")||!(FilePath.EndsWith(".html")||FilePath.EndsWith(".css")))
 	{
 		Response.Write("T05"+"<br/>"+"模板路径错误");
 		Response.End();

@@ -342,12 +342,10 @@ xDoc.XmlResolver=null;
 xDoc.Load(HttpContext.Current.Server.MapPath(mPackPath));
 String ThemeFileID=LorvobexFunction.XMLRead(mPackPath,"themefile.id");
 //主题文件只能写在/theme/下该主题自己的目录中
-String mRoot=Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/")).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
-String mDir=Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/"+ThemeFileID+"/")).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar;
-if(!mDir.StartsWith(mRoot)||mDir==mRoot){throw new Exception("主题编号错误");}
+if(!LorvobexFunction.IsInFolder("/theme/"+ThemeFileID+"/","/theme/")||LorvobexFunction.IsInFolder("/theme/","/theme/"+ThemeFileID+"/")){throw new Exception("主题编号错误");}
 System.Xml.XmlNodeList xNodeList=xDoc.SelectNodes("/themefile/tfile");
 foreach(System.Xml.XmlNode xNode in xNodeList){  
-  if(!Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/"+ThemeFileID+"/"+xNode["tpath"].InnerText)).StartsWith(mDir)){throw new Exception("主题文件路径错误");}
+  if(!LorvobexFunction.IsInFolder("/theme/"+ThemeFileID+"/"+xNode["tpath"].InnerText,"/theme/"+ThemeFileID+"/")){throw new Exception("主题文件路径错误");}
   BinaryToFile("/theme/"+ThemeFileID+"/"+xNode["tpath"].InnerText,xNode["tcontent"].InnerText.ToString());
 }returnID=true;}catch(Exception ex){HttpContext.Current.Response.Write("T03"+"<br/>"+ex.Message);HttpContext.Current.Response.End();returnID=false;}
 return returnID;}

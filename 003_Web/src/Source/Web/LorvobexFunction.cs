@@ -330,6 +330,32 @@ namespace Lorvobex
         }
         #endregion
 
+        #region IsImage
+        /// <summary>
+        /// 验证是否图片文件（jpg、jpeg、gif、png、bmp）
+        /// </summary>
+        /// <param name="fileName">文件名</param>
+        /// <returns></returns>
+        public static bool IsImage(string fileName)
+        {
+            return Array.IndexOf(new string[] { ".jpg", ".jpeg", ".gif", ".png", ".bmp" }, Path.GetExtension(fileName).ToLower()) >= 0;
+        }
+        #endregion
+
+        #region IsInFolder
+        /// <summary>
+        /// 验证路径是否在目录之内（均为站点路径，目录本身也算在内）
+        /// </summary>
+        /// <param name="path">路径</param>
+        /// <param name="folder">目录</param>
+        /// <returns></returns>
+        public static bool IsInFolder(string path, string folder)
+        {
+            string dir = Path.GetFullPath(HttpContext.Current.Server.MapPath(folder)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return (Path.GetFullPath(HttpContext.Current.Server.MapPath(path)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).StartsWith(dir);
+        }
+        #endregion
+
         #region ExportNumber
         /// <summary>
         /// 文本转整数，为空或非数字时返回默认值

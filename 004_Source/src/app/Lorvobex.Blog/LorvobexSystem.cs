@@ -519,12 +519,11 @@ namespace Lorvobex.Blog
 				XmlDoc.XmlResolver=null;
 				XmlDoc.Load(HttpContext.Current.Server.MapPath(mPackPath));
 				string themePath=LorvobexFunction.XMLRead(mPackPath, "themefile.id");
-				string themeFolder=ThemeFolder("/theme/"+themePath+"/");
 				XmlNodeList xnlist=XmlDoc.SelectNodes("/themefile/tfile");
 				foreach(XmlNode xn in xnlist)
 				{
 					//文件须在主题目录之内
-					if(themeFolder==""||!Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/"+themePath+"/"+xn["tpath"].InnerText)).StartsWith(themeFolder))
+					if(!ThemeFolder("/theme/"+themePath+"/")||!LorvobexFunction.IsInFolder("/theme/"+themePath+"/"+xn["tpath"].InnerText,"/theme/"+themePath+"/"))
 					{
 						return false;
 					}
@@ -539,12 +538,12 @@ namespace Lorvobex.Blog
 			}
 			return ResultB;
 		}
-		//主题目录（/theme/下一级目录）的物理路径，不是主题目录返回空
-		public static string ThemeFolder(string mThemePath)
+		//是否主题目录（/theme/下一级目录）
+		public static bool ThemeFolder(string mThemePath)
 		{
 			string root=Path.GetFullPath(HttpContext.Current.Server.MapPath("/theme/")).TrimEnd(Path.DirectorySeparatorChar);
 			string folder=Path.GetFullPath(HttpContext.Current.Server.MapPath(mThemePath)).TrimEnd(Path.DirectorySeparatorChar);
-			return string.Compare(Path.GetDirectoryName(folder),root)==0 ? folder+Path.DirectorySeparatorChar : "";
+			return string.Compare(Path.GetDirectoryName(folder),root)==0;
 		}
 		#region Function
 		public static FileInfo[] GetFilelist(string filePath)

@@ -19,13 +19,13 @@ namespace Lorvobex.Group
             string[] ArrExt = { ".rar", ".doc", ".docx", ".zip", ".gif", ".png", ".jpg", ".bak", ".gzt", ".bzt" };
 
             //客户端要下载的路径
-            string filePath = Path.GetFullPath(Server.MapPath(Request["filePath"].ToString()));
+            string filePath = Server.MapPath(Request["filePath"].ToString());
             //取得下载的文件的扩展名
             string strFileExt = filePath.Substring(filePath.LastIndexOf("."), filePath.Length - filePath.LastIndexOf("."));
 
 
             //只限管理员下载站内文件
-            if (Array.IndexOf(ArrExt, strFileExt) < 0 || !filePath.StartsWith(Path.GetFullPath(Server.MapPath("/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)
+            if (Array.IndexOf(ArrExt, strFileExt) < 0 || !LorvobexFunction.IsInFolder(Request["filePath"].ToString(), "/")
                 || Request.Cookies["tUser"] == null || string.Compare(Session.SessionID, Request.Cookies["tUser"]["tSessionID"]) != 0
                 || (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_UOnlines] where [OSessionID]=@OSessionID", new SqlParameter[] { new SqlParameter("@OSessionID", Session.SessionID) }) == 0)
             {

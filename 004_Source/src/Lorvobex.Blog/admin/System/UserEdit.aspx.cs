@@ -51,7 +51,7 @@ namespace Lorvobex.Blog
 
             if (FileUpload1.HasFile)
             {
-                if (Array.IndexOf(new string[] { ".jpg", ".jpeg", ".gif", ".png", ".bmp" }, System.IO.Path.GetExtension(FileUpload1.FileName).ToLower()) < 0)
+                if (!LorvobexFunction.IsImage(FileUpload1.FileName))
                 {
                     Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n头像只能上传jpg、gif、png、bmp图片！\\n');window.location.href='UserEdit.aspx?Page=" + Page + "&UserID=" + UserID + "';</script>");
                     Response.End();

@@ -20,7 +20,7 @@ namespace Lorvobex.Blog
             string[] iArray = { ".rar", ".doc", ".docx", ".zip", ".gif", ".png", ".jpg", ".bak", ".bzt" };
             string filePath = Server.MapPath(Request["filePath"].ToString());
             string sExt = filePath.Substring(filePath.LastIndexOf("."), filePath.Length - filePath.LastIndexOf("."));
-            if (Array.IndexOf<string>(iArray, sExt) < 0 || !Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(Server.MapPath("/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+            if (Array.IndexOf<string>(iArray, sExt) < 0 || !LorvobexFunction.IsInFolder(Request["filePath"].ToString(), "/"))
             {
                 System.Web.HttpContext.Current.Response.Write("security error");
                 System.Web.HttpContext.Current.Response.End();

@@ -136,9 +136,7 @@ namespace Lorvobex.CMS
         {
             try
             {
-                string mDir = Path.GetFullPath(HttpContext.Current.Server.MapPath("/Template/")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                string mFile = Path.GetFullPath(HttpContext.Current.Server.MapPath(TemplatePath));
-                return mFile.StartsWith(mDir) && (Path.GetExtension(mFile) == ".html" || Path.GetExtension(mFile) == ".css");
+                return LorvobexFunction.IsInFolder(TemplatePath, "/Template/") && (Path.GetExtension(TemplatePath) == ".html" || Path.GetExtension(TemplatePath) == ".css");
             }
             catch
             {
