@@ -305,9 +305,8 @@ namespace Lorvobex.Upgrade
                      string pageContent = "";
                      try
                      {
-                            string url = webUrl;
                             //创建Web访问对象
-                            WebRequest myWebRequest = WebRequest.Create(url);
+                            WebRequest myWebRequest = WebRequest.Create(webUrl);
                             WebResponse myWebResponse = myWebRequest.GetResponse();
                             Stream ReceiveStream = myWebResponse.GetResponseStream();
                             //读取内容
@@ -320,9 +319,8 @@ namespace Lorvobex.Upgrade
                                    strContent.Append(rLine);
                                    strContent.Append("|");
                             }
-                            string allCnt = strContent.ToString();
                             myWebResponse.Close();
-                            pageContent = allCnt;
+                            pageContent = strContent.ToString();
                      }
                      catch
                      {
@@ -419,7 +417,7 @@ namespace Lorvobex.Upgrade
                             foreach (XmlNode newP in xnlP)
                             {
                                    //释放文件信息
-                                   BinaryToFile("/" + newP["tpath"].InnerText, newP["tcontent"].InnerText.ToString());
+                                   BinaryToFile("/" + newP["tpath"].InnerText, newP["tcontent"].InnerText);
                             } 
  
                             ParResult = true;
@@ -540,8 +538,7 @@ namespace Lorvobex.Upgrade
                      string XmlValue = "";
                      try
                      {
-                            string xmlNode = nodeName;
-                            string[] xmlNa = xmlNode.Split('.');
+                            string[] xmlNa = nodeName.Split('.');
                             string xmlNodeName = xmlNa[0];
                             string xmlNodeKey = xmlNa[1];
                             XmlDocument xmldoc = new XmlDocument();
@@ -570,8 +567,7 @@ namespace Lorvobex.Upgrade
               {
                      try
                      {
-                            string xmlNode = nodeName;
-                            string[] xmlNa = xmlNode.Split('.');
+                            string[] xmlNa = nodeName.Split('.');
                             string xmlNodeName = xmlNa[0];
                             string xmlNodeKey = xmlNa[1];
                             XmlDocument xmldoc = new XmlDocument();
@@ -634,7 +630,7 @@ namespace Lorvobex.Upgrade
 
               protected void Button1_Click(object sender, EventArgs e)
               {
-                     string upassword = upass.Text.ToString();
+                     string upassword = upass.Text;
                      string psd = LorvobexUpgrade.XmlRead("/xml/upgrade.config", "ucf.upassword");
                      if (String.Compare(upassword, psd) == 0)
                      {
@@ -665,8 +661,8 @@ namespace Lorvobex.Upgrade
                                    string PackFileName = "";
                                    try
                                    {
-                                          PackResoucre = Convert.ToInt32(ccpacknum.Split('|')[0].ToString());
-                                          PackFileName = ccpacknum.Split('|')[1].ToString();
+                                          PackResoucre = Convert.ToInt32(ccpacknum.Split('|')[0]);
+                                          PackFileName = ccpacknum.Split('|')[1];
                                    }
                                    catch
                                    {
@@ -740,22 +736,21 @@ namespace Lorvobex.Upgrade
               //升级页面_初始化
               private void bar_init()
               {
-                     string baidu_head;
-                     baidu_head = "";
-                     baidu_head += "<!DOCTYPE html PUBLIC \" -//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">";
-                     baidu_head += "<html xmlns=\"http://www.w3.org/1999/xhtml\">";
-                     baidu_head += "<head>";
-                     baidu_head += "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />";
-                     baidu_head += "<title>the upgrade progress</title>";
-                     baidu_head += "<script type=\"text/javascript\">";
-                     baidu_head += "function SetPorgressBar(tips){document.getElementById(\"showNotice\").innerHTML = tips;}";
-                     baidu_head += "</script>";
-                     baidu_head += "</head>";
-                     baidu_head += "<body>";
-                     baidu_head += "<div id=\"showNotice\" style=\"width:339px;height:30px;color:#000000; margin:auto;margin-top:139px;\">wait...</div>";
-                     baidu_head += "</body>";
-                     baidu_head += "</html>";
-                     Response.Write(baidu_head);
+                     string bar_html = "";
+                     bar_html += "<!DOCTYPE html PUBLIC \" -//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">";
+                     bar_html += "<html xmlns=\"http://www.w3.org/1999/xhtml\">";
+                     bar_html += "<head>";
+                     bar_html += "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />";
+                     bar_html += "<title>the upgrade progress</title>";
+                     bar_html += "<script type=\"text/javascript\">";
+                     bar_html += "function SetPorgressBar(tips){document.getElementById(\"showNotice\").innerHTML = tips;}";
+                     bar_html += "</script>";
+                     bar_html += "</head>";
+                     bar_html += "<body>";
+                     bar_html += "<div id=\"showNotice\" style=\"width:339px;height:30px;color:#000000; margin:auto;margin-top:139px;\">wait...</div>";
+                     bar_html += "</body>";
+                     bar_html += "</html>";
+                     Response.Write(bar_html);
                      Response.Flush();
               }
 
@@ -764,9 +759,7 @@ namespace Lorvobex.Upgrade
               private void bar_set(string tipsStr)
               {
 
-                     string js_para;
-                     js_para = "<script>SetPorgressBar('" + tipsStr + "'); </script>";
-                     Response.Write(js_para);
+                     Response.Write("<script>SetPorgressBar('" + tipsStr + "'); </script>");
                      Response.Flush();
               }
        }

@@ -22,15 +22,15 @@ namespace Lorvobex
             try
             {
                 //暂存已有的链接
-                int altp = 0;
-                List<string> ArrayImgALT = new List<string>();
-                string ImgALT = "<a.*?>.*?</a>";
-                MatchCollection mImgALT = Regex.Matches(mContent, ImgALT);
-                foreach (Match TemplateMatch in mImgALT)
+                int linkp = 0;
+                List<string> ArrayLink = new List<string>();
+                string mLink = "<a.*?>.*?</a>";
+                MatchCollection mLinks = Regex.Matches(mContent, mLink);
+                foreach (Match TemplateMatch in mLinks)
                 {
-                    ArrayImgALT.Add(TemplateMatch.ToString());
-                    mContent = mContent.Replace(TemplateMatch.ToString(), "【♂" + altp.ToString() + "♀】");
-                    altp++;
+                    ArrayLink.Add(TemplateMatch.ToString());
+                    mContent = mContent.Replace(TemplateMatch.ToString(), "【♂" + linkp.ToString() + "♀】");
+                    linkp++;
                 }
 
                 //替换ALT属性
@@ -59,10 +59,10 @@ namespace Lorvobex
 
 
                 //找到要加的tags
-                string T01 = ExtLinks(mContent, mFile);
+                string LinkTags = ExtLinks(mContent, mFile);
                 //对生成的tags进行排序
-                T01 = LinkSort(T01);
-                string[] TagsA = T01.Split(',');
+                LinkTags = LinkSort(LinkTags);
+                string[] TagsA = LinkTags.Split(',');
                 foreach (string TagsT in TagsA)
                 {
                     //判断在Tags表里有该Tags
@@ -71,25 +71,23 @@ namespace Lorvobex
                     if (dr.Read())
                     {
                         //查找tags位置
-                        int TStrbl = mContent.IndexOf(TagsT);
-                        if (TStrbl > -1)
+                        int TagIndex = mContent.IndexOf(TagsT);
+                        if (TagIndex > -1)
                         {
-                            string mContentTemp = mContent.Remove(TStrbl, TagsT.Length);
-                            int TStr = TStrbl;
-                            mContent = mContentTemp.Insert(TStr, "<a href=\"" + LorvobexFunction.OutputText(dr["LinkUrl"].ToString()) + "\" target=\"_blank\" title=\"" + LorvobexFunction.OutputText(dr[mDes].ToString()) + "\">" + TagsT + "</a>");
+                            mContent = mContent.Remove(TagIndex, TagsT.Length).Insert(TagIndex, "<a href=\"" + LorvobexFunction.OutputText(dr["LinkUrl"].ToString()) + "\" target=\"_blank\" title=\"" + LorvobexFunction.OutputText(dr[mDes].ToString()) + "\">" + TagsT + "</a>");
                         }
                     }
                     dr.Close();
                     dr.Dispose();
                 }
                 //恢复Title属性
-                int tipalt = 0;
-                string imgTipALT = "【♀([\\d]+)♀】";
-                MatchCollection mImgTipALT = Regex.Matches(mContent, imgTipALT);
-                foreach (Match TemplateMatch in mImgTipALT)
+                int rTitle = 0;
+                string mRTitle = "【♀([\\d]+)♀】";
+                MatchCollection mRTitles = Regex.Matches(mContent, mRTitle);
+                foreach (Match TemplateMatch in mRTitles)
                 {
-                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayTitle[tipalt].ToString());
-                    tipalt++;
+                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayTitle[rTitle]);
+                    rTitle++;
                 }
 
                 //恢复ALT属性
@@ -98,18 +96,18 @@ namespace Lorvobex
                 MatchCollection mImgRALT = Regex.Matches(mContent, imgRALT);
                 foreach (Match TemplateMatch in mImgRALT)
                 {
-                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayALT[rALT].ToString());
+                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayALT[rALT]);
                     rALT++;
                 }
 
                 //恢复链接
-                int tipTitle = 0;
-                string imgALT = "【♂([\\d]+)♀】";
-                MatchCollection mImgALT1 = Regex.Matches(mContent, imgALT);
-                foreach (Match TemplateMatch in mImgALT1)
+                int rLink = 0;
+                string mRLink = "【♂([\\d]+)♀】";
+                MatchCollection mRLinks = Regex.Matches(mContent, mRLink);
+                foreach (Match TemplateMatch in mRLinks)
                 {
-                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayImgALT[tipTitle].ToString());
-                    tipTitle++;
+                    mContent = mContent.Replace(TemplateMatch.ToString(), ArrayLink[rLink]);
+                    rLink++;
                 }
 
 
@@ -135,13 +133,13 @@ namespace Lorvobex
                 if (mTags.Length > 1)
                 {
                     string[] alltags = mTags.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                    int kkk = 0;
+                    int tagCount = 0;
                     foreach (int i in KeyCount)
                     {
                         foreach (string sp in alltags)
                         {
                             //判断tags是否已取够,在字符串中出现次数大于1的取出最多对于Num个tags
-                            if (kkk >= Num)
+                            if (tagCount >= Num)
                             {
                                 break;
                             }
@@ -151,11 +149,11 @@ namespace Lorvobex
                                 if (strTagsT.IndexOf(sp) < 0)
                                 {
                                     strTagsT = strTagsT + sp + ",";
-                                    kkk++;
+                                    tagCount++;
                                 }
                             }
                         }
-                        if (kkk >= Num)
+                        if (tagCount >= Num)
                         {
                             break;
                         }
@@ -182,7 +180,7 @@ namespace Lorvobex
         //链接--对链接排序,使字符长的关键词在前
         private static string LinkSort(string mTags)
         {
-            string bts = "";
+            string sortedTags = "";
             try
             {
                 string[] allRelTags1 = mTags.Split(',');
@@ -192,19 +190,19 @@ namespace Lorvobex
                 });
                 foreach (string rtags in allRelTags1)
                 {
-                    if (bts.IndexOf(rtags) < 0)
+                    if (sortedTags.IndexOf(rtags) < 0)
                     {
-                        bts = bts + rtags + ",";
+                        sortedTags = sortedTags + rtags + ",";
                     }
                 }
-                bts = bts.TrimEnd(',');
+                sortedTags = sortedTags.TrimEnd(',');
             }
             catch (Exception ex)
             {
                 HttpContext.Current.Response.Write("关联关键词排序<br/>" + ex.Message);
                 HttpContext.Current.Response.End();
             }
-            return bts;
+            return sortedTags;
         }
 
         //Tag--取出最多Num个关键词
@@ -219,13 +217,13 @@ namespace Lorvobex
                 if (mTags.Length > 1)
                 {
                     string[] alltags = mTags.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                    int kkk = 0;
+                    int tagCount = 0;
                     foreach (int i in KeyCount)
                     {
                         foreach (string sp in alltags)
                         {
                             //判断tags是否已取够,在字符串中出现次数大于1的取出最多对于Num个tags
-                            if (kkk >= Num)
+                            if (tagCount >= Num)
                             {
                                 break;
                             }
@@ -235,11 +233,11 @@ namespace Lorvobex
                                 if (strTagsT.IndexOf(sp) < 0)
                                 {
                                     strTagsT = strTagsT + sp + ",";
-                                    kkk++;
+                                    tagCount++;
                                 }
                             }
                         }
-                        if (kkk >= Num)
+                        if (tagCount >= Num)
                         {
                             break;
                         }
@@ -285,7 +283,7 @@ namespace Lorvobex
         //查找关键词在一段文章中出现的次数
         private static int FindKeyNum(string mStr, string mKey)
         {
-            int bShow = 0;
+            int keyNum = 0;
             try
             {
                 string ReplaceStr = mStr;
@@ -293,7 +291,7 @@ namespace Lorvobex
                 int OldStrLengdth = mStr.Length - ReplaceStr.Length;
                 if (OldStrLengdth > 0)
                 {
-                    bShow = OldStrLengdth / (mKey.Length);
+                    keyNum = OldStrLengdth / (mKey.Length);
                 }
             }
             catch (Exception ex)
@@ -301,7 +299,7 @@ namespace Lorvobex
                 HttpContext.Current.Response.Write("T02" + ex.Message);
                 HttpContext.Current.Response.End();
             }
-            return bShow;
+            return keyNum;
         }
 
     }

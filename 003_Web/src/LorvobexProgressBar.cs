@@ -9,8 +9,7 @@ namespace Lorvobex
         /// <summary>执行开始，输出标题，进度条设置为0，状态栏设置为"开始"</summary>
         public static void beginProgress()
         {
-            String returnstr = ProgressRead();
-            HttpContext.Current.Response.Write(returnstr);
+            HttpContext.Current.Response.Write(ProgressRead());
             HttpContext.Current.Response.Flush();
         }
 
@@ -19,7 +18,7 @@ namespace Lorvobex
         /// <param name="tipsStr">状态信息文本</param>
         public static void setProgress(String percent, String tipsStr)
         {
-            String Jsstr = "<script>SetPorgressBar('" + percent.ToString() + "','" + tipsStr + "'); </script>";
+            String Jsstr = "<script>SetPorgressBar('" + percent + "','" + tipsStr + "'); </script>";
             HttpContext.Current.Response.Write(Jsstr);
             HttpContext.Current.Response.Flush();
         }
