@@ -23,11 +23,11 @@ namespace Lorvobex.CMS {
             LorvobexSystem.security_ifrm();
             LorvobexVersion.Copyright();
             int iPage = 1;
-            if ((null != Request["Page"])) {
+            if (Request["Page"] != null) {
                 iPage = System.Convert.ToInt32(Request["Page"].ToString());
             }
             this.show_content.InnerHtml = LorvobexInfo.ALinkList(iPage);
-            if ((null != Request["delID"])) {
+            if (Request["delID"] != null) {
                 string sIDList = "";
                 foreach (string sID in Request["delID"].ToString().Split(',')) {
                     int iID;
@@ -35,11 +35,11 @@ namespace Lorvobex.CMS {
                         sIDList += ((sIDList.Length > 0) ? "," : "") + iID.ToString();
                     }
                 }
-                if ((sIDList.Length > 0)) {
-                    LorvobexSqlHelper.ExecuteNonQuery(("delete from [Lorvobex_ALinks] where [LinkID] in (" + (sIDList + ")")));
+                if (sIDList.Length > 0) {
+                    LorvobexSqlHelper.ExecuteNonQuery("delete from [Lorvobex_ALinks] where [LinkID] in (" + sIDList + ")");
                 }
                 LorvobexHtml.creat_alinks();
-                Response.Redirect(("ALinkShow.aspx?page=" + iPage));
+                Response.Redirect("ALinkShow.aspx?page=" + iPage);
             }
         }
     }

@@ -69,22 +69,22 @@ namespace Lorvobex.CMS {
             sColumnDir = LorvobexFunction.stringCutDb(sColumnDir, 80);
             sKeywords = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sKeywords), 100);
             sDescription = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sDescription), 200);
-            if ((0 != ParentID)) {
-                iDepth = ((int)(LorvobexSqlHelper.ExecuteScalar(("select [Depth] from [Lorvobex_Column] where [ColumnID]=" + ParentID.ToString()))) + 1);
+            if (ParentID != 0) {
+                iDepth = (int)LorvobexSqlHelper.ExecuteScalar("select [Depth] from [Lorvobex_Column] where [ColumnID]=" + ParentID.ToString()) + 1;
             }
-            if ((LorvobexInfo.Stemplate.IndexOf(sColumnDir) > -1)) {
+            if (LorvobexInfo.Stemplate.IndexOf(sColumnDir) > -1) {
                 this.Label2.Text = "栏目目录重复或无法使用";
                 return;
             }
-            if (((int)(LorvobexSqlHelper.ExecuteScalar(("select count(*) from [Lorvobex_Column] where [ParentID]=" + ParentID.ToString() + " and [ColumnName]=\'" + sColumnName + "\'"))) > 0)) {
+            if ((int)LorvobexSqlHelper.ExecuteScalar("select count(*) from [Lorvobex_Column] where [ParentID]=" + ParentID.ToString() + " and [ColumnName]=\'" + sColumnName + "\'") > 0) {
                 this.Label1.Text = "栏目名称重复";
                 return;
             }
-            if (((int)(LorvobexSqlHelper.ExecuteScalar(("select count(*) from [Lorvobex_Column] where [ParentID]=" + ParentID.ToString() + " and [ColumnDir]=\'" + sColumnDir + "\'"))) > 0)) {
+            if ((int)LorvobexSqlHelper.ExecuteScalar("select count(*) from [Lorvobex_Column] where [ParentID]=" + ParentID.ToString() + " and [ColumnDir]=\'" + sColumnDir + "\'") > 0) {
                 this.Label2.Text = "栏目目录重复或无法使用";
                 return;
             }
-            string sSql = ("insert into [Lorvobex_Column]([ParentID],[Depth],[OrderID],[ColumnType],[ColumnName],[ColumnDir],[ColumnTemplate],[InfoTemplate],[Keywords],[Description]) values(" +
+            string sSql = "insert into [Lorvobex_Column]([ParentID],[Depth],[OrderID],[ColumnType],[ColumnName],[ColumnDir],[ColumnTemplate],[InfoTemplate],[Keywords],[Description]) values(" +
                         ParentID + "," +
                         iDepth + "," +
                         iOrderID + "," +
@@ -94,7 +94,7 @@ namespace Lorvobex.CMS {
                         sColumnTemplate + "\',\'" +
                         sInfoTemplate + "\',\'" +
                         sKeywords + "\',\'" +
-                        sDescription + "\')");
+                        sDescription + "\')";
             LorvobexSqlHelper.ExecuteNonQuery(sSql);
             Response.Write("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n恭喜您，\"添加网站栏目\"操作成功！\\n\');window.location.href=\'ColumnShow.aspx\';</script>");
         }

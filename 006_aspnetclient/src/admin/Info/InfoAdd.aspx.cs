@@ -50,10 +50,10 @@ namespace Lorvobex.CMS {
         protected void Page_Load(object sender, System.EventArgs e) {
             LorvobexSystem.security_ifrm();
             LorvobexVersion.Copyright();
-            if ((false == this.IsPostBack)) {
+            if (!this.IsPostBack) {
                 int iColumnID = LorvobexFunction.RequestIsNumber("ColumnID");
-                string sColumnName = ((string)(LorvobexSqlHelper.ExecuteScalar((("select [ColumnName] from [Lorvobex_Column] where [ColumnID]=" + iColumnID.ToString()) + ""))));
-                this.pTitle.InnerHtml = (((("添加信息" + ("<a href=\"javascript:igoto();\" onclick=\"javascript:iurl(\'InfoShow.aspx?ColumnID=" + (iColumnID + ("\');return false;\">返回" + sColumnName)))) + "▲</a>")));
+                string sColumnName = (string)LorvobexSqlHelper.ExecuteScalar("select [ColumnName] from [Lorvobex_Column] where [ColumnID]=" + iColumnID.ToString() + "");
+                this.pTitle.InnerHtml = "添加信息<a href=\"javascript:igoto();\" onclick=\"javascript:iurl(\'InfoShow.aspx?ColumnID=" + iColumnID + "\');return false;\">返回" + sColumnName + "▲</a>";
                 this.PubTime.Text = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             }
         }
@@ -63,7 +63,7 @@ namespace Lorvobex.CMS {
             int iIsAudit = 0;
             string sTitle = LorvobexFunction.stringCutDb(LorvobexFunction.InputText(this.Title.Text.ToString()), 80);
             string sFontColor = "";
-            if ((null != Request["iFontColor"])) {
+            if (Request["iFontColor"] != null) {
                 sFontColor = Request["iFontColor"].ToString().Replace("\'", "\'\'");
             }
             string sInfoPic = "";
@@ -75,7 +75,7 @@ namespace Lorvobex.CMS {
             int iIsElite = 0;
             int iViewCount = 0;
             System.DateTime sPubTime = System.DateTime.Now;
-            if ((null != this.PubTime.Text)) {
+            if (this.PubTime.Text != null) {
                 try {
                     sPubTime = System.Convert.ToDateTime(this.PubTime.Text.ToString());
                 }
@@ -86,44 +86,44 @@ namespace Lorvobex.CMS {
             string sDescription = LorvobexFunction.InputText(this.Description.Text.ToString());
             string sVisitFile = LorvobexFunction.FileNameFilter(this.VisitFile.Text.ToString());
             string sVisitUrl = "";
-            if ((true == this.FileUpload1.HasFile)) {
-                if ((false == LorvobexFunction.IsImage(this.FileUpload1.FileName))) {
+            if (this.FileUpload1.HasFile) {
+                if (!LorvobexFunction.IsImage(this.FileUpload1.FileName)) {
                     this.Label1.Text = "图片格式错误，只能上传jpg、gif、png、bmp图片";
                     return;
                 }
                 try {
-                    sInfoPic = ("/upfile/syspic/" + (System.DateTime.Now.ToString("yyyyMM") + ("/" + LorvobexFunction.GetFileName(this.FileUpload1.FileName))));
-                    LorvobexFunction.FolderCreat(("/upfile/syspic/" + (System.DateTime.Now.ToString("yyyyMM") + "/")));
+                    sInfoPic = "/upfile/syspic/" + System.DateTime.Now.ToString("yyyyMM") + "/" + LorvobexFunction.GetFileName(this.FileUpload1.FileName);
+                    LorvobexFunction.FolderCreat("/upfile/syspic/" + System.DateTime.Now.ToString("yyyyMM") + "/");
                     this.FileUpload1.SaveAs(Server.MapPath(sInfoPic));
                     this.FileUpload1.Dispose();
                     iIsPic = 1;
                 }
                 catch (System.Exception ex) {
-                    this.Label1.Text = ("图片上传失败：" + ex.Message);
+                    this.Label1.Text = "图片上传失败：" + ex.Message;
                     return;
                 }
             }
             sKeywords = sKeywords.Replace("，", ",").Replace("、", ",");
-            if ((0 == string.Compare(sIntro, ""))) {
+            if (string.Compare(sIntro, "") == 0) {
                 sIntro = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sContent), 200);
             }
-            if ((0 == string.Compare(sKeywords, ""))) {
+            if (string.Compare(sKeywords, "") == 0) {
                 sKeywords = LorvobexAuto.ExtTags(sContent);
             }
-            if ((0 == string.Compare(sDescription, ""))) {
+            if (string.Compare(sDescription, "") == 0) {
                 sDescription = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sIntro), 200);
             }
             sIntro = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sIntro), 200);
             sKeywords = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sKeywords), 100);
             sDescription = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sDescription), 200);
-            if ((0 != string.Compare(sVisitFile, ""))) {
-                if (((int)(LorvobexSqlHelper.ExecuteScalar(("select count(*) from [Lorvobex_Info] where [VisitFile]=\'" + sVisitFile + "\'"))) > 0)) {
+            if (string.Compare(sVisitFile, "") != 0) {
+                if ((int)LorvobexSqlHelper.ExecuteScalar("select count(*) from [Lorvobex_Info] where [VisitFile]=\'" + sVisitFile + "\'") > 0) {
                     this.Label1.Text = "别名重复，请重新输入别名";
                     return;
                 }
             }
-            int iInfoCount = ((int)(LorvobexSqlHelper.ExecuteScalar(("select count(*) from [Lorvobex_Info] where [ColumnID]=" + iColumnID.ToString()))));
-            string sSql = ("insert into [Lorvobex_Info]([ColumnID],[IsAudit],[Title],[FontColor],[InfoPic],[Intro],[Content],[Author],[CopyFrom],[IsPic]" +
+            int iInfoCount = (int)LorvobexSqlHelper.ExecuteScalar("select count(*) from [Lorvobex_Info] where [ColumnID]=" + iColumnID.ToString());
+            string sSql = "insert into [Lorvobex_Info]([ColumnID],[IsAudit],[Title],[FontColor],[InfoPic],[Intro],[Content],[Author],[CopyFrom],[IsPic]" +
                         ",[IsElite],[ViewCount],[PubTime],[AddTime],[Keywords],[Description],[VisitFile],[VisitUrl]) values(" +
                         iColumnID + "," +
                         iIsAudit + ",\'" +
@@ -142,13 +142,13 @@ namespace Lorvobex.CMS {
                         sKeywords + "\',\'" +
                         sDescription + "\',\'" +
                         sVisitFile + "\',\'" +
-                        sVisitUrl + "\')");
+                        sVisitUrl + "\')";
             LorvobexSqlHelper.ExecuteNonQuery(sSql);
             LorvobexHtml.HtmlInfo(0);
-            if ((0 == iInfoCount)) {
-                LorvobexHtml.gHtmlAll(("InfoShow.aspx?ColumnID=" + iColumnID.ToString()));
+            if (iInfoCount == 0) {
+                LorvobexHtml.gHtmlAll("InfoShow.aspx?ColumnID=" + iColumnID.ToString());
             }
-            Response.Write(("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n恭喜您，信息添加成功！\\n\');window.location.href=\'InfoShow.aspx?ColumnID=" + (iColumnID + "\';</script>")));
+            Response.Write("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n恭喜您，信息添加成功！\\n\');window.location.href=\'InfoShow.aspx?ColumnID=" + iColumnID + "\';</script>");
         }
     }
 }

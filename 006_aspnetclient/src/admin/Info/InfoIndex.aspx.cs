@@ -25,14 +25,14 @@ namespace Lorvobex.CMS {
             LorvobexSystem.security_ifrm();
             LorvobexVersion.Copyright();
             this.show_content.InnerHtml = LorvobexInfo.InfoIndex();
-            if ((null != Request["create"])) {
+            if (Request["create"] != null) {
                 LorvobexHtml.gHtmlAll("InfoIndex.aspx");
             }
-            if ((null != Request["cindex"])) {
+            if (Request["cindex"] != null) {
                 LorvobexHtml.HtmlIndex();
                 Response.Write("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n恭喜您，首页生成完毕！\\n\');window.location.href=\'InfoIndex.aspx\';</script>");
             }
-            if ((null != Request["cColumnID"])) {
+            if (Request["cColumnID"] != null) {
                 int ColumnID = LorvobexFunction.RequestIsNumber("cColumnID");
                 LorvobexHtml.HtmlColumn(ColumnID);
                 Response.Write("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n恭喜您，所选栏目生成完毕！\\n\');window.location.href=\'InfoIndex.aspx\';</script>");

@@ -62,15 +62,15 @@ namespace Lorvobex.CMS {
         protected void Page_Load(object sender, System.EventArgs e) {
             LorvobexSystem.security_ifrm();
             LorvobexVersion.Copyright();
-            if ((false == this.IsPostBack)) {
+            if (!this.IsPostBack) {
                 int iInfoID = LorvobexFunction.RequestIsNumber("InfoID");
-                System.Data.SqlClient.SqlDataReader dr = LorvobexSqlHelper.ExecuteReader(("select * from [Lorvobex_Info] where [InfoID]=" + iInfoID.ToString()));
+                System.Data.SqlClient.SqlDataReader dr = LorvobexSqlHelper.ExecuteReader("select * from [Lorvobex_Info] where [InfoID]=" + iInfoID.ToString());
                 if (dr.Read()) {
-                    string ColumnName = ((string)(LorvobexSqlHelper.ExecuteScalar((("select [ColumnName] from [Lorvobex_Column] where [ColumnID]=" + System.Convert.ToInt32(dr["ColumnID"].ToString())) + ""))));
-                    this.pTitle.InnerHtml = (((("修改信息" + ("<a href=\"javascript:igoto();\" onclick=\"javascript:iurl(\'InfoShow.aspx?ColumnID=" + (dr["ColumnID"].ToString() + ("\');return false;\">返回" + ColumnName)))) + "▲</a>")));
+                    string ColumnName = (string)LorvobexSqlHelper.ExecuteScalar("select [ColumnName] from [Lorvobex_Column] where [ColumnID]=" + System.Convert.ToInt32(dr["ColumnID"].ToString()) + "");
+                    this.pTitle.InnerHtml = "修改信息<a href=\"javascript:igoto();\" onclick=\"javascript:iurl(\'InfoShow.aspx?ColumnID=" + dr["ColumnID"].ToString() + "\');return false;\">返回" + ColumnName + "▲</a>";
                     this.Title.Text = LorvobexFunction.OutputText(dr["Title"].ToString());
                     this.iFontColor.Value = dr["FontColor"].ToString();
-                    if ((dr["FontColor"].ToString().Length == 7)) {
+                    if (dr["FontColor"].ToString().Length == 7) {
                         this.Title.ForeColor = colorHx16toRGB(dr["FontColor"].ToString());
                     }
                     this.Intro.Text = LorvobexFunction.OutputText(dr["Intro"].ToString());
@@ -82,8 +82,8 @@ namespace Lorvobex.CMS {
                     this.Description.Text = LorvobexFunction.OutputText(dr["Description"].ToString());
                     this.VisitFile.Text = dr["VisitFile"].ToString();
                     this.OldInfoPic.Text = dr["InfoPic"].ToString();
-                    if ((1 == System.Convert.ToInt32(dr["IsPic"].ToString()))) {
-                        this.xispic.InnerHtml = ("<a href=\"" + (dr["InfoPic"].ToString() + "\" target=\"_blank\">图</a>"));
+                    if (System.Convert.ToInt32(dr["IsPic"].ToString()) == 1) {
+                        this.xispic.InnerHtml = "<a href=\"" + dr["InfoPic"].ToString() + "\" target=\"_blank\">图</a>";
                     }
                 }
                 dr.Close();
@@ -93,11 +93,11 @@ namespace Lorvobex.CMS {
         
         protected void Button1_Click(object sender, System.EventArgs e) {
             int iInfoID = LorvobexFunction.RequestIsNumber("InfoID");
-            int iColumnID = ((int)(LorvobexSqlHelper.ExecuteScalar(("select [ColumnID] from [Lorvobex_Info] where [InfoID]=" + iInfoID.ToString()))));
+            int iColumnID = (int)LorvobexSqlHelper.ExecuteScalar("select [ColumnID] from [Lorvobex_Info] where [InfoID]=" + iInfoID.ToString());
             int iIsAudit = 0;
             string sTitle = LorvobexFunction.stringCutDb(LorvobexFunction.InputText(this.Title.Text.ToString()), 80);
             string sFontColor = "";
-            if ((null != Request["iFontColor"])) {
+            if (Request["iFontColor"] != null) {
                 sFontColor = Request["iFontColor"].ToString().Replace("\'", "\'\'");
             }
             string sInfoPic = "";
@@ -108,7 +108,7 @@ namespace Lorvobex.CMS {
             string sCopyFrom = LorvobexFunction.InputText(this.CopyFrom.Text.ToString());
             int iIsPic = 1;
             System.DateTime sPubTime = System.DateTime.Now;
-            if ((null != this.PubTime.Text)) {
+            if (this.PubTime.Text != null) {
                 try {
                     sPubTime = System.Convert.ToDateTime(this.PubTime.Text.ToString());
                 }
@@ -118,49 +118,49 @@ namespace Lorvobex.CMS {
             string sKeywords = LorvobexFunction.InputText(this.Keywords.Text.ToString());
             string sDescription = LorvobexFunction.InputText(this.Description.Text.ToString());
             string sVisitFile = LorvobexFunction.FileNameFilter(this.VisitFile.Text.ToString());
-            if ((true == this.FileUpload1.HasFile)) {
-                if ((false == LorvobexFunction.IsImage(this.FileUpload1.FileName))) {
+            if (this.FileUpload1.HasFile) {
+                if (!LorvobexFunction.IsImage(this.FileUpload1.FileName)) {
                     this.Label1.Text = "图片格式错误，只能上传jpg、gif、png、bmp图片";
                     return;
                 }
                 try {
-                    sInfoPic = ("/upfile/syspic/" + (System.DateTime.Now.ToString("yyyyMM") + ("/" + LorvobexFunction.GetFileName(this.FileUpload1.FileName))));
-                    LorvobexFunction.FolderCreat(("/upfile/syspic/" + (System.DateTime.Now.ToString("yyyyMM") + "/")));
+                    sInfoPic = "/upfile/syspic/" + System.DateTime.Now.ToString("yyyyMM") + "/" + LorvobexFunction.GetFileName(this.FileUpload1.FileName);
+                    LorvobexFunction.FolderCreat("/upfile/syspic/" + System.DateTime.Now.ToString("yyyyMM") + "/");
                     this.FileUpload1.SaveAs(Server.MapPath(sInfoPic));
                     this.FileUpload1.Dispose();
                     LorvobexFunction.FileDelete(sOldInfoPic);
                 }
                 catch (System.Exception ex) {
-                    this.Label1.Text = ("图片上传失败：" + ex.Message);
+                    this.Label1.Text = "图片上传失败：" + ex.Message;
                     return;
                 }
             }
             else {
                 sInfoPic = sOldInfoPic;
-                if ((0 == string.Compare(sOldInfoPic, ""))) {
+                if (string.Compare(sOldInfoPic, "") == 0) {
                     iIsPic = 0;
                 }
             }
             sKeywords = sKeywords.Replace("，", ",").Replace("、", ",");
-            if ((0 == string.Compare(sIntro, ""))) {
+            if (string.Compare(sIntro, "") == 0) {
                 sIntro = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sContent), 200);
             }
-            if ((0 == string.Compare(sKeywords, ""))) {
+            if (string.Compare(sKeywords, "") == 0) {
                 sKeywords = LorvobexAuto.ExtTags(sContent);
             }
-            if ((0 == string.Compare(sDescription, ""))) {
+            if (string.Compare(sDescription, "") == 0) {
                 sDescription = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sIntro), 200);
             }
             sIntro = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sIntro), 200);
             sKeywords = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sKeywords), 100);
             sDescription = LorvobexFunction.stringCutDb(LorvobexFunction.HTMLRemove(sDescription), 200);
-            if ((0 != string.Compare(sVisitFile, ""))) {
-                if (((int)(LorvobexSqlHelper.ExecuteScalar(("select count(*) from [Lorvobex_Info] where [InfoID]<>" + iInfoID.ToString() + " and [VisitFile]=\'" + sVisitFile + "\'"))) > 0)) {
+            if (string.Compare(sVisitFile, "") != 0) {
+                if ((int)LorvobexSqlHelper.ExecuteScalar("select count(*) from [Lorvobex_Info] where [InfoID]<>" + iInfoID.ToString() + " and [VisitFile]=\'" + sVisitFile + "\'") > 0) {
                     this.Label1.Text = "别名重复，请重新输入别名";
                     return;
                 }
             }
-            string sSql = ("update  [Lorvobex_Info] set [IsAudit]=" + iIsAudit +
+            string sSql = "update  [Lorvobex_Info] set [IsAudit]=" + iIsAudit +
                         ",[Title]=\'" + sTitle +
                         "\',[FontColor]=\'" + sFontColor +
                         "\',[InfoPic]=\'" + sInfoPic +
@@ -173,15 +173,15 @@ namespace Lorvobex.CMS {
                         "\',[Keywords]=\'" + sKeywords +
                         "\',[Description]=\'" + sDescription +
                         "\',[VisitFile]=\'" + sVisitFile +
-                        "\' where [InfoID]=" + iInfoID.ToString());
+                        "\' where [InfoID]=" + iInfoID.ToString();
             LorvobexSqlHelper.ExecuteNonQuery(sSql);
             LorvobexHtml.HtmlInfo(iInfoID);
-            Response.Write(("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n恭喜您，信息修改成功！\\n\');window.location.href=\'InfoShow.aspx?ColumnID=" + (iColumnID + "\';</script>")));
+            Response.Write("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n恭喜您，信息修改成功！\\n\');window.location.href=\'InfoShow.aspx?ColumnID=" + iColumnID + "\';</script>");
         }
         
         private static System.Drawing.Color colorHx16toRGB(string strHxColor) {
             try {
-                if ((strHxColor.Length == 0)) {
+                if (strHxColor.Length == 0) {
                     return System.Drawing.Color.FromArgb(0, 0, 0);
                 }
                 else {

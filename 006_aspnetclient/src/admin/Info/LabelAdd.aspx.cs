@@ -48,21 +48,20 @@ namespace Lorvobex.CMS {
             sLabelTitle = LorvobexFunction.stringCutDb(sLabelTitle, 80);
             sLabelName = LorvobexFunction.stringCutDb(sLabelName, 80);
             try {
-                iOrderID = ((int)(LorvobexSqlHelper.ExecuteScalar("select [OrderID] from [Lorvobex_Label]  order by [OrderID] DESC,[LabelID] DESC"))
-                            + 1);
+                iOrderID = (int)LorvobexSqlHelper.ExecuteScalar("select [OrderID] from [Lorvobex_Label]  order by [OrderID] DESC,[LabelID] DESC") + 1;
             }
             catch {
             }
-            if (((int)(LorvobexSqlHelper.ExecuteScalar((("select count(*) from [Lorvobex_Label] where [LabelName]=\'" + sLabelName) + "\'"))) > 0)) {
+            if ((int)LorvobexSqlHelper.ExecuteScalar("select count(*) from [Lorvobex_Label] where [LabelName]=\'" + sLabelName + "\'") > 0) {
                 this.Label1.Text = "标签重复，请重新输入标签名称";
                 return;
             }
-            string sSql = ("insert into [Lorvobex_Label]([IsSystem],[OrderID],[LabelTitle],[LabelName],[LabelContent]) values(" +
+            string sSql = "insert into [Lorvobex_Label]([IsSystem],[OrderID],[LabelTitle],[LabelName],[LabelContent]) values(" +
                         iIsSystem + "," +
                         iOrderID + ",\'" +
                         sLabelTitle + "\',\'" +
                         sLabelName + "\',\'" +
-                        sLabelContent + "\')");
+                        sLabelContent + "\')";
             LorvobexSqlHelper.ExecuteNonQuery(sSql);
             Response.Write("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n恭喜您，\"标签创建\"操作成功！\\n\');window.location.href=\'LabelShow.aspx\';</script>");
         }

@@ -25,7 +25,7 @@ namespace Lorvobex.CMS {
             LorvobexSystem.security_ifrm();
             LorvobexVersion.Copyright();
             this.show_content.InnerHtml = LorvobexInfo.LabelList();
-            if ((null != Request["delID"])) {
+            if (Request["delID"] != null) {
                 string sIDList = "";
                 foreach (string sID in Request["delID"].ToString().Split(',')) {
                     int iID;
@@ -33,8 +33,8 @@ namespace Lorvobex.CMS {
                         sIDList += ((sIDList.Length > 0) ? "," : "") + iID.ToString();
                     }
                 }
-                if ((sIDList.Length > 0)) {
-                    LorvobexSqlHelper.ExecuteNonQuery(("delete from [Lorvobex_Label] where [LabelID]  in (" + (sIDList + ")")));
+                if (sIDList.Length > 0) {
+                    LorvobexSqlHelper.ExecuteNonQuery("delete from [Lorvobex_Label] where [LabelID]  in (" + sIDList + ")");
                 }
                 Response.Redirect("LabelShow.aspx");
             }

@@ -38,10 +38,10 @@ namespace Lorvobex.CMS {
             string sTemplatePath = this.TemplatePath.Text.ToString();
             string sTemplateContent = this.TemplateContent.Text.ToString();
             string sTemplateType = "";
-            if (((0 > sTemplatePath.LastIndexOf('.')) 
-                        || ((0 > sTemplatePath.IndexOf("/Template/")) 
-                        || ((-1 < sTemplatePath.IndexOf(".asp")) 
-                        || (false == LorvobexInfo.TemplatePathCheck(sTemplatePath)))))) {
+            if (sTemplatePath.LastIndexOf('.') < 0 
+                        || sTemplatePath.IndexOf("/Template/") < 0 
+                        || sTemplatePath.IndexOf(".asp") > -1 
+                        || !LorvobexInfo.TemplatePathCheck(sTemplatePath)) {
                 this.Label1.Text = "模板名称错误";
                 return;
             }
@@ -49,10 +49,9 @@ namespace Lorvobex.CMS {
                 this.Label1.Text = "模板名称已经存在";
                 return;
             }
-            sTemplateType = sTemplatePath.Substring((sTemplatePath.LastIndexOf('.') + 1), ((sTemplatePath.Length - sTemplatePath.LastIndexOf('.')) 
-                            - 1));
-            if (((0 == string.Compare(sTemplateType, "html")) 
-                        || (0 == string.Compare(sTemplateType, "css")))) {
+            sTemplateType = sTemplatePath.Substring(sTemplatePath.LastIndexOf('.') + 1, sTemplatePath.Length - sTemplatePath.LastIndexOf('.') - 1);
+            if (string.Compare(sTemplateType, "html") == 0 
+                        || string.Compare(sTemplateType, "css") == 0) {
                 LorvobexInfo.TemplateAdd(sTemplateContent, sTemplatePath);
                 Response.Write("<script language=\'javascript\'>alert(\'\\n提示：\\n\\n模板添加成功！\\n\');window.location.href=\'TemplateShow.aspx\';</script>");
             }
