@@ -53,12 +53,12 @@ namespace Lorvobex.CMS
             {
                 String sql = "insert into [Lorvobex_Info]([ColumnID],[Title],[Content],[PubTime],[AddTime],[Keywords],[Description],[VisitFile],[VisitUrl]) values(" + ColumnID + ",@Title,@Content,@PubTime,@AddTime,@Keywords,@Description,'','')";
                 LorvobexSqlHelper.ExecuteNonQuery(sql,
-                    new SqlParameter("@Title", (object)Title),
-                    new SqlParameter("@Content", (object)Content),
-                    new SqlParameter("@PubTime", (object)DateTime.Now.ToString()),
-                    new SqlParameter("@AddTime", (object)DateTime.Now.ToString()),
-                    new SqlParameter("@Keywords", (object)Keywords),
-                    new SqlParameter("@Description", (object)Description));
+                    new SqlParameter("@Title", Title),
+                    new SqlParameter("@Content", Content),
+                    new SqlParameter("@PubTime", DateTime.Now.ToString()),
+                    new SqlParameter("@AddTime", DateTime.Now.ToString()),
+                    new SqlParameter("@Keywords", Keywords),
+                    new SqlParameter("@Description", Description));
                 LorvobexHtml.HtmlInfo(0);
                 LorvobexHtml.gHtmlAll("InfoIndex.aspx");
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，单页更新成功！\\n');window.location.href='InfoIndex.aspx';</script>");
@@ -67,10 +67,10 @@ namespace Lorvobex.CMS
             {
                 String sql = "update [Lorvobex_Info]  set [Title]=@Title,[Content]=@Content,[Keywords]=@Keywords,[Description]=@Description where [InfoID]=" + InfoID;
                 LorvobexSqlHelper.ExecuteNonQuery(sql,
-                    new SqlParameter("@Title", (object)Title),
-                    new SqlParameter("@Content", (object)Content),
-                    new SqlParameter("@Keywords", (object)Keywords),
-                    new SqlParameter("@Description", (object)Description));
+                    new SqlParameter("@Title", Title),
+                    new SqlParameter("@Content", Content),
+                    new SqlParameter("@Keywords", Keywords),
+                    new SqlParameter("@Description", Description));
                 LorvobexHtml.HtmlInfo(InfoID);
                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，单页更新成功！\\n');window.location.href='InfoIndex.aspx';</script>");
             }
