@@ -126,16 +126,15 @@ namespace Lorvobex.CMS
         protected void Page_Load(object sender, EventArgs e)
         {
             LorvobexSystem.security_ifrm();
-            string[] checklh=new string[8];
-            checklh[0] = ".rar";
-            checklh[1] = ".doc";
-            checklh[2] = ".docx";
-            checklh[3] = ".zip";
-            checklh[4] = ".gif";
-            checklh[5] = ".png";
-            checklh[6] = ".jpg";
-            checklh[7] = ".bak";
-            string[] aryEx = checklh;
+            string[] aryEx=new string[8];
+            aryEx[0] = ".rar";
+            aryEx[1] = ".doc";
+            aryEx[2] = ".docx";
+            aryEx[3] = ".zip";
+            aryEx[4] = ".gif";
+            aryEx[5] = ".png";
+            aryEx[6] = ".jpg";
+            aryEx[7] = ".bak";
             string serverPath = Server.MapPath(Request["filePath"].ToString());
             string ex = serverPath.Substring(serverPath.LastIndexOf("."), serverPath.Length - serverPath.LastIndexOf("."));
             if (Array.IndexOf(aryEx, ex) >= 0 && LorvobexFunction.IsInFolder(Request["filePath"].ToString(), "/"))
@@ -330,8 +329,8 @@ namespace Lorvobex.CMS
                 Label1.Text = "登录邮箱已经存在，你重新输入!";
                 return;
             }
-            string update ="insert into [Lorvobex_Admin]([IsSystem],[AdminName],[AdminPass],[LoginIP],[LoginTime]) values(0,'" + adminName + "','" + adminPassword + "','" + LorvobexFunction.GetClientIP() + "','" + DateTime.Now + "')";
-            LorvobexSqlHelper.ExecuteNonQuery(update);
+            string insert ="insert into [Lorvobex_Admin]([IsSystem],[AdminName],[AdminPass],[LoginIP],[LoginTime]) values(0,'" + adminName + "','" + adminPassword + "','" + LorvobexFunction.GetClientIP() + "','" + DateTime.Now + "')";
+            LorvobexSqlHelper.ExecuteNonQuery(insert);
             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，\"添加后台帐号\"操作成功！\\n');window.location.href='AdminShow.aspx';</script>");
         }
     }
