@@ -368,19 +368,19 @@ namespace Lorvobex.CMS
         /// </summary>
         public static int GetOrderID(int mParentID)
         {
-            int rStr = 0;
+            int rOrderID = 0;
             try
             {
-                rStr = GetOrderID_Rec(mParentID);
-                LorvobexSqlHelper.ExecuteNonQuery("update [Lorvobex_Column] set [OrderID]=[OrderID]+1 where [OrderID]>" + rStr);
-                rStr++;
+                rOrderID = GetOrderID_Rec(mParentID);
+                LorvobexSqlHelper.ExecuteNonQuery("update [Lorvobex_Column] set [OrderID]=[OrderID]+1 where [OrderID]>" + rOrderID);
+                rOrderID++;
             }
             catch (Exception mEx)
             {
                 HttpContext.Current.Response.Write("Inf_C02<br/>" + mEx.Message);
                 HttpContext.Current.Response.End();
             }
-            return rStr;
+            return rOrderID;
         }
 
         /// <summary>
@@ -423,14 +423,14 @@ namespace Lorvobex.CMS
         /// </summary>
         private static int GetOrderID_Rec(int mParentID)
         {
-            int sssOrderID = 0;
+            int rOrderID = 0;
             try
             {
                 if (mParentID == 0)
                 {
                     try
                     {
-                        sssOrderID = (int)LorvobexSqlHelper.ExecuteScalar("select top 1 [OrderID] from [Lorvobex_Column]  order by [OrderID] DESC");
+                        rOrderID = (int)LorvobexSqlHelper.ExecuteScalar("select top 1 [OrderID] from [Lorvobex_Column]  order by [OrderID] DESC");
                     }
                     catch
                     {
@@ -443,11 +443,11 @@ namespace Lorvobex.CMS
                     {
                         //取最后一个ColumnID
                         int mColumnID = (int)LorvobexSqlHelper.ExecuteScalar("select top 1 [ColumnID] from [Lorvobex_Column] where [ParentID]=" + mParentID + " order by [OrderID] DESC");
-                        sssOrderID = GetOrderID_Rec(mColumnID);
+                        rOrderID = GetOrderID_Rec(mColumnID);
                     }
                     else
                     {
-                        sssOrderID = (int)LorvobexSqlHelper.ExecuteScalar("select [OrderID] from [Lorvobex_Column] where [ColumnID]=" + mParentID);
+                        rOrderID = (int)LorvobexSqlHelper.ExecuteScalar("select [OrderID] from [Lorvobex_Column] where [ColumnID]=" + mParentID);
                     }
                 }
             }
@@ -456,7 +456,7 @@ namespace Lorvobex.CMS
                 HttpContext.Current.Response.Write("Inf_C02<br/>" + mEx.Message);
                 HttpContext.Current.Response.End();
             }
-            return sssOrderID;
+            return rOrderID;
         }
 
 
