@@ -49,17 +49,17 @@ namespace Lorvobex.Blog
                 tPath = Request["tPath"].ToString();
             }
 
-            string xversion1 = xversion.Text.ToString();
-            string xname1 = xname.Text.ToString();
-            string xauthor1 = xauthor.Text.ToString();
-            string xwebsite1 = xwebsite.Text.ToString();
-            string xpubdate1 = xpubdate.Text.ToString();
+            string version = xversion.Text.ToString();
+            string name = xname.Text.ToString();
+            string author = xauthor.Text.ToString();
+            string website = xwebsite.Text.ToString();
+            string pubdate = xpubdate.Text.ToString();
 
-            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.version", xversion1);
-            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.name", xname1);
-            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.author", xauthor1);
-            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.website", xwebsite1);
-            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.pubdate", xpubdate1);
+            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.version", version);
+            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.name", name);
+            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.author", author);
+            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.website", website);
+            LorvobexFunction.XMLUpdate(tPath + "theme.xml", "ftheme.pubdate", pubdate);
 
             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n恭喜您，主题信息更新成功！\\n');window.location.href='ThemeShow.aspx';</script>");
         }

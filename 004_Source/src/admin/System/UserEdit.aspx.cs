@@ -41,13 +41,13 @@ namespace Lorvobex.Blog
                 Page = Convert.ToInt32(Request["Page"].ToString());
             }
             int UserID = LorvobexFunction.RequestIsNumber("UserID");
-            int UserType0 = Convert.ToInt32(UserType.SelectedValue.ToString());
-            string UserName0 = LorvobexFunction.InputText(UserName.Text.ToString());
-            string UserPass10 = UserPass1.Text.ToString();
-            string NickName0 = LorvobexFunction.InputText(NickName.Text.ToString());
-            string UserFace0 = "";
-            string OldUserFace0 = OldUserFace.Text.ToString();
-            string UserSign0 = LorvobexFunction.InputText(UserSign.Text.ToString());
+            int _UserType = Convert.ToInt32(UserType.SelectedValue.ToString());
+            string _UserName = LorvobexFunction.InputText(UserName.Text.ToString());
+            string UserPass = UserPass1.Text.ToString();
+            string _NickName = LorvobexFunction.InputText(NickName.Text.ToString());
+            string UserFace = "";
+            string OldFace = OldUserFace.Text.ToString();
+            string _UserSign = LorvobexFunction.InputText(UserSign.Text.ToString());
 
             if (FileUpload1.HasFile)
             {
@@ -65,23 +65,23 @@ namespace Lorvobex.Blog
                     FileUpload1.Dispose();
 
                     //生成缩略图
-                    UserFace0 = filepath.Replace("/user_face_original/", "/user_face/");
-                    LorvobexFunction.FolderCreat(UserFace0);
-                    LorvobexFunction.MakeThumbnail(filepath, UserFace0, 180, 180, "XT");
+                    UserFace = filepath.Replace("/user_face_original/", "/user_face/");
+                    LorvobexFunction.FolderCreat(UserFace);
+                    LorvobexFunction.MakeThumbnail(filepath, UserFace, 180, 180, "XT");
 
                     //删除原图片和小图片
-                    LorvobexFunction.FileDelete(OldUserFace0);
-                    LorvobexFunction.FileDelete(OldUserFace0.Replace("/user_face/", "/user_face_original/"));
+                    LorvobexFunction.FileDelete(OldFace);
+                    LorvobexFunction.FileDelete(OldFace.Replace("/user_face/", "/user_face_original/"));
                 }
-                catch { UserFace0 = OldUserFace0; }
+                catch { UserFace = OldFace; }
             }
             else
             {
-                UserFace0 = OldUserFace0;
+                UserFace = OldFace;
             }
 
-            SqlParameter[] nameParms = { new SqlParameter("@UserName", UserName0) };
-            SqlParameter[] nickParms = { new SqlParameter("@NickName", NickName0) };
+            SqlParameter[] nameParms = { new SqlParameter("@UserName", _UserName) };
+            SqlParameter[] nickParms = { new SqlParameter("@NickName", _NickName) };
             if ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Users] where [UserID]<>" + UserID + " and [UserName]=@UserName", nameParms) > 0)
             {
                 Label1.Text = "对不起，帐号/昵称重复！";
@@ -94,25 +94,25 @@ namespace Lorvobex.Blog
             {
                 string str = "";
                 SqlParameter[] parms;
-                if (String.Compare(UserPass10, "") == 0)
+                if (String.Compare(UserPass, "") == 0)
                 {
-                    str = "update [Lorvobex_Users] set [UserType]=" + UserType0 + ",[UserName]=@UserName,[NickName]=@NickName,[UserFace]=@UserFace,[UserSign]=@UserSign  where [UserID]=" + UserID + "";
+                    str = "update [Lorvobex_Users] set [UserType]=" + _UserType + ",[UserName]=@UserName,[NickName]=@NickName,[UserFace]=@UserFace,[UserSign]=@UserSign  where [UserID]=" + UserID + "";
                     parms = new SqlParameter[] {
-                        new SqlParameter("@UserName", UserName0),
-                        new SqlParameter("@NickName", NickName0),
-                        new SqlParameter("@UserFace", UserFace0),
-                        new SqlParameter("@UserSign", UserSign0)
+                        new SqlParameter("@UserName", _UserName),
+                        new SqlParameter("@NickName", _NickName),
+                        new SqlParameter("@UserFace", UserFace),
+                        new SqlParameter("@UserSign", _UserSign)
                     };
                 }
                 else
                 {
-                    str = "update [Lorvobex_Users] set [UserType]=" + UserType0 + ",[UserName]=@UserName,[NickName]=@NickName,[UserPass]=@UserPass,[UserFace]=@UserFace,[UserSign]=@UserSign  where [UserID]=" + UserID + "";
+                    str = "update [Lorvobex_Users] set [UserType]=" + _UserType + ",[UserName]=@UserName,[NickName]=@NickName,[UserPass]=@UserPass,[UserFace]=@UserFace,[UserSign]=@UserSign  where [UserID]=" + UserID + "";
                     parms = new SqlParameter[] {
-                        new SqlParameter("@UserName", UserName0),
-                        new SqlParameter("@NickName", NickName0),
-                        new SqlParameter("@UserPass", LorvobexFunction.MD5(UserPass10)),
-                        new SqlParameter("@UserFace", UserFace0),
-                        new SqlParameter("@UserSign", UserSign0)
+                        new SqlParameter("@UserName", _UserName),
+                        new SqlParameter("@NickName", _NickName),
+                        new SqlParameter("@UserPass", LorvobexFunction.MD5(UserPass)),
+                        new SqlParameter("@UserFace", UserFace),
+                        new SqlParameter("@UserSign", _UserSign)
                     };
                 }
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, str, parms);
