@@ -113,12 +113,12 @@ namespace Lorvobex.Blog
                 string strSql = "";
                 if (nType == 7)
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [UserID]=" + nid + " and [CategoryID]<>0", null) + sPageBar - 1) / sPageBar);
+                    sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [UserID]=" + nid + " and [CategoryID]<>0", null) + sPageBar - 1) / sPageBar;
                     strSql = "select top " + sPageBar + " * from [Lorvobex_Posts] where [UserID]=" + nid + " and   [CategoryID]<>0 and  ([PostID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [PostID] from [Lorvobex_Posts] where [UserID]=" + nid + " and  [CategoryID]<>0  ORDER BY [PostID] DESC)) ORDER BY  [PostID] DESC";
                 }
                 else
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [CategoryID]<>0", null) + sPageBar - 1) / sPageBar);
+                    sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [CategoryID]<>0", null) + sPageBar - 1) / sPageBar;
                     strSql = "select top " + sPageBar + " * from [Lorvobex_Posts] where  [CategoryID]<>0 and  ([PostID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [PostID] from [Lorvobex_Posts] where [CategoryID]<>0  ORDER BY [PostID] DESC)) ORDER BY  [PostID] DESC";
                 }
                 SqlDataReader sdr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, strSql, null);
@@ -235,12 +235,12 @@ namespace Lorvobex.Blog
                 string strSql = "";
                 if (nType == 7)
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Attachments] where  [UserID]=" + nid, null) + sPageBar - 1) / sPageBar);
+                    sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Attachments] where  [UserID]=" + nid, null) + sPageBar - 1) / sPageBar;
                     strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Attachments] WHERE  [UserID]=" + nid + " and  [AttID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [AttID] FROM [Lorvobex_Attachments] where  [UserID]=" + nid + "  ORDER BY [AttID] DESC) ORDER BY  [AttID] DESC";
                 }
                 else
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Attachments]", null) + sPageBar - 1) / sPageBar);
+                    sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Attachments]", null) + sPageBar - 1) / sPageBar;
                     strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Attachments] WHERE [AttID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [AttID] FROM [Lorvobex_Attachments] ORDER BY [AttID] DESC) ORDER BY  [AttID] DESC";
                 }
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" style=\"width:100%;\">";
@@ -322,7 +322,7 @@ namespace Lorvobex.Blog
             try
             {
                 int sPageBar = 10;
-                int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Tags]", null) + sPageBar - 1) / sPageBar);
+                int sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Tags]", null) + sPageBar - 1) / sPageBar;
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Tags] WHERE [TagID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [TagID] FROM [Lorvobex_Tags] ORDER BY [TagID] DESC) ORDER BY  [TagID] DESC";
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" style=\"width:100%;\">";
                 Html = Html + "<tr>";
@@ -465,12 +465,12 @@ namespace Lorvobex.Blog
                 string strSql = "";
                 if (nType == 7)
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Comments] where [PostID] in (select [PostID] from [Lorvobex_Posts] where [UserID]=" + nid + ")", null) + sPageBar - 1) / sPageBar);
+                    sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Comments] where [PostID] in (select [PostID] from [Lorvobex_Posts] where [UserID]=" + nid + ")", null) + sPageBar - 1) / sPageBar;
                     strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Comments] WHERE ( [PostID] in (select [PostID] from [Lorvobex_Posts] where [UserID]=" + nid + ")) and [CommentID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [CommentID] FROM [Lorvobex_Comments] where  [PostID] in (select [PostID] from [Lorvobex_Posts] where [UserID]=" + nid + ")  ORDER BY [CommentID] DESC) ORDER BY  [CommentID] DESC";
                 }
                 else
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Comments]", null) + sPageBar - 1) / sPageBar);
+                    sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Comments]", null) + sPageBar - 1) / sPageBar;
                     strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Comments] WHERE [CommentID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [CommentID] FROM [Lorvobex_Comments] ORDER BY [CommentID] DESC) ORDER BY  [CommentID] DESC";
                 }
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" style=\"width:100%;\">";
@@ -558,12 +558,12 @@ namespace Lorvobex.Blog
                 string strSql = "";
                 if (nType == 7)
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [UserID]=" + nid + " and  [CategoryID]<>0 and [Title] like @skey ", new SqlParameter[] { new SqlParameter("@skey", "%" + LorvobexFunction.InputText(mkey) + "%") }) + sPageBar - 1) / sPageBar);
+                    sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [UserID]=" + nid + " and  [CategoryID]<>0 and [Title] like @skey ", new SqlParameter[] { new SqlParameter("@skey", "%" + LorvobexFunction.InputText(mkey) + "%") }) + sPageBar - 1) / sPageBar;
                     strSql = "select top " + sPageBar + " * from [Lorvobex_Posts] where [UserID]=" + nid + " and   [CategoryID]<>0 and [Title] like @skey and  ([PostID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [PostID] from [Lorvobex_Posts] where [UserID]=" + nid + " and  [CategoryID]<>0  and [Title] like @skey  ORDER BY [PostID] DESC)) ORDER BY  [PostID] DESC";
                 }
                 else
                 {
-                    sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [CategoryID]<>0 and [Title] like @skey ", new SqlParameter[] { new SqlParameter("@skey", "%" + LorvobexFunction.InputText(mkey) + "%") }) + sPageBar - 1) / sPageBar);
+                    sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select count(*) from [Lorvobex_Posts] where [CategoryID]<>0 and [Title] like @skey ", new SqlParameter[] { new SqlParameter("@skey", "%" + LorvobexFunction.InputText(mkey) + "%") }) + sPageBar - 1) / sPageBar;
                     strSql = "select top " + sPageBar + " * from [Lorvobex_Posts] where  [CategoryID]<>0 and [Title] like @skey and  ([PostID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [PostID] from [Lorvobex_Posts] where [CategoryID]<>0  and [Title] like @skey  ORDER BY [PostID] DESC)) ORDER BY  [PostID] DESC";
                 }
                 SqlDataReader sdr = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, strSql, new SqlParameter[] { new SqlParameter("@skey", "%" + LorvobexFunction.InputText(mkey) + "%") });

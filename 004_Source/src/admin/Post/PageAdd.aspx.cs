@@ -22,12 +22,12 @@ namespace Lorvobex.Blog
 
         protected new System.Web.Profile.DefaultProfile Profile
         {
-            get { return ((System.Web.Profile.DefaultProfile)(this.Context.Profile)); }
+            get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; }
         }
 
         protected new ASP.global_asax ApplicationInstance
         {
-            get { return ((ASP.global_asax)(this.Context.ApplicationInstance)); }
+            get { return (ASP.global_asax)this.Context.ApplicationInstance; }
         }
 
 		/// <summary>

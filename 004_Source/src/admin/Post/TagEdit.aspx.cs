@@ -29,7 +29,7 @@ namespace Lorvobex.Blog
                     LinkUrl.Text = LorvobexFunction.OutputText(dr["LinkUrl"].ToString());
                 }
                 dr.Close();
-                dr.Dispose(); ;
+                dr.Dispose();
                 int page = 1;
                 if (Request["Page"] != null)
                 {
