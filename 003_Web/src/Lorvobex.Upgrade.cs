@@ -605,13 +605,13 @@ namespace Lorvobex.Upgrade
         
            protected DefaultProfile Profile {
                   get {
-                         return ((DefaultProfile)(this.Context.Profile));
+                         return (DefaultProfile)this.Context.Profile;
                   }
            }
             
            protected new global::System.Web.HttpApplication ApplicationInstance {
                   get {
-                         return ((global::System.Web.HttpApplication)(this.Context.ApplicationInstance));
+                         return this.Context.ApplicationInstance;
                   }
            }
             
