@@ -11,13 +11,13 @@ namespace Lorvobex.CMS {
         
         protected System.Web.Profile.DefaultProfile Profile {
             get {
-                return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
+                return (System.Web.Profile.DefaultProfile)this.Context.Profile;
             }
         }
         
         protected ASP.global_asax ApplicationInstance {
             get {
-                return ((ASP.global_asax)(this.Context.ApplicationInstance));
+                return (ASP.global_asax)this.Context.ApplicationInstance;
             }
         }
         
