@@ -44,16 +44,16 @@ namespace Lorvobex.Group.Install
         #region FolderCheck()文件验证
         private static bool FolderCheck(string foldername)
         {
-            string filename = HttpContext.Current.Server.MapPath(foldername);
+            string path = HttpContext.Current.Server.MapPath(foldername);
             try
             {
-                using (FileStream f = new FileStream(filename + "/qingwuxu_file.txt", FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (FileStream f = new FileStream(path + "/qingwuxu_file.txt", FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
                 {
                     f.Close();
                 }
-                if (File.Exists(filename + "/qingwuxu_file.txt"))
+                if (File.Exists(path + "/qingwuxu_file.txt"))
                 {
-                    File.Delete(filename + "/qingwuxu_file.txt");
+                    File.Delete(path + "/qingwuxu_file.txt");
                     return true;
                 }
                 else
@@ -363,8 +363,8 @@ namespace Lorvobex.Group.Install
         /// <param name="tipsStr"></param>
         public static void setProgress(string percent, string tipsStr)
         {
-            string Strsd = "<script>SetPorgressBar('" + percent.ToString() + "','" + tipsStr + "'); </script>";
-            HttpContext.Current.Response.Write(Strsd);
+            string Jsstr = "<script>SetPorgressBar('" + percent.ToString() + "','" + tipsStr + "'); </script>";
+            HttpContext.Current.Response.Write(Jsstr);
             HttpContext.Current.Response.Flush();
         }
         #endregion
@@ -375,8 +375,8 @@ namespace Lorvobex.Group.Install
         /// <param name="returnURL">返回URL</param>
         public static void finishProgress(string returnURL)
         {
-            string Strsd = "<script>SetCompleted('" + returnURL + "');</script>";
-            HttpContext.Current.Response.Write(Strsd);
+            string Jsstr = "<script>SetCompleted('" + returnURL + "');</script>";
+            HttpContext.Current.Response.Write(Jsstr);
             HttpContext.Current.Response.Flush();
         }
         #endregion
