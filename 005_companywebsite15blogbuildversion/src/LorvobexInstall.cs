@@ -18,7 +18,7 @@ namespace Lorvobex.Blog.Install
         /// <param name="filename">文件名称</param>
         private static bool FileCheck(string filename)
         {
-            filename = System.Web.HttpContext.Current.Server.MapPath(filename); ;
+            filename = System.Web.HttpContext.Current.Server.MapPath(filename);
             bool bresult;
 
             try
@@ -59,7 +59,7 @@ namespace Lorvobex.Blog.Install
         private static bool FolderCheck(string foldername)
         {
 
-            string path = System.Web.HttpContext.Current.Server.MapPath(foldername); ;
+            string path = System.Web.HttpContext.Current.Server.MapPath(foldername);
             try
             {
                 using (FileStream fs = new FileStream(path + "/a.txt", FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
@@ -269,37 +269,37 @@ namespace Lorvobex.Blog.Install
         /// <returns>密文</returns>
         public static string MD5(string md5content)
         {
-            string a = "";
+            string strMD5content = "";
             try
             {
-                a = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(md5content, "md5");
-                a = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(a, "md5");
+                strMD5content = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(md5content, "md5");
+                strMD5content = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(strMD5content, "md5");
 
-                a = a.Insert(1, "F");
-                a = a.Insert(3, "A");
-                a = a.Insert(5, "N");
-                a = a.Insert(7, "M");
-                a = a.Insert(11, "V");
-                a = a.Insert(13, "T");
-                a = a.Insert(15, "Y");
-                a = a.Insert(17, "J");
+                strMD5content = strMD5content.Insert(1, "F");
+                strMD5content = strMD5content.Insert(3, "A");
+                strMD5content = strMD5content.Insert(5, "N");
+                strMD5content = strMD5content.Insert(7, "M");
+                strMD5content = strMD5content.Insert(11, "V");
+                strMD5content = strMD5content.Insert(13, "T");
+                strMD5content = strMD5content.Insert(15, "Y");
+                strMD5content = strMD5content.Insert(17, "J");
 
-                a = a.Insert(1, "1");
-                a = a.Insert(7, "5");
-                a = a.Insert(15, "Y");
-                a = a.Insert(21, "J");
-                a = a.Insert(23, "5");
-                a = a.Insert(25, "2");
-                a = a.Insert(27, "T");
-                a = a.Insert(29, "1");
-                a = a.ToUpper();
+                strMD5content = strMD5content.Insert(1, "1");
+                strMD5content = strMD5content.Insert(7, "5");
+                strMD5content = strMD5content.Insert(15, "Y");
+                strMD5content = strMD5content.Insert(21, "J");
+                strMD5content = strMD5content.Insert(23, "5");
+                strMD5content = strMD5content.Insert(25, "2");
+                strMD5content = strMD5content.Insert(27, "T");
+                strMD5content = strMD5content.Insert(29, "1");
+                strMD5content = strMD5content.ToUpper();
             }
             catch (Exception e)
             {
                 System.Web.HttpContext.Current.Response.Write("FI_D02<br/>" + e.Message);
                 System.Web.HttpContext.Current.Response.End();
             }
-            return a;
+            return strMD5content;
         }
         /// <summary>
         /// 防SQL或JS注入

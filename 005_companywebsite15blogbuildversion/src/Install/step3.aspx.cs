@@ -69,10 +69,10 @@ namespace Lorvobex.Blog.Install
                 string[] sNode = nodeName.Split('.');
                 string FirstNodeName = sNode[0].ToString();
                 string SecondNodeName = sNode[1].ToString();
-                System.Xml.XmlDocument xmlDoz = new System.Xml.XmlDocument();
-                xmlDoz.Load(System.Web.HttpContext.Current.Server.MapPath(xmlPath));
-                xmlDoz.SelectSingleNode(FirstNodeName).SelectSingleNode(SecondNodeName).InnerText = nodeValue;
-                xmlDoz.Save(System.Web.HttpContext.Current.Server.MapPath(xmlPath));
+                System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+                xmlDoc.Load(System.Web.HttpContext.Current.Server.MapPath(xmlPath));
+                xmlDoc.SelectSingleNode(FirstNodeName).SelectSingleNode(SecondNodeName).InnerText = nodeValue;
+                xmlDoc.Save(System.Web.HttpContext.Current.Server.MapPath(xmlPath));
             }
             catch (Exception e)
             {
