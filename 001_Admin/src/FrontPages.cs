@@ -156,7 +156,7 @@ namespace Lorvobex.Group
         protected void Page_Load(object sender, System.EventArgs e)
         {
             string backurl = "/";
-            if (!(Request.UrlReferrer == null))
+            if (Request.UrlReferrer != null)
             {
                 backurl = Request.UrlReferrer.PathAndQuery;
             }
@@ -206,14 +206,14 @@ namespace Lorvobex.Group
 
                     using (System.Data.SqlClient.SqlDataReader L_DataReader = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, L_Sql))
                     {
-                        if ((((((((((L_DataReader.Read()))))))))))
+                        if (L_DataReader.Read())
                         {
                             if (System.Convert.ToInt32(L_DataReader["IsLocked"].ToString()) == 1)
                             {
                                 Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n对不起，帐号处于禁用状态,请联系管理员解锁！\\n');window.location.href='" + HttpUtility.JavaScriptStringEncode(backurl) + "';</script>");
                                 Response.End();
                             }
-                            else if ((((((((((string.Compare(L_DataReader["UserPass"].ToString(), fUserPass) == 0))))))))))
+                            else if (string.Compare(L_DataReader["UserPass"].ToString(), fUserPass) == 0)
                             {
                                 System.Web.HttpCookie aCookies = new System.Web.HttpCookie("fUser");
 
@@ -668,7 +668,7 @@ namespace Lorvobex.Group
 
                     using (System.Data.SqlClient.SqlDataReader L_DataReader = LorvobexSqlHelper.ExecuteReader(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select * from [Lorvobex_Users] where [UserName]='" + LorvobexFunction.InputText(fMailAddress) + "'"))
                     {
-                        if ((((((((((L_DataReader.Read()))))))))))
+                        if (L_DataReader.Read())
                         {
                             LorvobexGroup.SvcSend(System.Convert.ToInt32(L_DataReader["UserID"].ToString()), 1);
                             Response.Write("<script language='javascript'>alert('\\n提示：\\n\\n我们已将重设密码邮件的链接发到你的邮箱：" + fMailAddress + " 请前往您的邮箱查收邮件。！\\n');window.location.href='/';</script>");
@@ -755,7 +755,7 @@ namespace Lorvobex.Group
 
             string backurl = "/";
 
-            if (!(Request.UrlReferrer == null))
+            if (Request.UrlReferrer != null)
             {
                 backurl = Request.UrlReferrer.ToString();
             }

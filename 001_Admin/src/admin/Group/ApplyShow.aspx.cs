@@ -16,13 +16,13 @@ namespace Lorvobex.Group
             LorvobexVersion.Copyright();
             int Page;
             Page = 1;
-            if (!(Request["Page"] == null))
+            if (Request["Page"] != null)
             {
                 Page = Convert.ToInt32(Request["Page"].ToString());
             }
 
-            show_content.InnerHtml = Lorvobex.Group.LorvobexGroup.ApplyList(Page);
-            if (!(Request["delID"] == null))
+            show_content.InnerHtml = LorvobexGroup.ApplyList(Page);
+            if (Request["delID"] != null)
             {
                 LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "delete from [Lorvobex_Applys] where [AppID]=" + Convert.ToString(Convert.ToInt32(Request["delID"].ToString())));
                 Response.Redirect("ApplyShow.aspx?page=" + Page);
