@@ -23,7 +23,7 @@ namespace Lorvobex.Group
             {
                 string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
-                int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Groups]", null) + sPageBar - 1) / sPageBar);
+                int sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Groups]", null) + sPageBar - 1) / sPageBar;
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Groups] WHERE [GroupID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [GroupID] FROM [Lorvobex_Groups] ORDER BY [GroupID] DESC) ORDER BY  [GroupID] DESC";
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" style=\"width:100%;\">";
                 Html = Html + "<tr>";
@@ -99,7 +99,7 @@ namespace Lorvobex.Group
             {
                 string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
-                int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Topics]", null) + sPageBar - 1) / sPageBar);
+                int sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Topics]", null) + sPageBar - 1) / sPageBar;
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Topics] WHERE [TopicID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [TopicID] FROM [Lorvobex_Topics] ORDER BY [TopicID] DESC) ORDER BY  [TopicID] DESC";
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\"  style=\"width:100%;\">\r\n";
                 Html = Html + "<tr>";
@@ -196,7 +196,7 @@ namespace Lorvobex.Group
             {
                 string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
-                int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Posts]", null) + sPageBar - 1) / sPageBar);
+                int sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Posts]", null) + sPageBar - 1) / sPageBar;
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Posts] WHERE [PostID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [PostID] FROM [Lorvobex_Posts] ORDER BY [PostID] DESC) ORDER BY  [PostID] DESC";
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" style=\"width:100%;\">";
                 Html = Html + "<tr>";
@@ -265,7 +265,7 @@ namespace Lorvobex.Group
             try
             {
                 int sPageBar = 15;
-                int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Tags]", null) + sPageBar - 1) / sPageBar);
+                int sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Tags]", null) + sPageBar - 1) / sPageBar;
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Tags] WHERE [TagID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [TagID] FROM [Lorvobex_Tags] ORDER BY [TagID] DESC) ORDER BY  [TagID] DESC";
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" style=\"width:100%;\">";
                 Html = Html + "<tr>";
@@ -330,8 +330,8 @@ namespace Lorvobex.Group
                         {
                             string strSql = "insert into [Lorvobex_Tags]([TagName],[TagCount],[Keywords],[Description],[IsElite]) values(@TagName,0,@TagName,@TagName,0)";
                             LorvobexSqlHelper.ExecuteNonQuery(LorvobexSqlHelper.DbConnectionString, CommandType.Text, strSql, new SqlParameter[] { new SqlParameter("@TagName", sTag) });
-                            int sCha = (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select top 1 [TagID] from [Lorvobex_Tags] where [TagName]=@TagName order by [TagID] DESC", new SqlParameter[] { new SqlParameter("@TagName", sTag) });
-                            Html = Html + "{" + sCha + "},";
+                            int sNewTagID = (int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "select top 1 [TagID] from [Lorvobex_Tags] where [TagName]=@TagName order by [TagID] DESC", new SqlParameter[] { new SqlParameter("@TagName", sTag) });
+                            Html = Html + "{" + sNewTagID + "},";
                         }
                     }
                 }
@@ -383,7 +383,7 @@ namespace Lorvobex.Group
             {
                 string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
-                int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Users]", null) + sPageBar - 1) / sPageBar);
+                int sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Users]", null) + sPageBar - 1) / sPageBar;
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Users] WHERE [UserID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [UserID] FROM [Lorvobex_Users] ORDER BY [UserID] DESC) ORDER BY  [UserID] DESC";
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\"  style=\"width:100%;\">\r\n";
                 Html = Html + "<tr>";
@@ -503,7 +503,7 @@ namespace Lorvobex.Group
             try
             {
                 int sPageBar = 15;
-                int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Attachments]", null) + sPageBar - 1) / sPageBar);
+                int sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Attachments]", null) + sPageBar - 1) / sPageBar;
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Attachments] WHERE [AttID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [AttID] FROM [Lorvobex_Attachments] ORDER BY [AttID] DESC) ORDER BY  [AttID] DESC";
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" style=\"width:100%;\">";
                 Html = Html + "<tr>";
@@ -584,7 +584,7 @@ namespace Lorvobex.Group
             {
                 string sfx = LorvobexHtml.gRwSuffix;
                 int sPageBar = 15;
-                int sContPage = (int)(((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Applys]", null) + sPageBar - 1) / sPageBar);
+                int sContPage = ((int)LorvobexSqlHelper.ExecuteScalar(LorvobexSqlHelper.DbConnectionString, CommandType.Text, "SELECT count(*) FROM [Lorvobex_Applys]", null) + sPageBar - 1) / sPageBar;
                 string strSql = "SELECT TOP " + sPageBar + " * FROM [Lorvobex_Applys] WHERE [AppID] NOT IN (SELECT TOP " + sPageBar * (currentPage - 1) + " [AppID] FROM [Lorvobex_Applys] ORDER BY [AppID] DESC) ORDER BY  [AppID] DESC";
                 Html = Html + "<table cellspacing=\"0\" cellpadding=\"0\"  border=\"0\" style=\"width:100%;\">";
                 Html = Html + "<tr>";
