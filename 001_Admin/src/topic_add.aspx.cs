@@ -99,7 +99,7 @@ namespace Lorvobex.Group
                 sKeywords = LorvobexFunction.stringCutDb(sKeywords, 100);
                 sDescription = LorvobexFunction.stringCutDb(sDescription, 200);
                 //存入数据库
-                string strSQL = "insert into [Lorvobex_Topics]([IsAudit],[GroupID],[UserID],[NickName],[Title],[Intro],[Content],[IsTop],[IsElite],[ViewCount],[PostCount],[PubIP],[PubTime],[UpdateTime],[Keywords],[Description],[IsCover],[CoverPath]) values('" + iIsAudit + "','" + iGroupID + "','" + iUserID + "',@NickName,@Title,@Intro,@Content,'" + iIsTop + "','" + iIsElite + "','" + iViewCount + "','" + iPostCount + "',@PubIP,'" + DateTime.Now + "','" + DateTime.Now + "',@Keywords,@Description,'" + 0 + "','" + "" + "')";
+                string strSQL = "insert into [Lorvobex_Topics]([IsAudit],[GroupID],[UserID],[NickName],[Title],[Intro],[Content],[IsTop],[IsElite],[ViewCount],[PostCount],[PubIP],[PubTime],[UpdateTime],[Keywords],[Description],[IsCover],[CoverPath]) values('" + iIsAudit + "','" + iGroupID + "','" + iUserID + "',@NickName,@Title,@Intro,@Content,'" + iIsTop + "','" + iIsElite + "','" + iViewCount + "','" + iPostCount + "',@PubIP,'" + DateTime.Now + "','" + DateTime.Now + "',@Keywords,@Description,'0','')";
                 SqlParameter[] topicParams = new SqlParameter[]
                 {
                     new SqlParameter("@NickName", (object)iNickName ?? ""),

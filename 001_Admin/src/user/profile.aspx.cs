@@ -42,8 +42,8 @@ namespace Lorvobex.Group
                         LorvobexFunction.FolderCreat("/upfile/userface/");
                         uUserFace = "/upfile/userface/" + LorvobexFunction.GetFileName(LocalPath);
                         string tempFile = uUserFace.Replace("/userface/", "/userface/original_");
-                        postedFile.SaveAs(Server.MapPath("" + tempFile + ""));
-                        LorvobexFunction.MakeThumbnail("" + tempFile + "", "" + uUserFace + "", 180, 180, "XT");
+                        postedFile.SaveAs(Server.MapPath(tempFile));
+                        LorvobexFunction.MakeThumbnail(tempFile, uUserFace, 180, 180, "XT");
                     }
                 }
                 catch { }
