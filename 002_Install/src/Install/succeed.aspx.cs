@@ -20,7 +20,8 @@ namespace Lorvobex.Group.Install
             FileDelete("/Default.aspx");
             FolderDelete("/Install/");
             SNCreate("tgroup","/bin/Lorvobex.Groupt.dll");
-            HttpRuntime.UnloadAppDomain();
+            //页面发送完毕后再卸载应用程序，安装程序的页面随即失效
+            ((HttpWorkerRequest)((IServiceProvider)Context).GetService(typeof(HttpWorkerRequest))).SetEndOfSendNotification(delegate { HttpRuntime.UnloadAppDomain(); }, null);
         }
 
         #region FileDelete

@@ -10,7 +10,8 @@ namespace Lorvobex.Blog.Install
             FileDelete("/bin/Lorvobex.Blog.Install.dll");
             FileDelete("/Default.aspx");
             FolderDelete("/Install/");
-            System.Web.HttpRuntime.UnloadAppDomain();
+            //页面发送完毕后再卸载应用程序，安装程序的页面随即失效
+            ((System.Web.HttpWorkerRequest)((IServiceProvider)Context).GetService(typeof(System.Web.HttpWorkerRequest))).SetEndOfSendNotification(delegate { System.Web.HttpRuntime.UnloadAppDomain(); }, null);
          
         }
         /// <summary>
